@@ -1,0 +1,40 @@
+using UnityEngine;
+using S16.MemoryMappedHardware;
+using Sor2NewEra.Audio;
+using Sor2NewEra.Models;
+using Sor2NewEra.Physics;
+using Sor2NewEra.Util;
+using Sor2NewEra.MemoryMapped;
+using Sor2NewEra;
+using Sor2NewEra.Gameplay;
+namespace Sor2NewEra.Gameplay {
+public class AbadedeController_13954 : IEnemyMoveController {
+    /// <summary>
+    /// Clears both grab flags and makes the boss vulnerable before it returns to standing; used
+    /// when a back slam fails to hold.
+    /// </summary>
+    public static void loc_1397C(ref EnemyModel enemy) {
+        ref ItemModel item = ref enemy.characterModel.itemModel;
+        FlagUtilities.SetFlag(ref item.status1, ObjectStatus1.b7_Vulnerable, true);
+        FlagUtilities.SetFlag(ref item.status1, ObjectStatus1.b4_IsBeingGrabbed, false);
+        FlagUtilities.SetFlag(ref item.status1, ObjectStatus1.b5_IsGrabbing, false);
+        ReturnToStanding_1398E(ref enemy);
+    }
+    public static void ReturnToStanding_1398E(ref EnemyModel enemy) {
+        ref SubItemModel subItem = ref enemy.characterModel.itemModel.subItemModel;
+        enemy.mode = 0;
+        enemy.modeTimer = 0;
+        subItem.SetAnimation(AnimationId.i0_Standing);
+        subItem.objectMode = 2;
+    }
+    /// <summary>
+    /// The crowd cheer plays only on level 3; on any other level this does nothing.
+    /// </summary>
+    public static void PlayCheeringSound_13A34(IUpdateFrameControllableInfo frameInfo) {
+        if (frameInfo.EditableGameState.levelId != 3)
+            return;
+
+        frameInfo.Schedule(() => new AudioEffect(-1, ContentPacks.OriginalPackHash, "SE44", AudioEffect.Channel.sfx), 0);
+    }
+}
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+namespace Sor2NewEra.Gameplay;
+ 
+public partial class BongoJumpKickController_172EA : IEnemyMoveController {
+    public const int jumpInitialFrame = 9;
+    public const int jumpFinalFrame = 109;
+    
+    public static void ReturnToNormal_173C0(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller) {
+        ref var subItemModel = ref enemy.characterModel.itemModel.subItemModel;
+        subItemModel.SetAnimation(AnimationId.i0_Standing);
+        subItemModel.objectMode = 2;
+        enemy.mode = 0;
+        enemy.modeTimer = 0;
+    }
+
+    private static void CheckSquash_17388(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller) {
+        ref var gameState = ref frameInfo.EditableGameState;
+        ref var subItemModel = ref enemy.characterModel.itemModel.subItemModel;
+        // Already squashing, so skip the range check.
+        if (subItemModel.objectMode == 26) {
+            loc_17320(frameInfo, ref enemy, controller);
+            return;
+        }
+        
+        EnemyController.CheckDistanceData data = default;
+        
+        // Missing player condition
+        if (!controller.CheckDistanceToPlayers(ref gameState, ref enemy, ref data, false) || data.distance_d2_d3.y > 7 || data.distance_d2_d3.x > 110) {
+            loc_17320(frameInfo, ref enemy, controller);
+            return;
+        }
+
+        subItemModel.SetAnimation(48);
+        subItemModel.objectMode = 26;
+    }
+}

@@ -1,0 +1,15 @@
+namespace Sor2NewEra.Gameplay
+{
+    public partial class Electra_UNUSED_Controller_1622A : IEnemyMoveController
+    {
+        public void UpdateMove(
+            IUpdateFrameControllableInfo frameInfo,
+            ref EnemyModel enemy,
+            EnemyController controller
+        )
+        {
+            // Delegates the whole frame to Sub_1622A.
+            Sub_1622A(frameInfo, ref enemy, controller);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Sor2NewEra.Gameplay
+{
+    public partial class GalsiaFallFromSkyController : IEnemyMoveController
+    {
+    }
+}

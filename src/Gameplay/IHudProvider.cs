@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Sor2NewEra.Gameplay
+{
+    public interface IHudProvider
+    {
+        void SetupHud(Transform root, in GameModel game);
+    }
+}

@@ -1,0 +1,6 @@
+namespace Sor2NewEra.Gameplay
+{
+    public class JackController_14AD6 : IEnemyMoveController
+    {
+    }
+}

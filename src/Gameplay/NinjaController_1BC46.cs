@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Sor2NewEra.Gameplay
+{
+	/// <summary>
+	/// Move controller for one ninja state; its members live elsewhere.
+	/// </summary>
+	public class NinjaController_1BC46 : IEnemyMoveController
+	{
+	}
+}

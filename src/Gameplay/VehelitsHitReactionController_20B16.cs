@@ -1,0 +1,6 @@
+namespace Sor2NewEra.Gameplay
+{
+    public partial class VehelitsHitReactionController_20B16 : IEnemyMoveController
+    {
+    }
+}
