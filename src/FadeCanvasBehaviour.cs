@@ -87,20 +87,20 @@ namespace Sor2NewEra
 		/// The fade screen will gradually turn invisible. The onFadeInAction will be called immediately if the screen is already invisible.
 		/// </summary>
 		/// <param name="onFadeInAction">Action to call when the fade in is over.</param>
-		/// <param name="fadeSpeedMultiplier">Speed multiplier of the fade process.</param>
-		public void FadeIn(Action onFadeInAction = null, float fadeSpeedMultiplier = 1.0f)
+		/// <param name="fadeTimeMultiplier">Speed multiplier of the fade process.</param>
+		public void FadeIn(Action onFadeInAction = null, float fadeTimeMultiplier = 1.0f)
 		{
-			this.Fade(0.0f, onFadeInAction, fadeSpeedMultiplier);
+			this.Fade(0.0f, onFadeInAction, fadeTimeMultiplier);
 		}
 
 		/// <summary>
 		/// The fade screen will gradually turn pitch black. The onFadeOutAction will be called immediately if the screen is already black.
 		/// </summary>
 		/// <param name="onFadeOutAction">Action to call when the fade out is over.</param>
-		/// <param name="fadeSpeedMultiplier">Speed multiplier of the fade process.</param>
-		public void FadeOut(Action onFadeOutAction = null, float fadeSpeedMultiplier = 1.0f)
+		/// <param name="fadeTimeMultiplier">Speed multiplier of the fade process.</param>
+		public void FadeOut(Action onFadeOutAction = null, float fadeTimeMultiplier = 1.0f)
 		{
-			this.Fade(1.0f, onFadeOutAction, fadeSpeedMultiplier);
+			this.Fade(1.0f, onFadeOutAction, fadeTimeMultiplier);
 		}
 
 		// Private functions

@@ -496,7 +496,7 @@ public class GameController : MonoBehaviour
             FalcoEngine.SceneManager.LoadScene("Scenes/Level_5.scene");
         }
         if(cur_level_contin == 7) {
-            FalcoEngine.SceneManager.LoadScene("Scenes/Menu.scene");
+            FalcoEngine.SceneManager.LoadScene("Scenes/Level_6.scene");
         }
         if(cur_level_contin == 8) {
             FalcoEngine.SceneManager.LoadScene("Scenes/Level_7.scene");
@@ -540,7 +540,7 @@ public class GameController : MonoBehaviour
             FalcoEngine.SceneManager.LoadScene("Scenes/Level_5.scene");
         }
         if(next_level == 7) {
-            FalcoEngine.SceneManager.LoadScene("Scenes/Menu.scene");
+            FalcoEngine.SceneManager.LoadScene("Scenes/Level_6.scene");
         }
         if(next_level == 8) {
             FalcoEngine.SceneManager.LoadScene("Scenes/Level_7.scene");

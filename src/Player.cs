@@ -1,4 +1,3 @@
-using System;
 using FalcoEngine;
 
 /// <summary>
@@ -46,6 +45,12 @@ public class Player : MonoBehaviour
 	public float x_axis = 0f;
 	public float z_axis = 0f;
 	public int cur_score = 0;
+	/// <summary>
+	/// Stacker: a piece still falling below fall_hight is lost; cur_hight is the y of the piece that froze
+	/// last, the top of the stack.
+	/// </summary>
+	public float fall_hight;
+	public float cur_hight;
 	public AudioSource as_;
 	public AudioClip ac_holeRed;
 	public AudioClip ac_holeColor;

@@ -1,4 +1,3 @@
-using Sor2NewEra.Gameplay.Data;
 namespace Sor2NewEra.Gameplay
 {
     /// <summary>
@@ -113,7 +112,7 @@ namespace Sor2NewEra.Gameplay
         {
             // Hits give sound but take the default flags, unlike the call with all three set in
             // 18DC2.
-            controller.CheckHittingEntities_4FB2(frameInfo, ref enemy.characterModel, hitSound: true);
+            controller.CheckHittingEntities_4FB2(frameInfo, ref enemy.characterModel, true);
             ExplosionController_18E96.Update(frameInfo, ref enemy);
         }
     }

@@ -42,6 +42,7 @@ namespace Sor2NewEra.Gameplay
 				DestroyViewObject();
 			}
 			viewObject = new GameObject(ContentPacks.Get(entityPack).GetEntity(entityId).Name);
+			viewObject.transform.SetParent(GameView.CameraPossitioner, false);
 
 			spriteView = new SpriteView(entityPack, entityId, viewObject);
 		}

@@ -1,10 +1,4 @@
 using UnityEngine;
-using S16.MemoryMappedHardware;
-using Sor2NewEra.Audio;
-using Sor2NewEra.Models;
-using Sor2NewEra.Physics;
-using Sor2NewEra.Util;
-using Sor2NewEra.MemoryMapped;
 using Sor2NewEra;
 using Sor2NewEra.Gameplay;
 namespace Sor2NewEra.Gameplay {

@@ -1,10 +1,4 @@
 using UnityEngine;
-using S16.MemoryMappedHardware;
-using Sor2NewEra.Audio;
-using Sor2NewEra.Models;
-using Sor2NewEra.Physics;
-using Sor2NewEra.Util;
-using Sor2NewEra.MemoryMapped;
 using Sor2NewEra;
 using Sor2NewEra.Gameplay;
 namespace Sor2NewEra.Gameplay {
@@ -39,7 +33,7 @@ public class AbadedeHeadBashContinuationController_1339C : IEnemyMoveController 
             enemy.mode = 1;
             break;
         case 1:
-            controller.CheckHittingEntities_4FB2(frameInfo, ref character, missIfAlreadyHit: true, pSelfThrownCheck: false, pUnhittable: false);
+            controller.CheckHittingEntities_4FB2(frameInfo, ref character, true, false, false);
             break;
         default:
             if (componentData.IsAnimationOver()) {

@@ -1,10 +1,4 @@
 using UnityEngine;
-using S16.MemoryMappedHardware;
-using Sor2NewEra.Audio;
-using Sor2NewEra.Models;
-using Sor2NewEra.Physics;
-using Sor2NewEra.Util;
-using Sor2NewEra.MemoryMapped;
 using Sor2NewEra;
 using Sor2NewEra.Gameplay;
 namespace Sor2NewEra.Gameplay {
@@ -111,6 +105,28 @@ public partial class AbadedeJumpAttackController_135F6 : IEnemyMoveController {
         if (remainder == 0)
             return;
         d4 += (remainder / d5 & 65535);
+    }
+
+    /// <summary>
+    /// One frame in the air: the aimed speed moves the boss, the height follows the upward speed
+    /// kept in lastAttackedCharacterId (gravity 0x4000), and it hits on the way. On landing all
+    /// motion stops and mode 2 picks the follow-up once the animation ends.
+    /// </summary>
+    static void loc_13686(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller) {
+        ref CharacterModel character = ref enemy.characterModel;
+        ref ItemModel item = ref enemy.characterModel.itemModel;
+        if (enemy.mode == 1) {
+            item.velocity2 = item.velocity;
+            item.velocity3.y += character.lastAttackedCharacterId;
+            character.lastAttackedCharacterId += 0x4000;
+            if (item.velocity3.y >= 0) {
+                item.velocity3.y = 0;
+                item.velocity2 = IntVector2Model.zero;
+                item.velocity = IntVector2Model.zero;
+                enemy.mode = 2;
+            }
+        }
+        controller.CheckHittingEntities_4FB2(frameInfo, ref character, true, false, false);
     }
 }
 }

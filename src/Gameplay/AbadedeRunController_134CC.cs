@@ -1,10 +1,4 @@
 using UnityEngine;
-using S16.MemoryMappedHardware;
-using Sor2NewEra.Audio;
-using Sor2NewEra.Models;
-using Sor2NewEra.Physics;
-using Sor2NewEra.Util;
-using Sor2NewEra.MemoryMapped;
 using Sor2NewEra;
 using Sor2NewEra.Gameplay;
 namespace Sor2NewEra.Gameplay {
@@ -59,7 +53,7 @@ public class AbadedeRunController_134CC : IEnemyMoveController {
                 componentData.SetAnimation(60);
             }
             item.velocity2.x = item.velocity.x;
-            controller.CheckHittingEntities_4FB2(frameInfo, ref character, missIfAlreadyHit: true, pSelfThrownCheck: false, pUnhittable: false);
+            controller.CheckHittingEntities_4FB2(frameInfo, ref character, true, false, false);
             if ((item.status1 & ObjectStatus1.b1_IsHittingSomeone) == 0) {
                 break;
             }

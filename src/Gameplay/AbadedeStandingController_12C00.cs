@@ -133,7 +133,7 @@ namespace Sor2NewEra.Gameplay
             // A mode timer of 2 means the standing logic re-evaluates the area after about three
             // frames.
             enemy.modeTimer = 2;
-            Direction direction = Direction.North;
+            Direction direction = Direction.Up_0;
             // The boss walks to reach a distance of 128 from the target; it idles when no
             // direction is found or the direction is Invalid.
             if (!controller.CheckDirectionToReachDistance(ref game, ref enemy, ref data, 128, out direction) || direction == Direction.Invalid)
@@ -522,6 +522,82 @@ namespace Sor2NewEra.Gameplay
                 subItem.objectMode = 36; // throwing
             }
             subItem.SetAnimation(AnimationId.i30_Grabbing);
+        }
+
+        /// <summary>
+        /// Mode 9, up close: after the short wind-up a punch (object mode 22) for a target within
+        /// 45 across; farther, the boss decides again.
+        /// </summary>
+        private void loc_12DBA_9(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref var subItem = ref enemy.characterModel.itemModel.subItemModel;
+            if ((--enemy.modeTimer) >= 0)
+                return;
+            if (data.distance_d2_d3.y > 7 || data.distance_d2_d3.x >= 45)
+            {
+                CheckArea_12E4E(frameInfo, ref enemy, controller);
+                return;
+            }
+            enemy.mode = 0;
+            enemy.modeTimer = 0;
+            subItem.objectMode = 22;
+            subItem.SetAnimation(AnimationId.i3A_NormalPunch);
+            var objectIndex = subItem.objectIndex;
+            frameInfo.Schedule(() => new AudioEffect(objectIndex, ContentPacks.OriginalPackHash, "SE50", AudioEffect.Channel.sfxBgm), 0);
+        }
+        /// <summary>
+        /// Mode 10: after the short wind-up the run (object mode 44) starts; the run controller
+        /// aims it and waits 8 frames before charging.
+        /// </summary>
+        private void InitRun_12DD8_A(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref var subItem = ref enemy.characterModel.itemModel.subItemModel;
+            if ((--enemy.modeTimer) >= 0)
+                return;
+            enemy.mode = 0;
+            enemy.modeTimer = 8;
+            subItem.objectMode = 44;
+            subItem.SetAnimation(60);
+        }
+        /// <summary>
+        /// Mode 11 and the anti-air answer: the uppercut (object mode 24) at once.
+        /// </summary>
+        private void Uppercut_12E06_B(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref var subItem = ref enemy.characterModel.itemModel.subItemModel;
+            enemy.mode = 0;
+            enemy.modeTimer = 0;
+            subItem.objectMode = 24;
+            subItem.SetAnimation(AnimationId.i40_ComboEndB);
+            var objectIndex = subItem.objectIndex;
+            frameInfo.Schedule(() => new AudioEffect(objectIndex, ContentPacks.OriginalPackHash, "SE51", AudioEffect.Channel.sfxBgm), 0);
+        }
+        /// <summary>
+        /// Mode 12: the jump attack (object mode 32), which aims itself at the nearest player.
+        /// </summary>
+        private void InitJump_12E28_C(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref var subItem = ref enemy.characterModel.itemModel.subItemModel;
+            if ((--enemy.modeTimer) >= 0)
+                return;
+            enemy.mode = 0;
+            enemy.modeTimer = 0;
+            subItem.objectMode = 32;
+            subItem.SetAnimation(AnimationId.i36_JumpForwardAttack);
+        }
+        /// <summary>
+        /// Target in line: within 32 across the boss grabs it (mode 13, next frame); otherwise the
+        /// choice goes by range.
+        /// </summary>
+        private void loc_12E92(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            if (data.distance_d2_d3.x <= 32)
+            {
+                enemy.mode = 13;
+                enemy.modeTimer = 0;
+                return;
+            }
+            loc_12EB4(frameInfo, ref enemy, controller, ref data);
         }
     }
 }

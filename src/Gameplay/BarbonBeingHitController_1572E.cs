@@ -43,7 +43,7 @@ namespace Sor2NewEra.Gameplay
             }
 
             // The grab check is skipped until the queued animation is at least i12_Block_Standing.
-            if (subItemModel.nextAnimationId >= AnimationId.i12_Block_Standing)
+            if (subItemModel.nextAnimationId >= (int)AnimationId.i12_Block_Standing)
             {
                 if (controller.CheckGrab(frameInfo, ref characterModel))
                 {

@@ -44,7 +44,7 @@ namespace Sor2NewEra.Gameplay
             itemModel.velocity3.y = 0;
 
             var data = new EnemyController.CheckDistanceData();
-            if (!controller.CheckDistanceToPlayers(ref game, ref enemy, ref data, shouldSetHomingTarget: true))
+            if (!controller.CheckDistanceToPlayers(ref game, ref enemy, ref data, fullCheck: true))
             {
                 OnAllPlayersInactive(frameInfo, ref enemy, controller);
                 return;
@@ -104,7 +104,7 @@ namespace Sor2NewEra.Gameplay
         // 0x1578A
         private void UpdateMovementWithWalkAnimation(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
         {
-            controller.UpdateEnemyMoveInertia(ref frameInfo.EditableGameState, ref enemy, AnimationId.i4_Walking);
+            controller.UpdateEnemyMoveInertia(ref frameInfo.EditableGameState, ref enemy, (int)AnimationId.i4_Walking);
             SubtractTimerAndCheckArea(frameInfo, ref enemy, controller);
         }
 
@@ -220,7 +220,7 @@ namespace Sor2NewEra.Gameplay
                 var isTargetAttacking = false;
                 game.ActOnSubItem(enemy.homingTargetId, (ref GameModel game, ref SubItemModel subItem) =>
                 {
-                    isTargetAttacking = subItem.nextAnimationId >= AnimationId.i30_PunchBlock;
+                    isTargetAttacking = subItem.nextAnimationId >= (int)AnimationId.i30_PunchBlock;
                 });
 
                 if (isTargetAttacking)
@@ -260,7 +260,7 @@ namespace Sor2NewEra.Gameplay
             var shouldGoTo0x152A0 = false;
             game.ActOnItem(enemy.homingTargetId, (ref GameModel game, ref ItemModel item) =>
             {
-                shouldGoTo0x152A0 = !item.status1.HasFlag(ObjectStatus1.b7_Vulnerable) || item.status1.HasFlag(ObjectStatus1.b4_IsBeingGrabbed) || item.status1.HasFlag(ObjectStatus1.b5_IsGrabbing) || item.velocity3.y != 0 || (GameSessionConfiguration.data.hasImprovements && item.invincibilityTimer > 0) || (GameSessionConfiguration.data.hasImprovements && item.subItemModel.currentAnimationId / 2 == AnimationId.i25_Backflip && item.subItemModel.currentAnimationFrameProgress < 20);
+                shouldGoTo0x152A0 = !item.status1.HasFlag(ObjectStatus1.b7_Vulnerable) || item.status1.HasFlag(ObjectStatus1.b4_IsBeingGrabbed) || item.status1.HasFlag(ObjectStatus1.b5_IsGrabbing) || item.velocity3.y != 0 || (GameSessionConfiguration.data.hasImprovements && item.invincibilityTimer > 0) || (GameSessionConfiguration.data.hasImprovements && item.subItemModel.currentAnimationId / 2 == (int)AnimationId.i25_Backflip && item.subItemModel.currentAnimationFrameProgress < 20);
             });
 
             if (shouldGoTo0x152A0)
@@ -379,7 +379,7 @@ namespace Sor2NewEra.Gameplay
                 }
             }
 
-            controller.UpdateEnemyMoveInertia(ref game, ref enemy, AnimationId.i4_Walking);
+            controller.UpdateEnemyMoveInertia(ref game, ref enemy, (int)AnimationId.i4_Walking);
             SubtractTimerAndCheckArea(frameInfo, ref enemy, controller);
         }
 
@@ -527,6 +527,22 @@ namespace Sor2NewEra.Gameplay
             enemy.modeTimer = 0;
             subItemModel.objectMode = 24;
             subItemModel.SetAnimation(AnimationId.i3C_ThirdPunch);
+        }
+
+        /// <summary>
+        /// Mode 11, a target just beyond third-punch reach: the round kick (object mode 30), after
+        /// which Barbon drops to mode 7, which retreats.
+        /// </summary>
+        private void RoundKick_B(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref var subItemModel = ref enemy.characterModel.itemModel.subItemModel;
+            enemy.mode = 7;
+            enemy.modeTimer = 0;
+            subItemModel.objectMode = 30;
+            subItemModel.SetAnimation(AnimationId.i40_ComboEndB);
+
+            var enemyId = subItemModel.objectIndex;
+            frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE51", AudioEffect.Channel.sfxBgm));
         }
     }
 }

@@ -141,6 +141,19 @@ namespace Sor2NewEra.Gameplay
 		return;
 	}
 
+	/// <summary>
+	/// The rest of the jacket-tearing intro: when the animation ends Barbon is released as a
+	/// hittable, standing boss.
+	/// </summary>
+	private void Loc_154BA(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+	{
+		ref ItemModel enemyItem = ref enemy.characterModel.itemModel;
+		if (!enemyItem.subItemModel.IsAnimationOver())
+			return;
 
+		FlagUtilities.SetFlag(ref enemy.enemyStatus, EnemyStatus.b0_IsExecutingAnEnemyMove, false);
+		FlagUtilities.SetFlag(ref enemyItem.status1, ObjectStatus1.b7_Vulnerable, true);
+		BarbonThrowController_15682.ReturnToStanding_15712(frameInfo, ref enemy, controller);
+	}
     }
 }

@@ -1,9 +1,4 @@
-using Sor2NewEra.GameData;
-using Sor2NewEra.GameSystems;
-using Sor2NewEra.Gameplay.Object;
-using Sor2NewEra.UtilityClasses;
 using UnityEngine;
-using UtilityClasses;
 
 namespace Sor2NewEra.Gameplay
 {
@@ -311,7 +306,7 @@ namespace Sor2NewEra.Gameplay
                 shouldSelectAttack = !item.status1.HasFlag(ObjectStatus1.b7_Vulnerable) // player is not vulnerable
                     || item.status1.HasFlag(ObjectStatus1.b4_IsBeingGrabbed) || item.status1.HasFlag(ObjectStatus1.b5_IsGrabbing)
                     || item.velocity3.y != 0 || item.invincibilityTimer != 0 // player is in the air, or invincibility
-                    || GameSessionConfiguration.data.hasImprovements && item.subItemModel.currentAnimationId / 2 == AnimationId.i25_ThrowBrokenBoundary
+                    || GameSessionConfiguration.data.hasImprovements && item.subItemModel.currentAnimationId / 2 == (int)AnimationId.i25_ThrowBrokenBoundary
                     && item.subItemModel.currentAnimationFrameProgress < 20; // player in backdived aren't targettable
             }
 

@@ -1,5 +1,3 @@
-using Sor2NewEra.GameSystems;
-using Sor2NewEra.UtilityClasses;
 
 namespace Sor2NewEra.Gameplay
 {

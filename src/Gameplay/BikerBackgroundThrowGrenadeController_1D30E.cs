@@ -1,6 +1,3 @@
-using Sor2NewEra.GameData;
-using Sor2NewEra.GameSystems;
-using Sor2NewEra.Gameplay.Object;
 
 namespace Sor2NewEra.Gameplay
 {
@@ -73,6 +70,20 @@ namespace Sor2NewEra.Gameplay
                 AudioEffect.Channel.voice, false), 0);
             frameInfo.Schedule(() => new AudioEffect(objectIndex, ContentPacks.OriginalPackHash, "SE29",
                 AudioEffect.Channel.sfx, false), 0);
+        }
+
+        /// <summary>
+        /// The background biker raised for a throw: when the throw animation ends the grenade
+        /// leaves his hand and he drops back 16 px to keep waiting in object mode 46.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref var subItem = ref enemy.characterModel.itemModel.subItemModel;
+            FlagUtilities.SetFlag(ref enemy.enemyStatus, EnemyStatus.b4_IgnoreWalls, true);
+            if (!subItem.IsAnimationOver()) return;
+            ThrowGrenade_1D34E(frameInfo, ref enemy, controller);
+            subItem.screenPosition.y += 1048576;
+            subItem.objectMode = 46;
         }
     }
 }

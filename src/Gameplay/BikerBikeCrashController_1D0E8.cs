@@ -1,6 +1,3 @@
-using Sor2NewEra.GameData;
-using Sor2NewEra.GameSystems;
-using Sor2NewEra.Gameplay.Object;
 
 namespace Sor2NewEra.Gameplay
 {
@@ -62,6 +59,18 @@ namespace Sor2NewEra.Gameplay
                 CharacterController.SpawnExplosion(frameInfo, ref item, IntVector2Model.zero, 10, 3);
             else
                 CharacterController.SpawnExplosion(frameInfo, ref item, item.position, 10, 3);
+        }
+
+        /// <summary>
+        /// The loose bike rolls on and brakes; once stopped it lies for modeTimer frames and then
+        /// explodes. A wall or the ground after a fall blows it up at once.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref var item = ref enemy.characterModel.itemModel;
+            loc_1D144(frameInfo, ref enemy, controller);
+            if (item.subItemModel.objectMode == 30 && item.velocity.x == 0 && --enemy.modeTimer <= 0)
+                ExplodeBike_1D19E(frameInfo, ref enemy, controller);
         }
     }
 }

@@ -1,7 +1,3 @@
-using Sor2NewEra.GameData;
-using Sor2NewEra.GameSystems;
-using Sor2NewEra.Gameplay.Object;
-using Sor2NewEra.UtilityClasses;
 
 namespace Sor2NewEra.Gameplay
 {

@@ -1,4 +1,3 @@
-using Sor2NewEra.Namespace;
 
 namespace Sor2NewEra.Gameplay
 {

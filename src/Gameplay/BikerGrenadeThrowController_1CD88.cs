@@ -1,14 +1,6 @@
 namespace Sor2NewEra.Gameplay
 {
-    using Data;
-    using Data.Common;
-    using Delegate;
-    using Items;
-    using View;
-    using View.Effect;
-    using static Data.ObjectGroupId;
     using static ObjectStatus1;
-    using static ObjectStatus2;
     using static ObjectStatus4;
 
     /// <summary>

@@ -1,11 +1,7 @@
-using Sor2NewEra.Data;
-using Sor2NewEra.Delegate;
 using Sor2NewEra.Gameplay;
 
 namespace Sor2NewEra.Gameplay
 {
-    using Data;
-    using Items;
     using static ObjectStatus4;
 
     /// <summary>

@@ -1,6 +1,5 @@
 namespace Sor2NewEra.Gameplay
 {
-    using Data;
     using static ObjectStatus4;
 
     /// <summary>

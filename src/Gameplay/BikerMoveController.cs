@@ -1,4 +1,3 @@
-using Sor2NewEra.Namespace;
 
 namespace Sor2NewEra.Gameplay
 {
@@ -56,6 +55,19 @@ namespace Sor2NewEra.Gameplay
 			subItem.objectMode = 42;
 			var objectIndex = subItem.objectIndex;
 			frameInfo.Schedule( () => new AudioEffect(objectIndex, ContentPacks.OriginalPackHash, "20", AudioEffect.Channel.voice, false), 0);
+		}
+
+		/// <summary>
+		/// The ride ends against a wall: the rider is knocked off the bike. Knocked down in mode
+		/// 10, the knock-out turns the bike loose and throws him up and back.
+		/// </summary>
+		public static void loc_1CD36(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller) {
+			ref ItemModel item = ref enemy.characterModel.itemModel;
+			ref SubItemModel subItem = ref item.subItemModel;
+			item.velocity2 = IntVector2Model.zero;
+			FlagUtilities.SetFlag(ref item.status1, ObjectStatus1.b7_Vulnerable, false);
+			subItem.objectMode = 10;
+			subItem.SetAnimation(AnimationId.i14_KnockedDown);
 		}
 	}
 	

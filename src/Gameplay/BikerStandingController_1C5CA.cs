@@ -1,11 +1,6 @@
 using System.Runtime.CompilerServices;
-using Assets.Sor2NewEra.Gameplay.Utilities;
-using Common;
-using Robot.Util;
 using Sor2NewEra.Gameplay;
 using UnityEngine;
-using static Assets.Sor2NewEra.Gameplay.Decompiled.MoveControllers.BikerStandingController;
-using static EnemyController.Constants;
 
 namespace Sor2NewEra.Gameplay
 {
@@ -586,6 +581,72 @@ namespace Sor2NewEra.Gameplay
                 enemy.mode = 0;
                 controller.CheckGrab(frameInfo, ref characterModel);
             }
+        }
+
+        /// <summary>
+        /// Mode 11: after the wind-up a hard punch (object mode 22) for a target still within 56,
+        /// then mode 7, which retreats. A target out of reach makes him decide again.
+        /// </summary>
+        private static void HardPunch_1C7B4_B(
+            IUpdateFrameControllableInfo frameInfo,
+            ref EnemyModel enemy,
+            EnemyController controller,
+            ref EnemyController.CheckDistanceData data)
+        {
+            ref var subItemModel = ref enemy.characterModel.itemModel.subItemModel;
+            if (data.distance_d2_d3.y > 7 || data.distance_d2_d3.x > 56)
+            {
+                CheckPickUpWeapon_1C836(frameInfo, ref enemy, controller);
+                return;
+            }
+
+            enemy.modeTimer--;
+            if (enemy.modeTimer >= 0)
+                return;
+            enemy.mode = 7;
+            enemy.modeTimer = 0;
+            subItemModel.objectMode = 22;
+            subItemModel.SetAnimation(AnimationId.i3C_ThirdPunch);
+            var enemyId = subItemModel.objectIndex;
+
+            frameInfo.Schedule(() =>
+            {
+                return new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE51",
+                    AudioEffect.Channel.sfxBgm);
+            });
+        }
+
+        /// <summary>
+        /// Mode 12, armed: after the wind-up a swing of the pipe (object mode 22) for a target
+        /// still within 75, then mode 7, which retreats.
+        /// </summary>
+        private static void PipeAttack_1C7F4_C(
+            IUpdateFrameControllableInfo frameInfo,
+            ref EnemyModel enemy,
+            EnemyController controller,
+            ref EnemyController.CheckDistanceData data)
+        {
+            ref var subItemModel = ref enemy.characterModel.itemModel.subItemModel;
+            if (data.distance_d2_d3.y > 7 || data.distance_d2_d3.x > 75)
+            {
+                CheckPickUpWeapon_1C836(frameInfo, ref enemy, controller);
+                return;
+            }
+
+            enemy.modeTimer--;
+            if (enemy.modeTimer >= 0)
+                return;
+            enemy.mode = 7;
+            enemy.modeTimer = 0;
+            subItemModel.objectMode = 22;
+            subItemModel.SetAnimation(AnimationId.i3E_ComboEndA);
+            var enemyId = subItemModel.objectIndex;
+
+            frameInfo.Schedule(() =>
+            {
+                return new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE3",
+                    AudioEffect.Channel.sfx);
+            });
         }
     }
 }

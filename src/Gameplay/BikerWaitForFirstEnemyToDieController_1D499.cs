@@ -1,7 +1,4 @@
-using Assets.Sor2NewEra.Gameplay.Utilities;
-using Common;
 using Sor2NewEra.Gameplay;
-using static Assets.Sor2NewEra.Gameplay.Decompiled.MoveControllers.BikerWaitForFirstEnemyToDieController;
 
 namespace Sor2NewEra.Gameplay
 {
@@ -97,6 +94,17 @@ namespace Sor2NewEra.Gameplay
 
     public partial class BongoFallController_174BA : IEnemyMoveController
     {
+        /// <summary>
+        /// Bongo drops in from above the screen and stands on landing.
+        /// </summary>
+        public void UpdateMove(
+            IUpdateFrameControllableInfo frameInfo,
+            ref EnemyModel enemy,
+            EnemyController controller)
+        {
+            if (GalsiaFallFromSkyController.Fall(frameInfo, ref enemy))
+                BongoJumpKickController_172EA.ReturnToNormal_173C0(frameInfo, ref enemy, controller);
+        }
     }
 
     public class

@@ -1,9 +1,4 @@
-using FluffyUnderware.Curvy;
-using FluffyUnderware.Curvy.Controllers;
 using Fusion;
-using Sor2NewEra.Assets;
-using Sor2NewEra.Autoload;
-using Sor2NewEra.Autoload.Session;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
@@ -11,6 +6,31 @@ namespace Sor2NewEra.Gameplay
 {
     public class BlazeOffSpecialMoveController : IPlayerMoveController
     {
+        /// <summary>
+        /// A ground special: it hits until its animation ends, with hit pause freezing it.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref PlayerModel player, PlayerController controller)
+        {
+            ref CharacterModel modelReference = ref player.characterModel;
+            ref ItemModel objectModel = ref modelReference.itemModel;
+            ref SubItemModel subItemModel = ref objectModel.subItemModel;
+            if (controller.CheckBeingHit(frameInfo, ref modelReference))
+            {
+                return;
+            }
+            if (objectModel.hitPauseTimer != 0)
+            {
+                objectModel.hitPauseTimer--;
+                return;
+            }
+            if (subItemModel.IsAnimationOver())
+            {
+                ReturnToStanding(frameInfo, ref player, ref objectModel, ref subItemModel, controller);
+                return;
+            }
+            controller.CheckHittingEntities_4FB2(frameInfo, ref modelReference, true, true, true);
+        }
+
         /// <summary>
         /// Unlike the defensive special, this always takes 8 health when the move ends, hit or
         /// miss.

@@ -34,7 +34,7 @@ public class BongoFireThrowMovementController_17132 : IEnemyMoveController {
         // The flames only hurt players once modeTimer has dropped below 108, so the first frames
         // of the breath are harmless.
         if (enemy.modeTimer < 108) {
-            controller.CheckHittingEntities_4FB2(frameInfo, ref characterModel, attack1: true, emitHitSparks: false, emitHitSound: false);
+            controller.CheckHittingEntities_4FB2(frameInfo, ref characterModel, true, false, false);
         }
     }
 

@@ -19,4 +19,19 @@ public partial class BongoSquashController_173DC : IEnemyMoveController {
         enemy.mode = 0;
         enemy.modeTimer = 0;
     }
+
+    /// <summary>
+    /// The squash jump: it hits until it lands, then OnLading_1740E picks the follow-up.
+    /// </summary>
+    public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller) {
+        ref var characterModel = ref enemy.characterModel;
+        if (controller.CheckBeingHit(frameInfo, ref characterModel)) {
+            return;
+        }
+        if (characterModel.itemModel.subItemModel.IsAnimationOver()) {
+            OnLading_1740E(frameInfo, ref enemy, controller);
+            return;
+        }
+        controller.CheckHittingEntities_4FB2(frameInfo, ref characterModel, true, false, false);
+    }
 }

@@ -51,7 +51,7 @@ public partial class BongoStandingController_16DD6 : IEnemyMoveController {
         
         // The darkness-aware check comes first; if it finds nobody, the plain check in
         // OnAllPlayersInactive decides between approach and idle.
-        if (!controller.CheckDistanceToPlayers(ref gameState, ref enemy, ref data, checkDarkness: true)) {
+        if (!controller.CheckDistanceToPlayers(ref gameState, ref enemy, ref data, fullCheck: true)) {
             OnAllPlayersInactive_16E26(frameInfo, ref enemy, controller);
             return;
         }
@@ -221,7 +221,7 @@ public partial class BongoStandingController_16DD6 : IEnemyMoveController {
         ref var gameState = ref frameInfo.EditableGameState;
         EnemyController.CheckDistanceData data = default;
 
-        if (!controller.CheckDistanceToPlayers(ref gameState, ref enemy, ref data, checkDarkness: true)) {
+        if (!controller.CheckDistanceToPlayers(ref gameState, ref enemy, ref data, fullCheck: true)) {
             controller.SetEnemyMode_0(ref gameState, ref enemy);
             return;
         }
@@ -347,5 +347,25 @@ public partial class BongoStandingController_16DD6 : IEnemyMoveController {
                 subItem.referencedObjectId = -1;
             });
         });
+    }
+
+    /// <summary>
+    /// Close target (under 50 across): the hard slap of mode 8 after a random wind-up.
+    /// </summary>
+    private void loc_16F8E(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data) {
+        enemy.mode = 8;
+        enemy.modeTimer = EnemyController.GetRandomValue_1(ref frameInfo.EditableGameState, enemy.MinTimerMode_6_FC, enemy.RandomTimerMode_6_FD);
+    }
+
+    /// <summary>
+    /// Farther target: the jump kick, or the fire breath when the roll falls under
+    /// MinTimerMode_6_FC out of 256.
+    /// </summary>
+    private void loc_16FC0(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data) {
+        if ((frameInfo.EditableGameState.ScrambleNumber() & 0xFF) < enemy.MinTimerMode_6_FC) {
+            PrepareFireBreath_16FF8(frameInfo, ref enemy, controller, ref data);
+            return;
+        }
+        InitJumpKick_16FC8(ref enemy);
     }
 }

@@ -1,4 +1,3 @@
-using PeltaNia;
 using Sor2NewEra.RomExtract;
 
 namespace Sor2NewEra.Gameplay

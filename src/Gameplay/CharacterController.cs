@@ -1,10 +1,5 @@
 namespace Sor2NewEra.Gameplay {
     using Sor2NewEra.RomExtract;
-    using Sor2NewEra.Gameplay.Items;
-    using Sor2NewEra.Gameplay.SubItems;
-    using Sor2NewEra.Gameplay.AchievementsService;
-    using AView;
-    using AView.Effects;
     using UnityEngine;
     using Achievement = AchievementsService.Achievement;
 
@@ -432,9 +427,9 @@ namespace Sor2NewEra.Gameplay {
             frameInfo.Schedule(() => {
                 // The big spark depends on the full hitbox damage, before the player-on-player
                 // reduction.
-                int hitEffectType = (hitboxData.damage >= 8) ? (int) AView.Effects.HitEffect.EffectType.big : (int) AView.Effects.HitEffect.EffectType.little;
+                int hitEffectType = (hitboxData.damage >= 8) ? (int) HitEffect.EffectType.big : (int) HitEffect.EffectType.small;
                 return new HitEffect(
-                    (AView.Effects.HitEffect.EffectType)hitEffectType,
+                    (HitEffect.EffectType)hitEffectType,
                     characterIndex,
                     new Vector2((float) (hitboxData.hitBox.width * hitDirectionSign), (float) hitboxData.hitBox.height)
                 );
@@ -1274,7 +1269,7 @@ namespace Sor2NewEra.Gameplay {
             if (controller.GetNumberOfFreeSubItemSlots(ref game) < 4) {
                 return;
             }
-            int newEnemyEntityId = controller.GetFreeEnemySlot(ref game, queue: false);
+            int newEnemyEntityId = controller.GetFreeEnemySlot(ref game, false);
             if (newEnemyEntityId == -1) {
                 return;
             }

@@ -139,5 +139,34 @@ namespace Sor2NewEra.Gameplay
             item.status1 = default;
             subItem.ignoreRendering = false;
         }
+
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            Update(ref enemy.characterModel.itemModel);
+        }
+
+        /// <summary>
+        /// A piece thrown off when Electra enters from the bar: it drifts by velocity.x (mirrored
+        /// like its spawn offset) and sinks by velocity.y until it reaches the floor, lies there
+        /// for modeSpecificTimer frames and is then cleared.
+        /// </summary>
+        public static void Update(ref ItemModel item)
+        {
+            ref var subItem = ref item.subItemModel;
+            if (item.velocity3.y < 0)
+            {
+                item.velocity2.x = subItem.IsFacingRight ? -item.velocity.x : item.velocity.x;
+                item.velocity3.y += item.velocity.y;
+                if (item.velocity3.y > 0)
+                {
+                    item.velocity3.y = 0;
+                }
+                return;
+            }
+            if (--item.modeSpecificTimer <= 0)
+            {
+                ClearShawlBit(ref item);
+            }
+        }
     }
 }

@@ -597,5 +597,50 @@ namespace Sor2NewEra.Gameplay
             controller.CheckDistanceToPlayers(ref game, ref enemy, ref data, false);
             ExecuteEnemyAction(frameInfo, ref enemy, controller, ref data);
         }
+
+        /// <summary>
+        /// Mode 8: once the timer runs out Electra strikes (object mode 26) and decides again
+        /// afterwards.
+        /// </summary>
+        private void PerformSimpleAttack_8(
+            IUpdateFrameControllableInfo frameInfo,
+            ref EnemyModel enemy,
+            EnemyController controller,
+            ref EnemyController.CheckDistanceData data
+        )
+        {
+            ref SubItemModel subItem = ref enemy.characterModel.itemModel.subItemModel;
+            if (--enemy.modeTimer >= 0)
+            {
+                return;
+            }
+            enemy.mode = 0;
+            enemy.modeTimer = 0;
+            subItem.objectMode = 26;
+            subItem.SetAnimation(AnimationId.i3A_NormalPunch);
+            int enemyId = subItem.objectIndex;
+            frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE50", AudioEffect.Channel.sfxBgm, false), 0);
+        }
+
+        /// <summary>
+        /// Starts the fly kick (object mode 30) against a target that is too close or attacking;
+        /// Electra decides again once it is over.
+        /// </summary>
+        private void InitializeFlyKick(
+            IUpdateFrameControllableInfo frameInfo,
+            ref EnemyModel enemy,
+            EnemyController controller,
+            ref EnemyController.CheckDistanceData data
+        )
+        {
+            ref SubItemModel subItem = ref enemy.characterModel.itemModel.subItemModel;
+            enemy.mode = 0;
+            enemy.modeTimer = 0;
+            subItem.IsFacingRight = data.isTargetToTheRight_d1_0;
+            subItem.objectMode = 30;
+            subItem.SetAnimation(AnimationId.i36_JumpForwardAttack);
+            int enemyId = subItem.objectIndex;
+            frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE50", AudioEffect.Channel.sfxBgm, false), 0);
+        }
     }
 }

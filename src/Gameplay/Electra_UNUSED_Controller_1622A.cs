@@ -11,5 +11,13 @@ namespace Sor2NewEra.Gameplay
             // Delegates the whole frame to Sub_1622A.
             Sub_1622A(frameInfo, ref enemy, controller);
         }
+
+        /// <summary>
+        /// Unused mode 36: a plain attack, its animation played out through the shared attack.
+        /// </summary>
+        public static void Sub_1622A(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            EnemyAttackController.Update(frameInfo, ref enemy, controller);
+        }
     }
 }

@@ -11,5 +11,13 @@ namespace Sor2NewEra.Gameplay
             // Delegates the whole frame to Sub_1624A.
             Sub_1624A(frameInfo, ref enemy, controller);
         }
+
+        /// <summary>
+        /// Unused mode 38: Electra waits dormant until a player comes near, then stands.
+        /// </summary>
+        public static void Sub_1624A(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            controller.InitEnemyByPlayerDistance(frameInfo, ref enemy);
+        }
     }
 }

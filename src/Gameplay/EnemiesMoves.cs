@@ -1,5 +1,4 @@
 using Sor2NewEra.RomExtract;
-using PeltaNia;
 
 namespace Sor2NewEra.Gameplay
 {

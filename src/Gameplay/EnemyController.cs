@@ -33,6 +33,26 @@ namespace Sor2NewEra.Gameplay
             character.previousHealth = character.health;
         }
 
+        /// <summary>
+        /// Runs the move of the enemy's current mode: the row of EnemiesMoves.movesControllers is
+        /// the code id minus 4 (the first enemy), the column is the object mode halved.
+        /// </summary>
+        internal static void CallEnemySpecificMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemyModel, EnemyController controller)
+        {
+            ref SubItemModel subItem = ref enemyModel.characterModel.itemModel.subItemModel;
+            int row = subItem.CodeId - 4;
+            int modeIndex = subItem.objectMode / 2;
+            var possibleControllers = row >= 0 && row < EnemiesMoves.movesControllers.Length ? EnemiesMoves.movesControllers[row] : null;
+            if (possibleControllers != null && modeIndex > 0 && modeIndex < possibleControllers.Length && possibleControllers[modeIndex] != null)
+            {
+                possibleControllers[modeIndex].UpdateMove(frameInfo, ref enemyModel, controller);
+            }
+            else
+            {
+                UnityEngine.Debug.LogWarning($"No controller found for enemy {subItem.entityType}, mode #{subItem.objectMode}");
+            }
+        }
+
         public delegate void EnemyActionMode(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref CheckDistanceData data);
 
         public static void ReturnToStanding(ref EnemyModel enemy, bool clearVel3Y = true)
@@ -311,7 +331,7 @@ namespace Sor2NewEra.Gameplay
             item.velocity2.y = 0;
         }
 
-        public bool CheckDistanceToPlayers(ref GameModel game, ref EnemyModel enemy, ref CheckDistanceData data, bool fullCheck)
+        public bool CheckDistanceToPlayers(ref GameModel game, ref EnemyModel enemy, ref CheckDistanceData data, bool fullCheck = false)
         {
             ref var item = ref enemy.characterModel.itemModel;
 
@@ -1064,12 +1084,22 @@ namespace Sor2NewEra.Gameplay
         }
 
         /// <summary>
+        /// The enemies' hit check: by default it strikes the players only (see
+        /// CheckHittingEntities); returns whether someone was hit this frame.
+        /// </summary>
+        internal bool CheckHittingEntities_4FB2(IUpdateFrameControllableInfo frameInfo, ref CharacterModel character,
+            bool checkPlayers = true, bool checkEnemies = false, bool checkContainers = false)
+        {
+            return CheckHittingEntities(frameInfo, ref character, checkPlayers, checkEnemies, checkContainers);
+        }
+
+        /// <summary>
         /// EnemyCheckHitting, SUB_F812, enemy in.
         /// </summary>
         public void CheckHittingEntitiesIfNotVeryEasy_1D56E(IUpdateFrameControllableInfo frameInfo, ref CharacterModel character)
         {
             if (frameInfo.EditableGameState.difficulty != 0)
-                CheckHittingEntities_4FB2(frameInfo, ref character, playersCanHitEnemies: true, thrownCharacterIsPlayer_a2: false);
+                CheckHittingEntities_4FB2(frameInfo, ref character, true, false);
         }
 
         public void CheckComboReductionAchievement(ref GameModel game, ref CharacterModel character)

@@ -1,4 +1,3 @@
-using Sor2NewEra.Gameplay.Data;
 namespace Sor2NewEra.Gameplay
 {
     /// <summary>

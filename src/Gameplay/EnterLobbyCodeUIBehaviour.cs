@@ -30,12 +30,8 @@ namespace Sor2NewEra.Gameplay
 			FadeCanvasLocator.Canvas.FadeIn(null, 2);
 			SetElementsActive(true);
 			
-			// Back, both Action0 maps and Action1 are bound to this screen.
+			// The menu controls (directions, Start, Back) are bound to this screen.
 			GlobalInput.Instance.BindUI(this);
-			GlobalInput.Instance.Bind(GlobalButtonMap.Back, this);
-			GlobalInput.Instance.Bind(GlobalButtonMap.Action0_desktop, this);
-			GlobalInput.Instance.Bind(GlobalButtonMap.Action0_web, this);
-			GlobalInput.Instance.Bind(GlobalButtonMap.Action1, this);
 			GlobalInput.IsActive = true;
 		}
 

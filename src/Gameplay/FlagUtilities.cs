@@ -39,12 +39,12 @@ namespace Sor2NewEra.Gameplay
         }
 
         /// <summary>
-        /// Takes status by ref, so the caller's variable is updated. The int result is boxed and
+        /// Takes flags by ref, so the caller's variable is updated. The int result is boxed and
         /// cast back to T.
         /// </summary>
-        public static void SetFlag<T>(this ref T status, T flag, bool value) where T : struct, IConvertible
+        public static void SetFlag<T>(this ref T flags, T flag, bool status = true) where T : struct, IConvertible
         {
-            status = (T)(object)GetIntValue(Convert.ToInt32(status), Convert.ToInt32(flag), value);
+            flags = (T)(object)GetIntValue(Convert.ToInt32(flags), Convert.ToInt32(flag), status);
         }
         
         /// <summary>

@@ -9,5 +9,24 @@ namespace Sor2NewEra.Gameplay
         {
             Update(frameInfo, ref enemy, controller);
         }
+
+        /// <summary>
+        /// Starts the drop of an enemy waiting hidden above the screen: it faces the nearest
+        /// player, shows again and falls from rest in mode 32.
+        /// </summary>
+        public static void Update(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref GameModel game = ref frameInfo.EditableGameState;
+            ref ItemModel item = ref enemy.characterModel.itemModel;
+            ref SubItemModel subItem = ref item.subItemModel;
+            EnemyController.CheckDistanceData data = default;
+            controller.CheckDistanceToPlayers(ref game, ref enemy, ref data, false);
+            subItem.IsFacingRight = data.isTargetToTheRight_d1_0;
+            FlagUtilities.SetFlag(ref enemy.enemyStatus, EnemyStatus.b0_IsExecutingAnEnemyMove, false);
+            subItem.ignoreRendering = false;
+            subItem.objectMode = 32;
+            subItem.SetAnimation(AnimationId.i1E_FallingFromSky);
+            item.velocity = IntVector2Model.zero;
+        }
     }
 }

@@ -122,7 +122,7 @@ namespace Sor2NewEra.Gameplay
             enemy.mode = 1;
             enemy.modeTimer = 60;
             subItemModel.objectMode = 36;
-            subItemModel.SetAnimation(AnimationId.i16_BikerLyingDown);
+            subItemModel.SetAnimation(AnimationId.i16_LyingDown);
             StandLyingDownController.CallMove(frameInfo, ref enemy, controller);
         }
 

@@ -435,5 +435,29 @@ namespace Sor2NewEra.Gameplay
                 }
             }
         }
+
+        /// <summary>
+        /// Mode 10: the uppercut for a target in the air, after its halved delay. Out of punch
+        /// range the enemy re-plans; after the uppercut it drops to mode 7, which retreats.
+        /// </summary>
+        private void PerformUppercut_A(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref SubItemModel subItemModel = ref enemy.characterModel.itemModel.subItemModel;
+            if (data.distance_d2_d3.y > 7 || data.distance_d2_d3.x > 44)
+            {
+                CheckArea(frameInfo, ref enemy, controller);
+                return;
+            }
+            if (--enemy.modeTimer >= 0)
+            {
+                return;
+            }
+            enemy.mode = 7;
+            enemy.modeTimer = 0;
+            subItemModel.objectMode = 26;
+            subItemModel.SetAnimation(AnimationId.i40_ComboEndB);
+            int enemyId = subItemModel.objectIndex;
+            frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE51", AudioEffect.Channel.sfxBgm, false), 0);
+        }
     }
 }

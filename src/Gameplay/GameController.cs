@@ -1,5 +1,3 @@
-using Sor2NewEra.UnityController;
-using SplittedC.iOS;
 using System;
 using UnityEngine;
 
@@ -77,7 +75,7 @@ namespace Sor2NewEra.Gameplay
                 // cannot act during slow motion.
                 game.players.Iterate(ref game, (ref GameModel game, ref PlayerModel player) =>
                 {
-                    player.ClearInput(false, false, InputButtons.none);
+                    player.ClearInput(false, false, InputButtons.None);
                     return true;
                 }, false);
             }
@@ -152,7 +150,7 @@ namespace Sor2NewEra.Gameplay
                 // game.hadLagFrame still holds the previous frame's result here, because
                 // UpdateGameFrame sets it later. After an emulated lag frame, up and pause are
                 // passed to ClearInput for the next frame.
-                InputButtons nextFrameButtons = game.hadLagFrame ? (InputButtons.up | InputButtons.pause) : InputButtons.none;
+                InputButtons nextFrameButtons = game.hadLagFrame ? (InputButtons.Up | InputButtons.Start) : InputButtons.None;
                 player.ClearInput(true, true, nextFrameButtons);
 
                 var inputEvent = frameInfo.PlayersInputs[inputPlayerIndex];
@@ -176,7 +174,7 @@ namespace Sor2NewEra.Gameplay
         private void HandleSceneInitialization(IUpdateFrameControllableInfo frameInfo)
         {
             ref GameModel game = ref frameInfo.EditableGameState;
-            if (game.sceneState == SceneState.NotStarted)
+            if (game.sceneState == SceneState.Uninitialized)
             {
                 this.sceneEnterController.InitializeEntrance(frameInfo);
                 game.sceneState = SceneState.EnterSceneTransition;
@@ -307,7 +305,7 @@ namespace Sor2NewEra.Gameplay
 
             allEntitiesAnimationsController.UpdateAnimations(ref game);
 
-            this.UpdateWeaponsHandling(frameInfo);
+            UpdateWeaponsHandling(frameInfo);
 
             // The timer stops during slow motion. The lag emulation above is also off in slow
             // motion.
@@ -1791,7 +1789,7 @@ namespace Sor2NewEra.Gameplay
         private void CheckRandomizer(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy)
         {
             ref GameModel game = ref frameInfo.EditableGameState;
-            if (GameSessionConfiguration.data.enemiesRandomizerMode < GameSessionData.EnemiesRandomizerMode.OnlyThugs)
+            if (GameSessionConfiguration.data.enemiesRandomizerMode < GameSessionData.RandomizerMode.SpawnSwaps1)
                 return;
 
             ref CharacterModel enemyCharacter = ref enemy.characterModel;

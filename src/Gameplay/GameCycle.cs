@@ -52,6 +52,11 @@ namespace Sor2NewEra.Gameplay
 
         public InputEvent[] PlayersInputs => InputBuffer.GetPlayersInput(nextFrameId);
 
+        /// <summary>
+        /// The latest simulated state, the one the view shows.
+        /// </summary>
+        public ref readonly GameModel GameStateReadOnly => ref GetState(nextFrameId);
+
         public void Schedule(IUpdateFrameControllableInfo.EffectCreator effectCreator, int framesInTheFuture = 0)
         {
             // While a replay is running, the effect is tagged with the real present frame instead

@@ -116,6 +116,7 @@ namespace Sor2NewEra.Gameplay
             {
                 if (ShouldLoadStateOnStartup)
                 {
+                    ShouldLoadStateOnStartup = false;
                     if (LoadStateFromFile())
                         IsGameRunning = true;
                 }
@@ -148,7 +149,7 @@ namespace Sor2NewEra.Gameplay
         {
             if (!Netplay.NetplayBehaviour.Instance.IsConnected)
             {
-                if (GameSessionConfiguration.speedrunMode == SpeedrunMode.None ||
+                if (GameSessionConfiguration.speedrunMode == SpeedrunService.SpeedrunReferenceMode.None ||
                     GameSessionConfiguration.UsedSaveStates)
                     return;
             }
@@ -171,7 +172,7 @@ namespace Sor2NewEra.Gameplay
             int selectedCharacterId, int type, int visibility)
         {
             // Picking a different character on continue makes the speedrun invalid.
-            if (state == HudContinueEffect.ContinueState.Selected
+            if (state == HudContinueEffect.ContinueState.SelectionComplete
                 && GameSessionConfiguration.playersId[playerNumber] != selectedCharacterId)
             {
                 CancelSpeedrun();
@@ -449,7 +450,7 @@ namespace Sor2NewEra.Gameplay
 
         private bool IsOnSceneTransition(in GameModel game)
         {
-            return game.sceneState == SceneState.Initial
+            return game.sceneState == SceneState.Uninitialized
                 || (game.sceneState == SceneState.ExitSceneTransition
                     && game.sceneTransitionFramesLeft == 0);
         }

@@ -1,9 +1,4 @@
-using FluffyUnderware.Curvy;
-using FluffyUnderware.Curvy.Controllers;
 using Fusion;
-using Sor2NewEra.Assets;
-using Sor2NewEra.Autoload;
-using Sor2NewEra.Autoload.Session;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 

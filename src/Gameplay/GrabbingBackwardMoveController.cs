@@ -1,9 +1,4 @@
-using FluffyUnderware.Curvy;
-using FluffyUnderware.Curvy.Controllers;
 using Fusion;
-using Sor2NewEra.Assets;
-using Sor2NewEra.Autoload;
-using Sor2NewEra.Autoload.Session;
 using UnityEngine;
 
 namespace Sor2NewEra.Gameplay
@@ -64,7 +59,7 @@ namespace Sor2NewEra.Gameplay
                 return;
             }
 
-            if (player.inputState.HasFlag(subItemModel.IsFacingRight ? InputButtons.G_Left : InputButtons.G_Right))
+            if (player.inputState.HasFlag(subItemModel.IsFacingRight ? InputButtons.HoldLeft : InputButtons.HoldRight))
             {
                 // Holding away for 20 frames in a row releases the grab; letting go of the
                 // direction resets the count.

@@ -1,5 +1,3 @@
-using Items;
-using SubItems;
 
 namespace Sor2NewEra.Gameplay
 {
@@ -255,7 +253,7 @@ namespace Sor2NewEra.Gameplay
             if (subItem.CodeId == 0)
             {
                 // Stores the hold bits from the upper byte of inputState for use when landing.
-                player.previousHoldButtons1 = (HoldInputButtons)(player.inputState >> 8);
+                player.previousHoldButtons1 = (HoldInputButtons)((int)player.inputState >> 8);
                 item.modeSpecificTimer = 4;
                 item.velocity.y = -262144;
                 item.velocity.x = 0;

@@ -5,5 +5,12 @@ namespace Sor2NewEra.Gameplay
     /// </summary>
     public class HakuyoFireFistController_18B7C : IEnemyMoveController
     {
+        /// <summary>
+        /// The fire fist plays out as the shared attack: hits are checked until the animation ends.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            EnemyAttackController.Update(frameInfo, ref enemy, controller);
+        }
     }
 }

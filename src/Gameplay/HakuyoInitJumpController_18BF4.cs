@@ -1,4 +1,3 @@
-using Sor2NewEra.Domain.Structs.Enums;
 
 namespace Sor2NewEra.Gameplay
 {

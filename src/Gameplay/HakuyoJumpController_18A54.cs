@@ -55,5 +55,46 @@ namespace Sor2NewEra.Gameplay
                 loc_18B24(frameInfo, ref enemy, controller);
             }
         }
+
+        /// <summary>
+        /// The jump. From the ground it springs toward where Hakuyo faces; in the air the arc
+        /// runs (and may turn into the jump kick); after the landing it waits for the landing pose
+        /// to end. The fall-in entrance starts already in the air.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref var itemModel = ref enemy.characterModel.itemModel;
+            ref var subItemModel = ref itemModel.subItemModel;
+            if (controller.CheckBeingHit(frameInfo, ref enemy.characterModel))
+            {
+                return;
+            }
+            if (itemModel.velocity3.y == 0)
+            {
+                // The landing jumps the animation to frame 100 or later, so a grounded Hakuyo
+                // past that frame is only finishing the landing pose.
+                if (subItemModel.currentAnimationFrameProgress >= 100)
+                {
+                    loc_18A7E(frameInfo, ref enemy, controller);
+                    return;
+                }
+                // Take-off: 4 px per frame upward and 1.5 px per frame forward, in 16.16.
+                itemModel.velocity.y = -0x40000;
+                itemModel.velocity.x = subItemModel.IsFacingRight ? 0x18000 : -0x18000;
+            }
+            loc_18AAE(frameInfo, ref enemy, controller);
+        }
+
+        /// <summary>
+        /// End of the jump: Hakuyo stands and decides again.
+        /// </summary>
+        public static void loc_18B24(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref var subItemModel = ref enemy.characterModel.itemModel.subItemModel;
+            enemy.mode = 0;
+            enemy.modeTimer = 0;
+            subItemModel.SetAnimation(AnimationId.i0_Standing);
+            subItemModel.objectMode = 2;
+        }
     }
 }

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 
 using Fusion;
 
-using Sor2NewEra.GameMenu;
 using Sor2NewEra.Music;
-using Sor2NewEra.ScreenMode;
 
 using UnityEngine;
 
@@ -330,11 +328,11 @@ namespace Sor2NewEra.Gameplay
                     return;
                 }
 
-                playersHud[first].Clear(tilemap, forceToBasePosition: true);
-                playerFix.Clear(tilemap, forceToBasePosition: true);
+                playersHud[first].Clear(tilemap, includeOther: true);
+                playerFix.Clear(tilemap, includeOther: true);
                 // The moving HUD may have prompts on the extra layer too, so that layer is cleared
                 // at the old position as well.
-                playerFix.Clear(GetExtraUILayer().tilemap, forceToBasePosition: true);
+                playerFix.Clear(GetExtraUILayer().tilemap, includeOther: true);
                 playerFix.BasePosition = playersHud[first].BasePosition;
                 if (!forceClear)
                 {
@@ -515,10 +513,10 @@ namespace Sor2NewEra.Gameplay
             var wasInSortedSpot = HasPlayerBellowOrAbove(playerNumber);
 
             // Players that are not in a sorted spot go back to their own base position.
-            hudPlayer.Clear(tilemap, forceToBasePosition: !wasInSortedSpot);
+            hudPlayer.Clear(tilemap, includeOther: !wasInSortedSpot);
             if (state != HudContinueEffect.ContinueState.SelectPlayer)
             {
-                hudPlayer.Clear(extraUI.tilemap, forceToBasePosition: !wasInSortedSpot);
+                hudPlayer.Clear(extraUI.tilemap, includeOther: !wasInSortedSpot);
             }
 
             // Invalidate caches
@@ -548,7 +546,7 @@ namespace Sor2NewEra.Gameplay
                     break;
                 case HudContinueEffect.ContinueState.SelectContinue:
                 case HudContinueEffect.ContinueState.SelectGameOver:
-                    hudPlayer.DrawContinueGameover(extraUI, continuesLeft, selecting: state == HudContinueEffect.ContinueState.SelectGameOver, useHalfSize: wasInSortedSpot);
+                    hudPlayer.DrawContinueGameover(extraUI, continuesLeft, isGameOver: state == HudContinueEffect.ContinueState.SelectGameOver, compressedVersion: wasInSortedSpot);
                     break;
             }
         }

@@ -22,9 +22,9 @@ namespace Sor2NewEra.Gameplay
         public delegate AViewEffect EffectCreator();
 
         /// <summary>
-        /// framesInTheFuture defaults to 0.
+        /// delay (frames in the future) defaults to 0.
         /// </summary>
-        public void Schedule(EffectCreator effectCreator, int framesInTheFuture = 0);
+        public void Schedule(EffectCreator effectCreator, int delay = 0);
 
         // Schedule soft events, similar to effects, but can modify the game state
         public delegate AViewTrigger TriggerCreator();

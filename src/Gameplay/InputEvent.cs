@@ -102,7 +102,7 @@ namespace Sor2NewEra.Gameplay
         void SetIfNotUnchanged(ref InputEventState state, InputEventState otherState)
         {
             // Fields that are NotPressed in the other event keep the value they already have.
-            state = otherState == InputEventState.NotPressed ? state : otherState;
+            state = otherState == InputEventState.Unchanged ? state : otherState;
         }
 
         void Merge(ref InputEventState state, InputEventState otherState)

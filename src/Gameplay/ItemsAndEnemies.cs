@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Serialization;
 using static Sor2NewEra.Gameplay.GameModel;
 
 namespace Sor2NewEra.Gameplay

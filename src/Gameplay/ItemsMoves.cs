@@ -157,6 +157,27 @@ public class ItemOnTheGroundController_10DB8 : IItemMoveController
 }
 public class ManholeOffController : IItemMoveController
 {
+	/// <summary>
+	/// The lid knocked off by Donovan (mode 6, launch set in DonovanManholeController): it flies
+	/// on its velocity under the same gravity as the other items and lies on the ground (mode 8)
+	/// once it lands.
+	/// </summary>
+	public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref ItemModel item)
+	{
+		ref GameModel editableGameState = ref frameInfo.EditableGameState;
+		item.velocity2.x += item.velocity.x;
+		item.velocity3.y += item.velocity.y;
+		item.velocity.y += 16384;
+		if (item.velocity.y >= 0 && item.velocity3.y >= 0)
+		{
+			item.velocity2 = default(IntVector2Model);
+			item.velocity3.y = 0;
+			item.subItemModel.objectMode = 8;
+			item.subItemModel.SetAnimation(0);
+			return;
+		}
+		EnemyController.UpdateItemPositionAndCheckWorldCollisions(ref editableGameState, ref item, out var _, out var _);
+	}
 }
 public class ItemController_10E2E : IItemMoveController
 {

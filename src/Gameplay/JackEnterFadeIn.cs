@@ -11,5 +11,25 @@ namespace Sor2NewEra.Gameplay
         {
             EnterFadeIn(frameInfo, ref enemy, controller);
         }
+
+        /// <summary>
+        /// Jack's entrance at his fixed start point: he stays invulnerable while the entrance
+        /// animation plays, then becomes a vulnerable, standing enemy.
+        /// </summary>
+        public static void EnterFadeIn(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref ItemModel itemModel = ref enemy.characterModel.itemModel;
+            ref SubItemModel subItemModel = ref itemModel.subItemModel;
+            if (!subItemModel.IsAnimationOver())
+            {
+                return;
+            }
+            FlagUtilities.SetFlag(ref enemy.enemyStatus, EnemyStatus.b0_IsExecutingAnEnemyMove, false);
+            FlagUtilities.SetFlag(ref itemModel.status1, ObjectStatus1.b7_Vulnerable, true);
+            enemy.mode = 0;
+            enemy.modeTimer = 0;
+            subItemModel.SetAnimation(AnimationId.i0_Standing);
+            subItemModel.objectMode = SubItemModel.ObjectMode.Idle_02;
+        }
     }
 }

@@ -7,5 +7,12 @@ namespace Sor2NewEra.Gameplay
     /// </summary>
     public class JackStabController : IEnemyMoveController
     {
+        /// <summary>
+        /// The stab is a plain attack: the knife animation plays out through the shared attack.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            EnemyAttackController.Update(frameInfo, ref enemy, controller);
+        }
     }
 }

@@ -1,6 +1,3 @@
-using Sor2NewEra.Contents;
-using Sor2NewEra.Gameplay.Items;
-using Sor2NewEra.Gameplay.SubItems;
 using UnityEngine;
 
 namespace Sor2NewEra.Gameplay
@@ -481,6 +478,73 @@ namespace Sor2NewEra.Gameplay
             enemy.enemySpecific_C0 = 0;
             subItemModel.objectMode = SubItemModel.ObjectMode._1A_Raise;
             subItemModel.SetAnimation(8);
+        }
+
+        /// <summary>
+        /// Wandering step that also watches the range: a vulnerable target in line and within punch
+        /// reach (0x32, or 0x78 when armed) makes Jack decide at once; otherwise he walks on.
+        /// </summary>
+        private void TakeRandomDirection_1(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref GameModel gameModel = ref frameInfo.EditableGameState;
+            ref ItemModel itemModel = ref enemy.characterModel.itemModel;
+            bool isTargetVulnerable = false;
+            gameModel.ActOnItem(enemy.homingTargetId, delegate (ref GameModel game, ref ItemModel targettedItem)
+            {
+                isTargetVulnerable = targettedItem.status1.HasFlag(ObjectStatus1.b7_Vulnerable);
+            });
+            if (isTargetVulnerable
+                && data.distance_d2_d3.y <= 7
+                && (data.distance_d2_d3.x <= 0x32
+                    || (itemModel.status4.HasFlag(ObjectStatus4.b0_HasWeapon) && data.distance_d2_d3.x < 0x78)))
+            {
+                this.CheckArea(frameInfo, ref enemy, controller);
+                return;
+            }
+            this.UpdateMovementWithWalkAnimation(frameInfo, ref enemy, controller, ref data);
+        }
+
+        /// <summary>
+        /// Mode 10, the end of the punch chain or a target closer than 24: once the timer runs
+        /// out Jack throws a hard punch and drops to mode 7, which retreats.
+        /// </summary>
+        private void HardPunch_A(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref SubItemModel subItemModel = ref enemy.characterModel.itemModel.subItemModel;
+            if (--enemy.modeTimer >= 0)
+            {
+                return;
+            }
+            enemy.mode = 7;
+            enemy.modeTimer = 0;
+            subItemModel.objectMode = SubItemModel.ObjectMode._16_Hit;
+            subItemModel.SetAnimation(AnimationId.i3C_ThirdPunch);
+            int enemyId = subItemModel.objectIndex;
+            frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE51", AudioEffect.Channel.sfxBgm, false), 0);
+        }
+
+        /// <summary>
+        /// Mode 11, armed and in reach: once the timer runs out Jack stabs with the knife (object
+        /// mode 28) and decides again afterwards. A target out of reach sends him back to planning.
+        /// </summary>
+        private void Jab(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref SubItemModel subItemModel = ref enemy.characterModel.itemModel.subItemModel;
+            if (data.distance_d2_d3.y > 7 || data.distance_d2_d3.x >= 0x78)
+            {
+                this.CheckArea(frameInfo, ref enemy, controller);
+                return;
+            }
+            if (--enemy.modeTimer >= 0)
+            {
+                return;
+            }
+            enemy.mode = 0;
+            enemy.modeTimer = 0;
+            subItemModel.objectMode = 28;
+            subItemModel.SetAnimation(AnimationId.i54_UseKnife);
+            int enemyId = subItemModel.objectIndex;
+            frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE3", AudioEffect.Channel.sfx, false), 0);
         }
     }
 }

@@ -1,6 +1,3 @@
-using Sor2NewEra.Contents;
-using Sor2NewEra.Gameplay.Items;
-using Sor2NewEra.Gameplay.SubItems;
 
 namespace Sor2NewEra.Gameplay
 {

@@ -1,8 +1,3 @@
-using Belroto.Src.GameLogic.Sor2.AudioBridge;
-using BrataDex.Core.AudioBridge.Data;
-using BrataDex.Core.BridgeResources;
-using BrataDex.SorGame.Src.GameLogic.Sor2.Project;
-using BrataDex.SorGame.Src.GameLogic.Sor2.Project.Audio.Data;
 
 namespace Sor2NewEra.Gameplay
 {

@@ -24,7 +24,7 @@ namespace Sor2NewEra.Gameplay
 			FlagUtilities.SetFlag<ObjectStatus1>(ref ptr.status1, ObjectStatus1.b7_Vulnerable, true);
 			FlagUtilities.SetFlag<EnemyStatus>(ref enemy.enemyStatus, EnemyStatus.b0_IsExecutingAnEnemyMove, false);
 			// The boss music starts only after the entrance finishes.
-			frameInfo.Schedule(() => new MusicEffect(ContentPacks.OriginalPackHash, "M2", true), 0, null);
+			frameInfo.Schedule(() => new MusicEffect(ContentPacks.OriginalPackHash, "M2", true), 0);
 		}
 	}
 }

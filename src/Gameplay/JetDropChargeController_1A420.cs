@@ -5,6 +5,14 @@ namespace Sor2NewEra.Gameplay
 	/// </summary>
 	public class JetDropChargeController_1A420 : IEnemyMoveController
 	{
+		/// <summary>
+		/// Entering this mode only begins the charge, which then runs in mode 38.
+		/// </summary>
+		public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+		{
+			InitDropRocketPunchCharge_1A444(ref enemy.characterModel.itemModel);
+		}
+
 		public static void InitDropRocketPunchCharge_1A444(ref ItemModel item)
 		{
 			ref SubItemModel subItemModel = ref item.subItemModel;

@@ -1,6 +1,3 @@
-using Belroto.Src.GameLogic.Sor2.AudioBridge;
-using BrataDex.Core.AudioBridge.Data;
-using BrataDex.SorGame.Src.GameLogic.Sor2.Project.Audio.Data;
 
 namespace Sor2NewEra.Gameplay
 {
@@ -9,5 +6,20 @@ namespace Sor2NewEra.Gameplay
 	/// </summary>
 	public class JetDropRocketPunchController_1A45C : IEnemyMoveController
 	{
+		/// <summary>
+		/// Waits on the ground while the charge animation plays, then takes off in a rocket punch.
+		/// </summary>
+		public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+		{
+			if (controller.CheckHitsAndGrabs(frameInfo, ref enemy.characterModel))
+			{
+				return;
+			}
+			enemy.characterModel.itemModel.velocity2 = IntVector2Model.zero;
+			if (enemy.characterModel.itemModel.subItemModel.IsAnimationOver())
+			{
+				JetStandingController_19CE8.InitRocketPunch(frameInfo, ref enemy);
+			}
+		}
 	}
 }

@@ -1,4 +1,3 @@
-using BrataDex.SorGame.Src.GameLogic.Sor2.Project;
 
 namespace Sor2NewEra.Gameplay
 {

@@ -1,7 +1,3 @@
-using Belroto.Src.GameLogic.Sor2.AudioBridge;
-using BrataDex.Core.AudioBridge.Data;
-using BrataDex.SorGame.Src.GameLogic.Sor2.Project;
-using BrataDex.SorGame.Src.GameLogic.Sor2.Project.Audio.Data;
 
 namespace Sor2NewEra.Gameplay
 {
@@ -61,9 +57,9 @@ namespace Sor2NewEra.Gameplay
 				subItemModel.IsFacingRight = true;
 				itemModel.position.y = 12582912;
 				itemModel.velocity3.y = -6815744;
-				frameInfo.Schedule(() => new AudioEffect(objectIndex, ContentPacks.OriginalPackHash, "SE27", AudioEffect.Channel.prioritary, false), 0, null);
+				frameInfo.Schedule(() => new AudioEffect(objectIndex, ContentPacks.OriginalPackHash, "SE27", AudioEffect.Channel.prioritary, false), 0);
 				// The current music fades out over one second, ready for the boss music cue.
-				frameInfo.Schedule(() => new StopMusicEffect(1f), 0, null);
+				frameInfo.Schedule(() => new StopMusicEffect(1f), 0);
 				break;
 			case 2:
 				subItemModel.customZOrder = -51052544;
@@ -84,7 +80,7 @@ namespace Sor2NewEra.Gameplay
 				itemModel.velocity.y = -196608;
 				// The mode 2 entrance runs its first update within this same frame.
 				JetController_1A8CC.Update(frameInfo, ref enemy, controller);
-				frameInfo.Schedule(() => new AudioEffect(objectIndex, ContentPacks.OriginalPackHash, "SE27", AudioEffect.Channel.prioritary, false), 0, null);
+				frameInfo.Schedule(() => new AudioEffect(objectIndex, ContentPacks.OriginalPackHash, "SE27", AudioEffect.Channel.prioritary, false), 0);
 				break;
 			default:
 				FlagUtilities.SetFlag<EnemyStatus>(ref enemy.enemyStatus, EnemyStatus.b0_IsExecutingAnEnemyMove, false);

@@ -1,8 +1,3 @@
-using Belroto.Belroto.Src.GameLogic.Sor2.Project.Audio.Data;
-using Belroto.Src.GameLogic.Sor2.AudioBridge;
-using BrataDex.Core.AudioBridge.Data;
-using BrataDex.SorGame.Src.GameLogic.Sor2.Project;
-using BrataDex.SorGame.Src.GameLogic.Sor2.Project.Audio.Data;
 
 namespace Sor2NewEra.Gameplay
 {
@@ -47,7 +42,7 @@ namespace Sor2NewEra.Gameplay
 			itemModel.velocity.y = -262144;
 			subItemModel.objectMode = ObjectMode.i42_RocketSlam;
 			int objectIndex = subItemModel.objectIndex;
-			frameInfo.Schedule(() => new AudioEffect(objectIndex, ContentPacks.OriginalPackHash, "13", AudioEffect.Channel.voice, false), 0, null);
+			frameInfo.Schedule(() => new AudioEffect(objectIndex, ContentPacks.OriginalPackHash, "13", AudioEffect.Channel.voice, false), 0);
 
 			void CheckIfTargetIsStillReallyGrabbed(ref GameModel game, ref ItemModel item)
 			{

@@ -64,7 +64,7 @@ namespace Sor2NewEra.Gameplay
 
             // With no vulnerable target in reach, fall back to the lenient search that accepts any
             // target.
-            if (!controller.CheckDistanceToPlayers(ref game, ref enemy, ref data, abortRequirementIsVulnerableTarget: true))
+            if (!controller.CheckDistanceToPlayers(ref game, ref enemy, ref data, fullCheck: true))
             {
                 OnAllPlayersInactive_19D3A(frameInfo, ref enemy, controller);
                 return;
@@ -360,7 +360,7 @@ namespace Sor2NewEra.Gameplay
             }
 
             EnemyController.CheckDistanceData data = default;
-            if (!controller.CheckDistanceToPlayers(ref game, ref enemy, ref data, abortRequirementIsVulnerableTarget: true))
+            if (!controller.CheckDistanceToPlayers(ref game, ref enemy, ref data, fullCheck: true))
             {
                 controller.SetEnemyMode_0(ref game, ref enemy);
                 return;
@@ -422,6 +422,93 @@ namespace Sor2NewEra.Gameplay
             {
                 loc_19ED6(frameInfo, ref enemy, controller, ref data);
             }
+        }
+
+        /// <summary>
+        /// Mode 9: he hovers in place, facing the target, until the wind-up timer runs out and
+        /// then launches the rocket punch.
+        /// </summary>
+        private void RocketPunch_19E42_9(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref ItemModel item = ref enemy.characterModel.itemModel;
+
+            item.velocity2 = IntVector2Model.zero;
+            JetController_1A77E.Hover_1A060(frameInfo, ref enemy, controller);
+
+            if (--enemy.modeTimer >= 0)
+            {
+                return;
+            }
+
+            InitRocketPunch(frameInfo, ref enemy);
+        }
+
+        /// <summary>
+        /// Starts the flying rocket punch (mode 22): speed 2 px per frame, which the punch raises
+        /// every frame, for at most 60 frames.
+        /// </summary>
+        public static void InitRocketPunch(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy)
+        {
+            ref ItemModel item = ref enemy.characterModel.itemModel;
+            ref SubItemModel subItem = ref item.subItemModel;
+
+            enemy.mode = 0;
+            enemy.modeTimer = 60;
+            item.velocity.x = 131072;
+            item.velocity2 = IntVector2Model.zero;
+            subItem.SetAnimation(0x2A);
+            subItem.objectMode = 22;
+            int objectIndex = subItem.objectIndex;
+            frameInfo.Schedule(() => new AudioEffect(objectIndex, ContentPacks.OriginalPackHash, "SE27", AudioEffect.Channel.sfx, false), 0);
+        }
+
+        /// <summary>
+        /// Drops straight down onto a target right below him (mode 40); the drop controller grabs
+        /// it on landing.
+        /// </summary>
+        private void InitDropThrow_19F8A(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref ItemModel item = ref enemy.characterModel.itemModel;
+            ref SubItemModel subItem = ref item.subItemModel;
+
+            enemy.mode = 0;
+            enemy.modeTimer = 0;
+            item.velocity = IntVector2Model.zero;
+            item.velocity2 = IntVector2Model.zero;
+            subItem.SetAnimation(AnimationId.i22_Fall);
+            subItem.objectMode = 40;
+        }
+
+        /// <summary>
+        /// Target level with him and under 200 away: close targets get the rocket kick, farther
+        /// ones the rocket punch after a wind-up of MinTimerMode_6_FC frames.
+        /// </summary>
+        private void loc_19F0A(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, EnemyController.CheckDistanceData data)
+        {
+            ref GameModel game = ref frameInfo.EditableGameState;
+            ref ItemModel item = ref enemy.characterModel.itemModel;
+            ref SubItemModel subItem = ref item.subItemModel;
+
+            if (data.distance_d2_d3.x < 64)
+            {
+                enemy.mode = 0;
+                enemy.modeTimer = 0;
+                item.velocity2 = IntVector2Model.zero;
+                subItem.SetAnimation(0x2C);
+                subItem.objectMode = 30;
+                return;
+            }
+
+            enemy.mode = 9;
+            enemy.modeTimer = EnemyController.GetRandomValue_1(ref game, enemy.MinTimerMode_6_FC, enemy.RandomTimerMode_6_FD);
+        }
+
+        /// <summary>
+        /// Target level with him but 200 or more away: he chases it instead of attacking.
+        /// </summary>
+        private void loc_19ED6(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            controller.SetEnemyMode_2(ref frameInfo.EditableGameState, ref enemy);
         }
     }
 }

@@ -1,10 +1,74 @@
-using Items;
-using SubItems;
 
 namespace Sor2NewEra.Gameplay
 {
     public class JumpMoveController : IPlayerMoveController
     {
+        /// <summary>
+        /// Four take-off frames (modeSpecificTimer) in which a direction press still picks the
+        /// jump direction, then the arc with air control and one jump attack on B; after the
+        /// landing (MoveEnded) the landing animation plays out before standing.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref PlayerModel player, PlayerController controller)
+        {
+            ref CharacterModel character = ref player.characterModel;
+            ref ItemModel item = ref character.itemModel;
+            ref SubItemModel subItem = ref item.subItemModel;
+            if (controller.CheckBeingHit(frameInfo, ref character))
+            {
+                return;
+            }
+            if (item.hitPauseTimer != 0)
+            {
+                item.hitPauseTimer--;
+                return;
+            }
+            if (item.status5.HasFlag(ObjectStatus5.b2_MoveEnded))
+            {
+                if (subItem.IsAnimationOver())
+                {
+                    ReturnToStanding(frameInfo, ref player, ref item, ref subItem, controller);
+                }
+                return;
+            }
+            if (item.modeSpecificTimer > 0)
+            {
+                item.modeSpecificTimer--;
+                if ((player.inputState & (InputButtons.Left | InputButtons.Right)) != 0)
+                {
+                    player.previousHoldButtons1 = (HoldInputButtons)((int)player.inputState >> 8);
+                }
+                return;
+            }
+            item.velocity3.y += item.velocity.y;
+            item.velocity.y += 16384;
+            if (item.velocity.y >= 0 && item.velocity3.y >= 0)
+            {
+                InitializeLanding(frameInfo, ref player, ref item, ref subItem);
+                return;
+            }
+            // Air control as in the grab jump: 16384 more per frame toward the held direction,
+            // kept below 2 pixels per frame.
+            HoldInputButtons leftOrRight = player.previousHoldButtons1 & (HoldInputButtons.HoldLeft | HoldInputButtons.HoldRight);
+            if (leftOrRight.HasFlag(HoldInputButtons.HoldRight) && item.velocity.x + 16384 < 131072)
+            {
+                item.velocity.x += 16384;
+            }
+            else if (leftOrRight.HasFlag(HoldInputButtons.HoldLeft) && item.velocity.x - 16384 > -131072)
+            {
+                item.velocity.x -= 16384;
+            }
+            item.velocity2.x += item.velocity.x;
+            if (!item.status5.HasFlag(ObjectStatus5.b1_IsJumpAttacking))
+            {
+                if (player.inputState.HasFlag(InputButtons.B))
+                {
+                    InitializeJumpAttack(frameInfo, ref player, ref item, ref subItem, leftOrRight);
+                }
+                return;
+            }
+            controller.CheckHittingEntities_4FB2(frameInfo, ref character, true, true, true);
+        }
+
         /// <summary>
         /// Clears move state and, in improved sessions, allows specials or a grab to start on the
         /// same frame.

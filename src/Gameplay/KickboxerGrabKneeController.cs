@@ -68,6 +68,41 @@ namespace Sor2NewEra.Gameplay
         private const int blitzInitialFrame = 18;
         private const int blitzFinalFrame = 78;
 
+        /// <summary>
+        /// Jumping knee: between animation frames 18 and 78 he flies forward 2 px per frame and
+        /// his knee can hit; when the animation ends he tries to grab a target in reach.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref CharacterModel character = ref enemy.characterModel;
+            ref ItemModel item = ref character.itemModel;
+            ref SubItemModel subItem = ref item.subItemModel;
+
+            if (controller.CheckBeingHit(frameInfo, ref character))
+            {
+                return;
+            }
+
+            if (item.hitPauseTimer != 0)
+            {
+                --item.hitPauseTimer;
+                return;
+            }
+
+            if (subItem.IsAnimationOver())
+            {
+                loc_19734(frameInfo, ref enemy, controller);
+                return;
+            }
+
+            int progress = subItem.currentAnimationFrameProgress;
+            if (progress >= blitzInitialFrame && progress < blitzFinalFrame)
+            {
+                item.velocity2.x = subItem.IsFacingRight ? 131072 : -131072;
+                controller.CheckHittingEntities_4FB2(frameInfo, ref character, true, false, false);
+            }
+        }
+
         private void loc_19734(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
         {
             ref GameModel game = ref frameInfo.EditableGameState;

@@ -43,9 +43,9 @@ namespace Sor2NewEra.Gameplay
                 controller.CheckHittingEntities_4FB2(
                     frameInfo, 
                     ref character, 
-                    canTargetGrabbedCharacters: true, 
-                    canTargetHitCharacters: false, 
-                    unusedParam: false);
+                    true, 
+                    false, 
+                    false);
 
                 return;
             }

@@ -1,4 +1,3 @@
-using Libraries.Files.Fusion;
 using UnityEngine;
 
 namespace Sor2NewEra.Gameplay;
@@ -301,6 +300,23 @@ public partial class KickboxerStandingController_1930A:IEnemyMoveController
         
     }
 
+    //194EE
+    private void loc_194EE_B(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy,
+        EnemyController controller, ref EnemyController.CheckDistanceData data)
+    {
+        ref var subItem = ref enemy.characterModel.itemModel.subItemModel;
+        // Too far for the spread punches: once the timer runs out he leaps in with the jumping
+        // knee, which grabs at the end when close enough.
+        if (--enemy.modeTimer >= 0) return;
+        enemy.mode = 0;
+        enemy.modeTimer = 0;
+        subItem.objectMode = 0x22;
+        subItem.SetAnimation(AnimationId.i56_MrXPunchAnimation);
+        int enemyId = subItem.objectIndex;
+        frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE50",
+            AudioEffect.Channel.sfxBgm), 0);
+    }
+
     private void SubtractTimerAndCheckArea_193C6(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy,
         EnemyController controller)
     {
@@ -375,7 +391,7 @@ public partial class KickboxerStandingController_1930A:IEnemyMoveController
         {
             bool isTargetAttacking = false;
             void checkTargetAttacking(ref GameModel game, ref SubItemModel subItem)
-                => isTargetAttacking = subItem.nextAnimationId >= AnimationId.i48_SpinKnuckleLaunchAnimation /*actually 48 or more*/;
+                => isTargetAttacking = subItem.nextAnimationId >= (int)AnimationId.i48_SpinKnuckleLaunchAnimation /*actually 48 or more*/;
 
             game.ActOnSubItem(enemy.homingTargetId, checkTargetAttacking);
             if (isTargetAttacking)
@@ -449,7 +465,7 @@ public partial class KickboxerStandingController_1930A:IEnemyMoveController
         ref var subItem = ref item.subItemModel;
         item.status5.SetFlag(ObjectStatus5.b0_IsBlocking, true);
         enemy.modeTimer = EnemyController.GetRandomValue_2(ref game,
-            min: 10, max: 20);
+            min: 10, random: 20);
         // Only the horizontal velocity is cleared; the block lasts 10 to 20 frames from the random
         // timer.
         item.velocity.x = 0;

@@ -1,5 +1,3 @@
-using Items;
-using SubItems;
 
 namespace Sor2NewEra.Gameplay
 {

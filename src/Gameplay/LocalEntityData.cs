@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Sor2NewEra.Realm;
 using UnityEngine;
 namespace Sor2NewEra.Gameplay
 {

@@ -235,7 +235,7 @@ namespace Sor2NewEra.Gameplay
             int entityId = subItem.objectIndex;
             frameInfo.Schedule(() => 
             {
-                return new AudioEffect(entityId, ContentPacks.OriginalPackHash, "SE2", AudioEffect.Channel.sfx, isToBeSynced: true);
+                return new AudioEffect(entityId, ContentPacks.OriginalPackHash, "SE2", AudioEffect.Channel.sfx, false);
             });
 
             // Clears vertical motion on both fighters so neither keeps falling after landing.
@@ -251,7 +251,7 @@ namespace Sor2NewEra.Gameplay
 
             // Masking bit 0 covers the atomic drop id and its odd neighbour; anything else ends as
             // a plain grab cancel.
-            if ((subItem.nextAnimationId & ~1) != AnimationId.i52_AtomicDrop)
+            if ((subItem.nextAnimationId & ~1) != (int)AnimationId.i52_AtomicDrop)
             {
                 CharacterController.CancelGrab(frameInfo, ref character, true);
                 return;

@@ -1,4 +1,3 @@
-using Libraries.Files.Fusion;
 using UnityEngine;
 
 namespace Sor2NewEra.Gameplay;
@@ -40,6 +39,19 @@ public partial class MrXDeathController_1F37C : IEnemyMoveController
     public void UpdateMove(IUpdateFrameControllableInfo frameInfo,ref EnemyModel enemy, EnemyController controller)
     {
         Update(frameInfo, ref enemy, controller);
+    }
+
+    private static readonly EnemyDeathController deathController = new EnemyDeathController();
+
+    /// <summary>
+    /// Mr X goes down like any enemy, but casings keep spilling from his gun every 8th frame
+    /// while he falls.
+    /// </summary>
+    private void Update(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+    {
+        if ((frameInfo.EditableGameState.globalTimer & 7) == 0)
+            TrySpawnBulletRicochet_1F550(frameInfo, ref enemy, controller);
+        deathController.UpdateMove(frameInfo, ref enemy, controller);
     }
 
     private static void TrySpawnBulletRicochet_1F550(IUpdateFrameControllableInfo frameInfo,
@@ -114,13 +126,20 @@ public partial class MrXDeathController_1F37C : IEnemyMoveController
 
 public partial class MrXHorizontalFireController_1EF74:IEnemyMoveController
 {
-    
-
+    // Burst along the floor, muzzle at hip height.
+    public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+    {
+        MrXVerticalFireController_1F03C.Fire_1F05A(frameInfo, ref enemy, controller, new IntVector2Model(-24 << 16, -40 << 16));
+    }
 }
 
 public partial class MrXDiagonalFireController_1EFCA:IEnemyMoveController
 {
-    
+    // Burst aimed up into the screen, muzzle raised.
+    public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+    {
+        MrXVerticalFireController_1F03C.Fire_1F05A(frameInfo, ref enemy, controller, new IntVector2Model(-20 << 16, -48 << 16));
+    }
 }
 
 public class MrXBulletsRicochetPhysicsController_1F0BE : IEnemyMoveController
@@ -196,11 +215,52 @@ public class MrXBulletsRicochetPhysicsController_1F0BE : IEnemyMoveController
 public partial class MrXBulletFlyController_1F340:IEnemyMoveController
 {
     // 1F1EC, 1F244
+    /// <summary>
+    /// A bullet item: it flies at its set velocity and is freed when it hits a player, runs out
+    /// of its 40-frame life (custom_52), leaves the screen or meets a wall.
+    /// </summary>
+    public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+    {
+        ref var game = ref frameInfo.EditableGameState;
+        ref var item = ref enemy.characterModel.itemModel;
+
+        item.hitPauseTimer = 0;
+        frameInfo.Controller.CheckProjectileHit_4B92(frameInfo, ref item);
+        item.velocity2 = item.velocity;
+        if (item.hitPauseTimer != 0 || --item.custom_52 <= 0 || !EnemyController.IsItemInScreenBounds_1A94C(ref game, ref item))
+        {
+            Free_1F2B6(ref item);
+            return;
+        }
+
+        EnemyController.UpdateItemPositionAndCheckWorldCollisions(ref game, ref item, out _, out bool hitWall, -1);
+        if (hitWall)
+            Free_1F2B6(ref item);
+    }
+
+    private static void Free_1F2B6(ref ItemModel item)
+    {
+        item.subItemModel.objectMode = 0;
+        item.status1 = 0;
+        item.subItemModel.ignoreRendering = false;
+    }
 }
 
 public partial class MrXBulletRicochetFallDownController_1EE8C:IEnemyMoveController
 {
     //1EE2C, 1EEDE
+    /// <summary>
+    /// After a burst Mr X holds the lowered gun while the last casings fall, for the 24 frames
+    /// set by the fire step, then stands.
+    /// </summary>
+    public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+    {
+        if (controller.CheckHitsAndGrabs(frameInfo, ref enemy.characterModel))
+            return;
+        if (--enemy.modeTimer >= 0)
+            return;
+        EnemyController.ReturnToStanding(ref enemy);
+    }
 }
 
 public class MrXClearController_1F49C : IEnemyMoveController

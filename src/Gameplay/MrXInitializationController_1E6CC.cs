@@ -68,6 +68,50 @@ namespace Sor2NewEra.Gameplay
             MrXStandingController_1E8BC.Instance?.UpdateMove(frameInfo, ref enemy, controller);
         }
 
+        /// <summary>
+        /// Turns the free item slot into the holder of the gun's casings: it runs the casing
+        /// physics (mode 42) and links up to 12 sub-items reserved in mode -1, which the ricochet
+        /// spawners take and the physics releases. Mr X keeps the holder in
+        /// lastAttackedCharacterId.
+        /// </summary>
+        void ReserveMachineGunRicochet_1E864(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, int freeSlot)
+        {
+            var controller_ = frameInfo.Controller;
+            ref var game = ref frameInfo.EditableGameState;
+            int enemyId = enemy.characterModel.itemModel.subItemModel.objectIndex;
+
+            game.ActOnItem(freeSlot, (ref GameModel game, ref ItemModel holder) =>
+            {
+                holder.subItemModel.pack = ContentPacks.OriginalPackHash;
+                holder.subItemModel.entityType = EntityType.Homer;
+                holder.subItemModel.ignoreRendering = true;
+                holder.subItemModel.objectMode = 42;
+                holder.heldItemId = enemyId;
+            });
+            enemy.characterModel.lastAttackedCharacterId = freeSlot;
+
+            int previous = freeSlot;
+            for (int i = 0; i < 12; i++)
+            {
+                int casing = controller_.GetFreeSubItemSlot(ref game);
+                if (casing < 0)
+                {
+                    return;
+                }
+
+                game.ActOnSubItem(previous, (ref GameModel game, ref SubItemModel subItem) => subItem.referencedObjectId = casing);
+                game.ActOnSubItem(casing, (ref GameModel game, ref SubItemModel subItem) =>
+                {
+                    subItem.pack = ContentPacks.OriginalPackHash;
+                    subItem.entityType = EntityType.Homer;
+                    subItem.ignoreRendering = true;
+                    subItem.objectMode = -1;
+                    subItem.referencedObjectId = -1;
+                });
+                previous = casing;
+            }
+        }
+
         void PrepareBulletsRicochetReservation_1E748(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
         {
             var controller_ = frameInfo.Controller;

@@ -292,6 +292,116 @@ namespace Sor2NewEra.Gameplay
             }
         }
 
+        /// <summary>
+        /// Re-plans: with nobody to fight Mr X wanders; a vulnerable target in his line (7 deep)
+        /// is spanked under 58 across, further away it is shot at (chance RandomTimerMode_7_FF of
+        /// 256) or Mr X steps out of its line; anything else picks a random mode.
+        /// </summary>
+        private void CheckArea_1EB1E(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref var game = ref frameInfo.EditableGameState;
+            enemy.characterModel.itemModel.subItemModel.SetAnimation(AnimationId.i0_Standing);
+
+            EnemyController.CheckDistanceData data = new EnemyController.CheckDistanceData();
+            if (!controller.CheckDistanceToPlayers(ref game, ref enemy, ref data, true))
+            {
+                controller.SetEnemyMode_1(ref game, ref enemy);
+                return;
+            }
+
+            bool isTargetVulnerable = false;
+            game.ActOnItem(enemy.homingTargetId, (ref GameModel game, ref ItemModel targettedItem) =>
+            {
+                isTargetVulnerable = targettedItem.status1.HasFlag(ObjectStatus1.b7_Vulnerable);
+            });
+
+            if (!isTargetVulnerable || data.distance_d2_d3.y > 7)
+            {
+                controller.SetRandomEnemyMode(ref game, ref enemy);
+                return;
+            }
+
+            if (data.distance_d2_d3.x < 58)
+            {
+                loc_1EBA6(frameInfo, ref enemy, controller, ref data);
+            }
+            else if ((game.ScrambleNumber() & 0xFF) < enemy.RandomTimerMode_7_FF)
+            {
+                loc_1EB5E(frameInfo, ref enemy, controller, ref data);
+            }
+            else
+            {
+                loc_1EB72(frameInfo, ref enemy, controller, ref data);
+            }
+        }
+
+        // Mode 9: after the delay set by loc_1EBA6 Mr X slaps a target still in reach (attack
+        // mode 22), then idles; a target that got away makes him re-plan.
+        private void Spank_1EAEE_9(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref SubItemModel subItem = ref enemy.characterModel.itemModel.subItemModel;
+
+            if (data.distance_d2_d3.y > 7 || data.distance_d2_d3.x >= 58)
+            {
+                CheckArea_1EB1E(frameInfo, ref enemy, controller);
+                return;
+            }
+
+            if (--enemy.modeTimer >= 0)
+            {
+                return;
+            }
+
+            enemy.mode = 0;
+            enemy.modeTimer = 0;
+            subItem.objectMode = 22;
+            subItem.SetAnimation(AnimationId.i3A_NormalPunch);
+            int enemyId = subItem.objectIndex;
+            frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE50", AudioEffect.Channel.sfxBgm, false), 0);
+        }
+
+        /// <summary>
+        /// Opens fire from the edge band x (screen units) into the screen: one of the three
+        /// bursts is picked at random. Each sets the start angle (enemySpecific_C0, an index of
+        /// the 36-step table, 18 = straight ahead), the angle step per shot (abadedeSpecific_C2)
+        /// and the burst length; a shot leaves every 8th frame.
+        /// </summary>
+        private void InitGunFire_1EA4C(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, int x)
+        {
+            ref var game = ref frameInfo.EditableGameState;
+            ref SubItemModel subItem = ref enemy.characterModel.itemModel.subItemModel;
+
+            subItem.IsFacingRight = x <= 160;
+            enemy.mode = 0;
+            switch ((game.ScrambleNumber() & 0xFF) % 3)
+            {
+                case 0:
+                    // Straight ahead along the floor.
+                    enemy.enemySpecific_C0 = 18;
+                    enemy.abadedeSpecific_C2 = 0;
+                    enemy.modeTimer = 64;
+                    subItem.objectMode = 36;
+                    subItem.SetAnimation(88);
+                    break;
+                case 1:
+                    // Ahead and up into the screen at about 40 degrees.
+                    enemy.enemySpecific_C0 = 22;
+                    enemy.abadedeSpecific_C2 = 0;
+                    enemy.modeTimer = 64;
+                    subItem.objectMode = 38;
+                    subItem.SetAnimation(90);
+                    break;
+                default:
+                    // Sweeps from straight ahead up to straight into the screen.
+                    enemy.enemySpecific_C0 = 18;
+                    enemy.abadedeSpecific_C2 = 1;
+                    enemy.modeTimer = 80;
+                    subItem.objectMode = 40;
+                    subItem.SetAnimation(92);
+                    break;
+            }
+        }
+
         private void loc_1EB5E(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
         {
             enemy.mode = 10;

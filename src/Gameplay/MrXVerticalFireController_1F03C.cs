@@ -2,6 +2,34 @@ namespace Sor2NewEra.Gameplay
 {
     public partial class MrXVerticalFireController_1F03C : IEnemyMoveController
     {
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            Fire_1F05A(frameInfo, ref enemy, controller, new IntVector2Model(-16 << 16, -52 << 16));
+        }
+
+        /// <summary>
+        /// One frame of a burst from the muzzle offset (16.16, mirrored for facing): the bullet
+        /// and its casing follow the one-in-eight cadence of modeTimer. When the burst time is up
+        /// the gun is lowered for 24 frames while the last casings fall (mode 32).
+        /// </summary>
+        public static void Fire_1F05A(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, IntVector2Model muzzle)
+        {
+            if (controller.CheckHitsAndGrabs(frameInfo, ref enemy.characterModel))
+            {
+                return;
+            }
+
+            TrySpawnBullet_1F0FE(frameInfo, ref enemy, controller, muzzle, 114);
+            TrySpawnBulletRicochet_1F1D4(frameInfo, ref enemy, controller, 0x8000, 1);
+            if (--enemy.modeTimer >= 0)
+            {
+                return;
+            }
+
+            enemy.modeTimer = 24;
+            enemy.characterModel.itemModel.subItemModel.objectMode = 32;
+        }
+
         public static void TrySpawnBullet_1F0FE(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, IntVector2Model offset_d0_d1, int animationId)
         {
             var controller_ = frameInfo.Controller;

@@ -42,7 +42,7 @@ namespace Sor2NewEra.Gameplay
 					return;
 				}
 
-				EnemyController.UpdateItemPositionAndCheckWorldCollisions(ref game, ref enemyItem, out _, out bool positionWasInvalidated, predeterminedState: -1);
+				EnemyController.UpdateItemPositionAndCheckWorldCollisions(ref game, ref enemyItem, out _, out bool positionWasInvalidated, attackedCharacterId: -1);
 				// Keeps flying unless world collision invalidated the position; landing or hitting
 				// a wall also starts the fade.
 				if (!positionWasInvalidated)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DogFighting;
 
 namespace Sor2NewEra.Gameplay
 {
@@ -360,6 +359,75 @@ namespace Sor2NewEra.Gameplay
 		}
 
 
+		// 0x1AFF0
+		private void CheckAreaSecondPart_1AFF0(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+		{
+			ref var editableGame = ref frameInfo.EditableGameState;
+			bool isTargetVulnerable = false;
+			editableGame.ActOnItem(enemy.homingTargetId, (ref GameModel game, ref ItemModel item) =>
+			{
+				isTargetVulnerable = item.status1.HasFlag(ObjectStatus1.b7_Vulnerable);
+			});
+			if (!isTargetVulnerable)
+			{
+				controller.SetRandomEnemyMode(ref editableGame, ref enemy);
+				return;
+			}
+			// Level with the target: punches under 48, the low kick under 80, and farther a
+			// shuriken volley or the sword throw, picked by a random bit.
+			if (data.distance_d2_d3.x < 48)
+			{
+				loc_1B05C(frameInfo, ref enemy, controller, ref data);
+				return;
+			}
+			if (data.distance_d2_d3.x < 80)
+			{
+				loc_1B07E(frameInfo, ref enemy, controller, ref data);
+				return;
+			}
+			if ((editableGame.ScrambleNumber() & 1) != 0)
+			{
+				loc_1B186(frameInfo, ref enemy, controller, ref data);
+				return;
+			}
+			TrippleShuriken_1B1C6(frameInfo, ref enemy, controller, ref data);
+		}
+
+		private void HardPunch_1AEFA_A(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+		{
+			// 0x1AEFA
+			ref var editableGame = ref frameInfo.EditableGameState;
+			ref var subItemModel = ref enemy.characterModel.itemModel.subItemModel;
+			// The second blow of the combo; it then goes on to the low kick of mode 11.
+			if (--enemy.modeTimer >= 0)
+			{
+				return;
+			}
+			++enemy.mode;
+			enemy.modeTimer = EnemyController.GetRandomValue_1(ref editableGame, enemy.MinTimerMode_6_FC, enemy.MinTimerMode_6_FC);
+			subItemModel.objectMode = 24;
+			subItemModel.SetAnimation(AnimationId.i3C_ThirdPunch);
+			int enemyId = subItemModel.objectIndex;
+			frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE50", AudioEffect.Channel.sfxBgm, false), 0);
+		}
+
+		private void LowKick_1AF3A_B(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+		{
+			// 0x1AF3A
+			ref var subItemModel = ref enemy.characterModel.itemModel.subItemModel;
+			// The low kick ends the combo, so the next idle frame decides afresh.
+			if (--enemy.modeTimer >= 0)
+			{
+				return;
+			}
+			enemy.mode = 0;
+			enemy.modeTimer = 0;
+			subItemModel.objectMode = 50;
+			subItemModel.SetAnimation(AnimationId.i3E_ComboEndA);
+			int enemyId = subItemModel.objectIndex;
+			frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE50", AudioEffect.Channel.sfxBgm, false), 0);
+		}
+
 		private void loc_1AFC0(ref GameModel game, ref EnemyModel enemy, EnemyController controller)
 		{
 			ref var itemModel = ref enemy.characterModel.itemModel;
@@ -516,7 +584,7 @@ namespace Sor2NewEra.Gameplay
 			// A ref parameter cannot be captured by the lambda, so a value copy is taken here. The
 			// lambda's own enemy parameter is the shadow slot.
 			EnemyModel enemyCopy = enemy; // Copy the original enemy and update the copied version
-			editableGame.ActOnEnemyId(shadowEnemyIndex, (ref GameModel game, ref EnemyModel enemy) =>
+			editableGame.ActOnEnemy(shadowEnemyIndex, (ref GameModel game, ref EnemyModel enemy) =>
 			{
 				enemy = enemyCopy;
 

@@ -1,14 +1,4 @@
 using System;
-using MBS.Framework.Utility;
-using Sor2.Data.Models;
-using Sor2.Gameplay.Enemies;
-using Sor2.Gameplay.Gimmicks.Effects;
-using Sor2.Gameplay.Items;
-using Sor2.Gameplay.Items.Miscellaneous;
-using Sor2.Gameplay.Items.SubObjects;
-using Sor2.Gameplay.Items.SubObjects.Players.Movement_1F8;
-using Sor2.Gameplay.VisualEffects;
-using Sor2.Gameplay.VisualEffects.Effects;
 
 namespace Sor2NewEra.Gameplay;
 
@@ -331,10 +321,10 @@ public partial class NinjaStandingKunaiController_1B2C4 : IEnemyMoveController
         ref GameModel editableGameState = ref frameInfo.EditableGameState;
         ref ItemModel itemModel = ref enemy.characterModel.itemModel;
         ref SubItemModel subItemModel = ref itemModel.subItemModel;
-        ProjectController controller2 = frameInfo.Controller;
+        GameController controller2 = frameInfo.Controller;
         // Two free enemy slots are needed, one per shadow. When none is free, the enemy sidesteps
         // instead.
-        int freeEnemySlot = controller2.GetFreeEnemySlot(ref editableGameState, allowPlayerAsSlot: false);
+        int freeEnemySlot = controller2.GetFreeEnemySlot(ref editableGameState, false);
         if (freeEnemySlot == -1)
         {
             loc_1B4DC(frameInfo, ref enemy, controller, ref data);
@@ -352,7 +342,7 @@ public partial class NinjaStandingKunaiController_1B2C4 : IEnemyMoveController
             character.lastAttackedCharacterId = objectIndex;
         });
         // This is queried only after the first shadow has been placed in its slot.
-        int freeEnemySlot2 = controller2.GetFreeEnemySlot(ref editableGameState, allowPlayerAsSlot: false);
+        int freeEnemySlot2 = controller2.GetFreeEnemySlot(ref editableGameState, false);
         if (freeEnemySlot2 == -1)
         {
             loc_1B4DC(frameInfo, ref enemy, controller, ref data);
@@ -463,5 +453,66 @@ public partial class NinjaStandingKunaiController_1B2C4 : IEnemyMoveController
         enemy.movingDinrection = num;
         // The sidestep lasts 15–20 frames before CheckArea runs again.
         enemy.modeTimer = EnemyController.GetRandomValue_2(ref editableGameState, 15, 20);
+    }
+    public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+    {
+        ref GameModel game = ref frameInfo.EditableGameState;
+        // The unarmed controller already made him vulnerable and grounded this frame.
+        if (controller.CheckHitsAndGrabs(frameInfo, ref enemy.characterModel))
+        {
+            return;
+        }
+        EnemyController.CheckDistanceData data = default(EnemyController.CheckDistanceData);
+        if (!controller.CheckDistanceToPlayers(ref game, ref enemy, ref data, true))
+        {
+            OnAllPlayersInactive_1B314(frameInfo, ref enemy, controller);
+            return;
+        }
+        controller.UpdateOrientation(ref game, ref enemy, data.isTargetToTheRight_d1_0);
+        ExecuteEnemyAction_1B2E0(frameInfo, ref enemy, controller, ref data);
+    }
+
+    /// <summary>
+    /// Modes 9 and 10: after the wind-up timer he stabs with the kunai (mode 36) and moves on to the next mode,
+    /// so mode 10 strikes a second time and mode 11 follows.
+    /// </summary>
+    private void Kunai_1B416_9_A(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+    {
+        ref GameModel game = ref frameInfo.EditableGameState;
+        ref SubItemModel subItem = ref enemy.characterModel.itemModel.subItemModel;
+        if (--enemy.modeTimer >= 0)
+        {
+            return;
+        }
+        ++enemy.mode;
+        enemy.modeTimer = EnemyController.GetRandomValue_1(ref game, enemy.MinTimerMode_6_FC, enemy.MinTimerMode_6_FC);
+        subItem.objectMode = 36;
+        subItem.SetAnimation(AnimationId.i5C_UseKunai);
+        int objectIndex = subItem.objectIndex;
+        frameInfo.Schedule(() => new AudioEffect(objectIndex, ContentPacks.OriginalPackHash, "SE50", AudioEffect.Channel.sfxBgm, false), 0);
+    }
+
+    /// <summary>
+    /// Copies this ninja into a free enemy slot as one of the evade shadows (mode 54), keeping its
+    /// spawn position in otherwise unused counters.
+    /// </summary>
+    private void NinjaShadow_1B648(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, int shadowEnemyIndex)
+    {
+        int shadowObjectIndex = shadowEnemyIndex + 1;
+        EnemyModel enemyCopy = enemy;
+        frameInfo.EditableGameState.ActOnEnemy(shadowEnemyIndex, (ref GameModel game, ref EnemyModel enemy) =>
+        {
+            enemy = enemyCopy;
+            ref CharacterModel shadowCharacterModel = ref enemy.characterModel;
+            ref ItemModel shadowItemModel = ref shadowCharacterModel.itemModel;
+            ref SubItemModel shadowSubItem = ref shadowItemModel.subItemModel;
+            shadowSubItem.objectIndex = shadowObjectIndex;
+            shadowSubItem.objectMode = 54;
+            shadowSubItem.SetAnimation(AnimationId.i74_Flashing);
+            enemy.enemyStatus.SetFlag(EnemyStatus.b0_IsExecutingAnEnemyMove, true);
+            shadowItemModel.invincibilityTimer -= 2;
+            shadowItemModel.killCount = shadowCharacterModel.runTimer = shadowItemModel.position.x;
+            shadowCharacterModel.continues = shadowCharacterModel.comboCount = shadowItemModel.position.y;
+        });
     }
 }

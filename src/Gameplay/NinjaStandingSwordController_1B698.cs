@@ -1,6 +1,5 @@
 namespace Sor2NewEra.Gameplay
 {
-    using UI;
 
     public partial class NinjaStandingSwordController_1B698 : IEnemyMoveController
     {
@@ -173,7 +172,7 @@ namespace Sor2NewEra.Gameplay
 
         void UpdateMovementWithWalkAnimation_1B7DC_8(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
         {
-            controller.UpdateEnemyMoveInertia(ref frameInfo.EditableGameState, ref enemy, AnimationId.i4_Walking);
+            controller.UpdateEnemyMoveInertia(ref frameInfo.EditableGameState, ref enemy, (int)AnimationId.i4_Walking);
             this.SubtractTimerAndCheckArea_1B738(frameInfo, ref enemy, controller);
         }
 
@@ -398,5 +397,92 @@ namespace Sor2NewEra.Gameplay
             enemy.modeTimer = EnemyController.GetRandomValue_2(ref game, 15, 20);
         }
 
-    }
+            public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref GameModel game = ref frameInfo.EditableGameState;
+            // The unarmed controller already made him vulnerable and grounded this frame.
+            if (controller.CheckHitsAndGrabs(frameInfo, ref enemy.characterModel))
+            {
+                return;
+            }
+            EnemyController.CheckDistanceData data = default(EnemyController.CheckDistanceData);
+            if (!controller.CheckDistanceToPlayers(ref game, ref enemy, ref data, true))
+            {
+                OnAllPlayersInactive_1B6E8(frameInfo, ref enemy, controller);
+                return;
+            }
+            controller.UpdateOrientation(ref game, ref enemy, data.isTargetToTheRight_d1_0);
+            ExecuteEnemyAction_1B6B4(frameInfo, ref enemy, controller, ref data);
+        }
+
+        /// <summary>
+        /// Modes 9 and 10: after the wind-up timer he slashes with the sword (mode 60) and moves on to the next mode,
+        /// so mode 10 strikes a second time and mode 11 follows.
+        /// </summary>
+        private void SwordAttack_1B7EA_9_A(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref GameModel game = ref frameInfo.EditableGameState;
+            ref SubItemModel subItem = ref enemy.characterModel.itemModel.subItemModel;
+            if (--enemy.modeTimer >= 0)
+            {
+                return;
+            }
+            ++enemy.mode;
+            enemy.modeTimer = EnemyController.GetRandomValue_1(ref game, enemy.MinTimerMode_6_FC, enemy.MinTimerMode_6_FC);
+            subItem.objectMode = 60;
+            subItem.SetAnimation(AnimationId.i5A_UseSword);
+            int objectIndex = subItem.objectIndex;
+            frameInfo.Schedule(() => new AudioEffect(objectIndex, ContentPacks.OriginalPackHash, "SE50", AudioEffect.Channel.sfxBgm, false), 0);
+        }
+
+        /// <summary>
+        /// Mode 11: after the timer he rolls at the target with the blade out (mode 62).
+        /// </summary>
+        private void SwordRoll_1B81A_B(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref SubItemModel subItem = ref enemy.characterModel.itemModel.subItemModel;
+            if (--enemy.modeTimer >= 0)
+            {
+                return;
+            }
+            enemy.mode = 0;
+            enemy.modeTimer = 30;
+            subItem.objectMode = 62;
+            subItem.SetAnimation(AnimationId.i1C_Typhoon);
+        }
+
+        /// <summary>
+        /// Target 68 to 100 away: he readies the sword attack of mode 9.
+        /// </summary>
+        private void loc_1B8EA(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            enemy.mode = 9;
+            enemy.modeTimer = EnemyController.GetRandomValue_1(ref frameInfo.EditableGameState, enemy.MinTimerMode_6_FC, enemy.MinTimerMode_6_FC);
+        }
+
+        /// <summary>
+        /// Copies this ninja into a free enemy slot as one of the evade shadows (mode 54), keeping its
+        /// spawn position in otherwise unused counters.
+        /// </summary>
+        private void NinjaShadow_1B9D8(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, int shadowEnemyIndex)
+        {
+            int shadowObjectIndex = shadowEnemyIndex + 1;
+            EnemyModel enemyCopy = enemy;
+            frameInfo.EditableGameState.ActOnEnemy(shadowEnemyIndex, (ref GameModel game, ref EnemyModel enemy) =>
+            {
+                enemy = enemyCopy;
+                ref CharacterModel shadowCharacterModel = ref enemy.characterModel;
+                ref ItemModel shadowItemModel = ref shadowCharacterModel.itemModel;
+                ref SubItemModel shadowSubItem = ref shadowItemModel.subItemModel;
+                shadowSubItem.objectIndex = shadowObjectIndex;
+                shadowSubItem.objectMode = 54;
+                shadowSubItem.SetAnimation(AnimationId.i4A_LandingOnHead);
+                enemy.enemyStatus.SetFlag(EnemyStatus.b0_IsExecutingAnEnemyMove, true);
+                shadowItemModel.invincibilityTimer -= 2;
+                shadowItemModel.killCount = shadowCharacterModel.runTimer = shadowItemModel.position.x;
+                shadowCharacterModel.continues = shadowCharacterModel.comboCount = shadowItemModel.position.y;
+            });
+        }
+
+}
 }

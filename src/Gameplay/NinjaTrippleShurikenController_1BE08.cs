@@ -2,6 +2,29 @@ namespace Sor2NewEra.Gameplay
 {
     public partial class NinjaTrippleShurikenController_1BE08 : IEnemyMoveController
     {
+        /// <summary>
+        /// Three shurikens leave together at animation frame 20, straight, rising and falling; the
+        /// ninja stands again when the animation ends.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            if (controller.CheckBeingHit(frameInfo, ref enemy.characterModel))
+            {
+                return;
+            }
+            if (TryToReturnToStanding_1BE3C(ref enemy))
+            {
+                return;
+            }
+            if (enemy.characterModel.itemModel.subItemModel.currentAnimationFrameProgress != 20)
+            {
+                return;
+            }
+            // Velocities are given for facing left; SpawnShuriken_1BEF8 mirrors them.
+            SpawnShuriken_1BEF8(frameInfo, ref enemy, controller, new IntVector2Model(-0x40000, 0));
+            SpawnShuriken_1BEF8(frameInfo, ref enemy, controller, new IntVector2Model(-0x40000, -0x10000));
+            SpawnShuriken_1BEF8(frameInfo, ref enemy, controller, new IntVector2Model(-0x40000, 0x10000));
+        }
         bool TryToReturnToStanding_1BE3C(ref EnemyModel enemy)
         {
             // Returns whether the animation ended, so callers know the standing reset has already

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using Sor2NewEra.Gameplay.SubItems;
 using UnityEngine;
 
 namespace Sor2NewEra.Gameplay
@@ -87,10 +86,54 @@ namespace Sor2NewEra.Gameplay
         {
             Update(frameInfo, ref enemy, controller);
         }
+
+        /// <summary>
+        /// Starts the drop: the hidden enemy, still 256 px up, faces the nearest player, shows
+        /// itself and hands over to the fall-from-sky mode (40), falling from rest.
+        /// </summary>
+        public static void Update(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref var game = ref frameInfo.EditableGameState;
+            ref var item = ref enemy.characterModel.itemModel;
+            ref var subItem = ref item.subItemModel;
+
+            EnemyController.CheckDistanceData data = default;
+            controller.CheckDistanceToPlayers(ref game, ref enemy, ref data, false);
+            subItem.IsFacingRight = data.isTargetToTheRight_d1_0;
+
+            enemy.enemyStatus.SetFlag(EnemyStatus.b0_IsExecutingAnEnemyMove, false);
+            subItem.ignoreRendering = false;
+            subItem.SetAnimation(AnimationId.i1E_FallingFromSky);
+            subItem.objectMode = 40;
+            item.velocity = IntVector2Model.zero;
+        }
     }
 
     public partial class ParticleFallFromSkyController_1E5C4 : IEnemyMoveController
     {
+        /// <summary>
+        /// Falls straight down with 0x4000 (0.25 px) gravity per frame; the landing raises dust
+        /// and returns the enemy to standing.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref var item = ref enemy.characterModel.itemModel;
+            ref var subItem = ref item.subItemModel;
+
+            item.velocity3.y += item.velocity.y;
+            item.velocity.y += 0x4000;
+            if (item.velocity3.y < 0)
+            {
+                return;
+            }
+
+            item.velocity3.y = 0;
+            item.velocity = IntVector2Model.zero;
+            int enemyId = subItem.objectIndex;
+            frameInfo.Schedule(() => new GroundDustEffect(enemyId), 0);
+            frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE2", AudioEffect.Channel.sfx, true), 0);
+            ParticleController_1E540.loc_1E034(ref enemy);
+        }
     }
 
     public class ParticleForwardSpikeController_1E08A : IEnemyMoveController

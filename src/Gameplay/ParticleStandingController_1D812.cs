@@ -569,6 +569,76 @@ public partial class ParticleStandingController_1D812 : IEnemyMoveController
             subItem.SetAnimation(52);
         }
 
+        // Close range (under 86): the up spike covers a target right at the body, the round spike
+        // one a little further out. The throw waits a random delay before the spikes come out.
+        void loc_1DB8A(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref GameModel game = ref frameInfo.EditableGameState;
+
+            enemy.mode = data.distance_d2_d3.x < 40 ? 0xC : 0xD;
+            enemy.modeTimer = EnemyController.GetRandomValue_1(ref game, enemy.MinTimerMode_6_FC, enemy.RandomTimerMode_6_FD);
+        }
+
+        // Middle range (86 to 119): the forward spike reaches about 80 px in front of the body.
+        void loc_1DBDA(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref GameModel game = ref frameInfo.EditableGameState;
+
+            enemy.mode = 0xB;
+            enemy.modeTimer = EnemyController.GetRandomValue_1(ref game, enemy.MinTimerMode_6_FC, enemy.RandomTimerMode_6_FD);
+        }
+
+        // Too far for any attack: a random movement mode is picked from the AI table.
+        void loc_1DB56(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            controller.SetRandomEnemyMode(ref frameInfo.EditableGameState, ref enemy);
+        }
+
+        // Hop timing: the hop frame is counted in modeSpecificTimer, from which the height follows
+        // a parabola with 0x4000 (0.25 px) gravity: 2 px start speed gives a 16-frame hop, 3 px a
+        // 24-frame one.
+        void InitSmallHop_1DD14(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            enemy.mode = 9;
+            enemy.characterModel.itemModel.modeSpecificTimer = 0;
+            enemy.characterModel.itemModel.subItemModel.SetAnimation(AnimationId.i2_Walk);
+        }
+
+        void InitBigHop_1DD40(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            enemy.mode = 10;
+            enemy.characterModel.itemModel.modeSpecificTimer = 0;
+            enemy.characterModel.itemModel.subItemModel.SetAnimation(AnimationId.i4_Jump);
+        }
+
+        void SmallHop_1DA08_9(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            Hop_1DA14(frameInfo, ref enemy, controller, 2 << 16);
+        }
+
+        void BigHop_1DA58_A(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            Hop_1DA14(frameInfo, ref enemy, controller, 3 << 16);
+        }
+
+        // The body moves with the hop velocity set by UpdateMovement_1DC8C until it is back on the
+        // floor; the hop then goes on in the same direction (mode 1) until the mode timer runs out.
+        void Hop_1DA14(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, int hopSpeed)
+        {
+            ref ItemModel item = ref enemy.characterModel.itemModel;
+
+            item.velocity2 = item.velocity;
+            int t = ++item.modeSpecificTimer;
+            item.velocity3.y = ((0x4000 * t * t) >> 1) - hopSpeed * t;
+            if (item.velocity3.y < 0)
+                return;
+
+            item.velocity3.y = 0;
+            item.velocity = IntVector2Model.zero;
+            enemy.mode = 1;
+            SubtractTimerAndCheckArea_1D888(frameInfo, ref enemy, controller);
+        }
+
 
 
     }

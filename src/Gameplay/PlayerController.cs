@@ -259,6 +259,76 @@ namespace Sor2NewEra.Gameplay
         }
 
         /// <summary>
+        /// Runs the input buffers before the moves read the input: special and attack spam, jump
+        /// spam, the hold-B charge and the double tap that arms running.
+        /// </summary>
+        public void ProcessSpecialInputHoldingAndRunning(IUpdateFrameControllableInfo frameInfo, ref PlayerModel player)
+        {
+            ProcessInputSpecialButtonSpam(ref player);
+            ProcessInputAttackButtonSpam(ref player);
+            ProcessInputJumpButtonSpam(ref player);
+            ProcessInputHoldBButton(frameInfo, ref player);
+            ProcessInputDoubleTap(ref player);
+        }
+
+        /// <summary>
+        /// A with more than 8 health starts a special: with a side held (or, when inputIsReversed,
+        /// a side pressed after A) the offensive one facing that side, otherwise the defensive
+        /// one, which makes the fighter invulnerable. requireFreshPress ignores an A kept only by
+        /// the special spam buffer.
+        /// </summary>
+        internal bool CheckSpecialMoves(IUpdateFrameControllableInfo frameInfo, ref PlayerModel player, ref ItemModel item, ref SubItemModel subItem,
+                                        bool requireFreshPress = false, bool inputIsReversed = false)
+        {
+            ref CharacterModel character = ref player.characterModel;
+            if (!player.inputState.HasFlag(InputButtons.A) || (requireFreshPress && player.specialSpamTimer != 20) || character.health <= 8)
+            {
+                return false;
+            }
+
+            InputButtons sides = InputButtons.HoldLeft | InputButtons.HoldRight;
+            if (inputIsReversed)
+            {
+                sides |= InputButtons.Left | InputButtons.Right;
+            }
+            InputButtons heldSides = player.inputState & sides;
+            ResetVariablesForSpecial(frameInfo, ref player, ref item, ref subItem);
+            StandingMoveController.TryClearPauseTimerFix(ref item);
+            character.comboResetTimer = 0;
+            if (heldSides == 0)
+            {
+                subItem.SetAnimation(AnimationId.i46_DefSpecial);
+                subItem.objectMode = 36;
+                item.velocity.y = -196608;
+                item.status1.SetFlag(ObjectStatus1.b7_Vulnerable, false);
+                character.isHittingSomeone = false;
+                return true;
+            }
+
+            subItem.IsFacingRight = (heldSides & (InputButtons.HoldRight | InputButtons.Right)) != 0;
+            subItem.SetAnimation(AnimationId.i4A_OffSpecial);
+            subItem.objectMode = 40;
+            // Same upward speeds as the offensive special started from a grab.
+            item.velocity.y = subItem.CodeId switch
+            {
+                1 => -262144,
+                3 => -524288,
+                _ => 0,
+            };
+            return true;
+        }
+
+        /// <summary>
+        /// The fighters' hit check; it hands on to the shared CheckHittingEntities and returns
+        /// whether someone was hit this frame.
+        /// </summary>
+        internal bool CheckHittingEntities_4FB2(IUpdateFrameControllableInfo frameInfo, ref CharacterModel character,
+                                                bool holdCannotHitIfGrabbed = true, bool checkGrabs = true, bool checkDoubleGrabs = true)
+        {
+            return CheckHittingEntities(frameInfo, ref character, holdCannotHitIfGrabbed, checkGrabs, checkDoubleGrabs);
+        }
+
+        /// <summary>
         /// Move controllers are indexed by CodeId, then by objectMode / 2. Index 0 and out-of-range
         /// modes run no move and only log a warning.
         /// </summary>

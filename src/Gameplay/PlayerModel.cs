@@ -13,6 +13,7 @@ namespace Sor2NewEra.Gameplay
         public bool SpecialAttackReady => specialSpamTimer > 0;
         public bool IsActive => characterModel.IsActive;
         public bool IsAlive => IsActive && characterModel.lives >= 0;
+        public int objectIndex => characterModel.itemModel.subItemModel.objectIndex;
 
         public CharacterModel characterModel;
         public InputButtons independentInputState;

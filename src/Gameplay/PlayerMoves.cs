@@ -32,12 +32,56 @@ public class AlternativeGrabAttackMoveController : IPlayerMoveController
 		}
 		else
 		{
-			controller.CheckHittingEntities_4FB2(frameInfo, ref characterModel, holdCannotHitIfGrabbed: true, checkGrabs: true, checkDoubleGrabs: true);
+			controller.CheckHittingEntities_4FB2(frameInfo, ref characterModel, true, true, true);
 		}
 	}
 }
 public class AttackComboMoveController : IPlayerMoveController
 {
+	/// <summary>
+	/// Punches, back attack and charged attack. A hit that connects lets the combo advance when
+	/// the move ends; the back attack's hop lands on the MoveEnded flag.
+	/// </summary>
+	public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref PlayerModel player, PlayerController controller)
+	{
+		ref CharacterModel characterModel = ref player.characterModel;
+		ref ItemModel itemModel = ref characterModel.itemModel;
+		ref SubItemModel subItemModel = ref itemModel.subItemModel;
+		if (controller.CheckBeingHit(frameInfo, ref characterModel))
+		{
+			return;
+		}
+		if (itemModel.hitPauseTimer != 0)
+		{
+			itemModel.hitPauseTimer--;
+			return;
+		}
+		if (subItemModel.IsAnimationOver())
+		{
+			ReturnToStanding(frameInfo, ref player, ref itemModel, ref subItemModel, controller);
+			return;
+		}
+		controller.CheckHittingEntities_4FB2(frameInfo, ref characterModel, true, true, true);
+		if (itemModel.status1.HasFlag(ObjectStatus1.b1_IsHittingSomeone))
+		{
+			characterModel.canAdvanceComboCount = true;
+		}
+		// Only the back attack (animation 38 once halved) hops; it falls back with the usual 16384
+		// gravity step and stays on the ground once landed.
+		if (subItemModel.nextAnimationId >> 1 != 38 || itemModel.status5.HasFlag(ObjectStatus5.b2_MoveEnded))
+		{
+			return;
+		}
+		itemModel.velocity3.y += itemModel.velocity.y;
+		itemModel.velocity.y += 16384;
+		if (itemModel.velocity.y >= 0 && itemModel.velocity3.y >= 0)
+		{
+			FlagUtilities.SetFlag(ref itemModel.status5, ObjectStatus5.b2_MoveEnded, status: true);
+			itemModel.velocity.y = 0;
+			itemModel.velocity3.y = 0;
+		}
+	}
+
 	private void ReturnToStanding(IUpdateFrameControllableInfo frameInfo, ref PlayerModel player, ref ItemModel item, ref SubItemModel subItem, CharacterController controller)
 	{
 		ref CharacterModel characterModel = ref player.characterModel;
@@ -61,6 +105,39 @@ public class AttackComboMoveController : IPlayerMoveController
 }
 public class AxelBlitzMoveController : IPlayerMoveController
 {
+	/// <summary>
+	/// Flies forward and up with the speeds set by InitializeBlitz, hitting on the way; the
+	/// fighter is invulnerable until the animation ends.
+	/// </summary>
+	public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref PlayerModel player, PlayerController controller)
+	{
+		ref CharacterModel characterModel = ref player.characterModel;
+		ref ItemModel itemModel = ref characterModel.itemModel;
+		ref SubItemModel subItemModel = ref itemModel.subItemModel;
+		if (itemModel.hitPauseTimer != 0)
+		{
+			itemModel.hitPauseTimer--;
+			return;
+		}
+		if (subItemModel.IsAnimationOver())
+		{
+			FlagUtilities.SetFlag(ref itemModel.status1, ObjectStatus1.b7_Vulnerable, status: true);
+			ReturnToStanding(frameInfo, ref player, ref itemModel, ref subItemModel, controller);
+			return;
+		}
+		controller.CheckHittingEntities_4FB2(frameInfo, ref characterModel, true, true, true);
+		itemModel.velocity2.x += subItemModel.IsFacingRight ? itemModel.velocity.x : -itemModel.velocity.x;
+		itemModel.velocity3.y += itemModel.velocity.y;
+		itemModel.velocity.y += 16384;
+		// Once back on the ground the fighter stops and waits for the animation to end.
+		if (itemModel.velocity.y >= 0 && itemModel.velocity3.y >= 0)
+		{
+			itemModel.velocity.x = 0;
+			itemModel.velocity.y = 0;
+			itemModel.velocity3.y = 0;
+		}
+	}
+
 	private void ReturnToStanding(IUpdateFrameControllableInfo frameInfo, ref PlayerModel player, ref ItemModel item, ref SubItemModel subItem, CharacterController controller)
 	{
 		ref CharacterModel characterModel = ref player.characterModel;
@@ -84,7 +161,7 @@ public class AxelDefSpecialMoveController : IPlayerMoveController
 		}
 		else if (!subItemModel.IsAnimationOver())
 		{
-			controller.CheckHittingEntities_4FB2(frameInfo, ref characterModel, holdCannotHitIfGrabbed: true, checkGrabs: true, checkDoubleGrabs: true);
+			controller.CheckHittingEntities_4FB2(frameInfo, ref characterModel, true, true, true);
 			if (itemModel.status1.HasFlag(ObjectStatus1.b1_IsHittingSomeone))
 			{
 				characterModel.isHittingSomeone = true;
@@ -115,6 +192,47 @@ public class AxelDefSpecialMoveController : IPlayerMoveController
 }
 public class AxelOffSpecialMoveController : IPlayerMoveController
 {
+	/// <summary>
+	/// Rises with the upward speed given when the special started, hitting and drifting forward
+	/// until it lands; the landing sets MoveEnded and the move ends with its animation.
+	/// </summary>
+	public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref PlayerModel player, PlayerController controller)
+	{
+		ref CharacterModel characterModel = ref player.characterModel;
+		ref ItemModel itemModel = ref characterModel.itemModel;
+		ref SubItemModel subItemModel = ref itemModel.subItemModel;
+		if (controller.CheckBeingHit(frameInfo, ref characterModel))
+		{
+			return;
+		}
+		if (itemModel.hitPauseTimer != 0)
+		{
+			itemModel.hitPauseTimer--;
+			return;
+		}
+		if (subItemModel.IsAnimationOver())
+		{
+			ReturnToStanding(frameInfo, ref player, ref itemModel, ref subItemModel, controller);
+			return;
+		}
+		if (itemModel.status5.HasFlag(ObjectStatus5.b2_MoveEnded))
+		{
+			return;
+		}
+		controller.CheckHittingEntities_4FB2(frameInfo, ref characterModel, true, true, true);
+		itemModel.velocity3.y += itemModel.velocity.y;
+		itemModel.velocity.y += 16384;
+		if (itemModel.velocity.y >= 0 && itemModel.velocity3.y >= 0)
+		{
+			FlagUtilities.SetFlag(ref itemModel.status5, ObjectStatus5.b2_MoveEnded, status: true);
+			int entityId = subItemModel.objectIndex;
+			frameInfo.Schedule(() => new AudioEffect(entityId, ContentPacks.OriginalPackHash, "SE2", AudioEffect.Channel.sfx));
+			itemModel.velocity3.y = 0;
+			return;
+		}
+		itemModel.velocity2.x += (subItemModel.IsFacingRight ? 1 : (-1)) << 16;
+	}
+
 	private void ReturnToStanding(IUpdateFrameControllableInfo frameInfo, ref PlayerModel player, ref ItemModel item, ref SubItemModel subItem, CharacterController controller)
 	{
 		ref CharacterModel characterModel = ref player.characterModel;
@@ -363,4 +481,30 @@ public class BeingThrownMoveController : IPlayerMoveController
 }
 public class BeingHitMoveController : IPlayerMoveController
 {
+	/// <summary>
+	/// Hit stun: a new hit restarts it, and when the hit animation ends the fighter goes back to
+	/// the grabbed pose if still held, otherwise to standing.
+	/// </summary>
+	public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref PlayerModel player, PlayerController controller)
+	{
+		ref CharacterModel characterModel = ref player.characterModel;
+		ref ItemModel itemModel = ref characterModel.itemModel;
+		ref SubItemModel subItemModel = ref itemModel.subItemModel;
+		if (controller.CheckBeingHit(frameInfo, ref characterModel))
+		{
+			return;
+		}
+		if (itemModel.hitPauseTimer != 0)
+		{
+			itemModel.hitPauseTimer--;
+			return;
+		}
+		if (!subItemModel.IsAnimationOver() || controller.CheckGrab(frameInfo, ref characterModel))
+		{
+			return;
+		}
+		subItemModel.SetAnimation(AnimationId.i0_Standing);
+		subItemModel.objectMode = 2;
+		characterModel.comboCount = 0;
+	}
 }

@@ -1,4 +1,3 @@
-using Sor2NewEra.Gameplay.Items;
 
 using static Sor2NewEra.Gameplay.BoundingBox;
 

@@ -167,7 +167,7 @@ namespace Sor2NewEra.Gameplay
             {
                 gameObject.SetActive(false);
                 mainMenuObject.SetActive(true);
-            }, fadingPerSec: 1.75f);
+            }, fadeTimeMultiplier: 1.75f);
         }
     }
 }

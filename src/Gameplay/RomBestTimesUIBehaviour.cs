@@ -64,8 +64,8 @@ namespace Sor2NewEra.Gameplay
 
             options = new MenuOption[] {
                 new("REPLAY LAST RUN", OnLastRunReplaySelected),
-                new MenuStringOption("GAME MODE   ", RomOptionsUIBehaviour.GetAvailableGameModes(), OnReplaySelected, OnGameModeChanged, (int)GameSessionConfiguration.gameMode),
-                new MenuStringOption("DIFFICULTY  ", RomGuide.GetDifficultiesTextDependingOnPlayerPrefs(), OnReplaySelected, OnFolderChange, savedDifficulty),
+                new MenuStringOption("GAME MODE   ", RomOptionsUIBehaviour.GetAvailableGameModes(false, false), OnReplaySelected, OnGameModeChanged, (int)GameSessionConfiguration.gameMode),
+                new MenuStringOption("DIFFICULTY  ", RomGuide.GetDifficultiesTextDependingOnPlayerPrefs(GameSessionConfiguration.gameMode != GameMode.Classic), OnReplaySelected, OnFolderChange, savedDifficulty),
                 new MenuStringOption("CATEGORY    ", null, OnReplaySelected, OnCategoryChanged),
                 new MenuOption("REPLAY", OnReplaySelected),
                 new MenuOption("BACK", OnBackSelected),
@@ -135,7 +135,7 @@ namespace Sor2NewEra.Gameplay
 
             try
             {
-                splits = SpeedrunService.ReadSplits(file);
+                splits = SpeedrunService.ReadSplits(file, false);
             }
             catch (Exception e)
             {
@@ -157,7 +157,7 @@ namespace Sor2NewEra.Gameplay
 
             try
             {
-                splits = SpeedrunService.ReadSplits(goldFilePath);
+                splits = SpeedrunService.ReadSplits(goldFilePath, false);
             }
             catch (Exception e)
             {

@@ -221,11 +221,6 @@ namespace Sor2NewEra.Gameplay
         {
             GlobalInput.Instance.BindUI(this);
 
-            GlobalInput.Instance.Bind(0, this);
-            GlobalInput.Instance.Bind(1, this);
-            GlobalInput.Instance.Bind(2, this);
-            GlobalInput.Instance.Bind(3, this);
-
             GlobalInput.IsActive = true;
 
             Reload();

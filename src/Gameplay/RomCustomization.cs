@@ -22,6 +22,11 @@ namespace Sor2NewEra.Gameplay
         Player2 = 5,
         Player3 = 6,
         Player4 = 7,
+
+        // Other names for the lines above
+        BlackColor = Black,
+        CompilationPalette1 = Background1, // the scene's first palette; its second goes to the next line
+        HighPriorityPalette = Enemy1, // the one line a background plane gets no tilemap for
     };
 
     public enum SceneScreenShakeType

@@ -51,6 +51,7 @@ namespace Sor2NewEra.Gameplay
         /// The low byte holds one bit per button. The high byte holds the Hold variant of each
         /// button, which is the same bit shifted left by 8, for example B 0x10 and HoldB 0x1000.
         /// </summary>
+        None = 0x0,
         Up = 0x1,
         Down = 0x2,
         Left = 0x4,
@@ -75,6 +76,7 @@ namespace Sor2NewEra.Gameplay
         /// <summary>
         /// Same bit order as the low byte of InputButtons, so HoldB 0x10 matches B 0x10.
         /// </summary>
+        None = 0x0,
         HoldUp = 0x1,
         HoldDown = 0x2,
         HoldLeft = 0x4,
@@ -95,7 +97,8 @@ namespace Sor2NewEra.Gameplay
         b3_IsAttacking = 0x8,
         b2_IsBeingHit = 0x4,
         b1_IsHittingSomeone = 0x2,
-        b0_WasHitFromRight = 0x1
+        b0_WasHitFromRight = 0x1,
+        None = 0x0
     }
 
     [Flags]

@@ -70,10 +70,6 @@ namespace Sor2NewEra.Gameplay
         protected void OnEnableSetup()
         {
             Menu.GlobalInput.Instance.BindUI(this);
-            Menu.GlobalInput.Instance.Bind(InputChannel.UP, this);
-            Menu.GlobalInput.Instance.Bind(InputChannel.DOWN, this);
-            Menu.GlobalInput.Instance.Bind(InputChannel.LEFT, this);
-            Menu.GlobalInput.Instance.Bind(InputChannel.RIGHT, this);
             Menu.GlobalInput.IsActive = true;
 
             // Reset to fully covered first, so the fade-in always starts from black even if a
@@ -315,7 +311,7 @@ namespace Sor2NewEra.Gameplay
 
             FadeCanvasLocator.Canvas.FadeOut(
                 onFadeOutAction,
-                fadingPerSec: 1.75f
+                fadeTimeMultiplier: 1.75f
             );
         }
 

@@ -117,15 +117,15 @@ namespace Sor2NewEra.Gameplay
         private int GetOptionFromVisualEnhancements()
         {
             // Checked from the highest threshold down, so the richest level that applies wins.
-            if (GameSessionConfiguration.visualEnhancements >= GameSessionConfiguration.VisualEnhancements.FluidBlinks)
+            if (GameSessionConfiguration.visualEnhancements >= (GameSessionConfiguration.VisualEnhancements.ChargeBlink | GameSessionConfiguration.VisualEnhancements.RecoveryBlink | GameSessionConfiguration.VisualEnhancements.ColoredIcons))
             {
                 return 3; // Enable blinks and icons
             }
-            else if (GameSessionConfiguration.visualEnhancements >= GameSessionConfiguration.VisualEnhancements.Blinks)
+            else if (GameSessionConfiguration.visualEnhancements >= (GameSessionConfiguration.VisualEnhancements.ChargeBlink | GameSessionConfiguration.VisualEnhancements.RecoveryBlink))
             {
                 return 2; // Enable charge/recovery blinks only
             }
-            else if (GameSessionConfiguration.visualEnhancements >= GameSessionConfiguration.VisualEnhancements.Charges)
+            else if (GameSessionConfiguration.visualEnhancements >= GameSessionConfiguration.VisualEnhancements.ChargeBlink)
             {
                 return 1; // Enable charge blink only
             }
@@ -462,7 +462,7 @@ namespace Sor2NewEra.Gameplay
         private void OnScanlinesChanged(int optionId, bool _)
         {
             GameSessionConfiguration.scanlines = ((float)optionId) * 0.25f;
-            Sor2NewEra.Menu.Scanlines.UpdateScanlines();
+            Sor2NewEra.Gameplay.Scanlines.UpdateScanlines();
         }
 
         private void OnScreenOptionChanged(int optionId, bool _)

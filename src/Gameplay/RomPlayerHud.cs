@@ -38,6 +38,13 @@ namespace Sor2NewEra.Gameplay {
         private Coroutine gameOverCoroutine;
         public HudContinueEffect.ContinueState gameOverState;
 
+        internal static class GameOverState {
+            /// <summary>
+            /// No prompt of this HUD is shown or blinking.
+            /// </summary>
+            public const HudContinueEffect.ContinueState Inactive = HudContinueEffect.ContinueState.SelectionComplete;
+        }
+
         /// <summary>
         /// ClearOtherHealthbar sets this flag and DrawOtherName resets it. While it is set,
         /// DrawOtherHealth, DrawOtherLives and the interpolation of the other bar do nothing.
@@ -293,8 +300,8 @@ namespace Sor2NewEra.Gameplay {
             int gameOverPosition = isGameOver ? yOffset : 3;
             int continuePosition = isGameOver ? 3 : yOffset;
 
-            uiMap.DrawText(basePosition.x + 2, basePosition.y + gameOverPosition, " >", clear: true);
-            uiMap.DrawText(basePosition.x + 2, basePosition.y + continuePosition, "  ", clear: true);
+            uiMap.DrawText(basePosition.x + 2, basePosition.y + gameOverPosition, " >");
+            uiMap.DrawText(basePosition.x + 2, basePosition.y + continuePosition, "  ");
 
             gameOverState = HudContinueEffect.ContinueState.SelectContinue;
         }

@@ -1,4 +1,3 @@
-using Sor2NewEra.Audio;
 using Sor2NewEra.Realm;
 using UnityEngine;
 

@@ -13,7 +13,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.Controls;
-using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
@@ -448,12 +447,12 @@ namespace Sor2NewEra.Gameplay
                 // The difficulty value is halved to index the description table.
                 string difficultyText = " - " + RomGuide.DifficultiesText[GameSessionConfiguration.difficulty / 2];
                 string emulateClassicText;
-                if (GameSessionConfiguration.gameMode == GameMode.Traditional) {
+                if (GameSessionConfiguration.gameMode == GameMode.Classic) {
                     emulateClassicText = GameSessionConfiguration.EmulateClassicLag ? " - with Lag" : "";
                 } else {
                     emulateClassicText = GameSessionConfiguration.UseSmoothControls ? "" : " - Classic";
                 }
-                string friendlyFireText = GameSessionConfiguration.gameMode == GameMode.Traditional || GameSessionConfiguration.hasFriendlyDamage ? " - F. Fire" : "";
+                string friendlyFireText = GameSessionConfiguration.gameMode == GameMode.Classic || GameSessionConfiguration.hasFriendlyDamage ? " - F. Fire" : "";
                 gameModeText = gameModeText + difficultyText + friendlyFireText + emulateClassicText;
                 // Centres the text on a 40-cell row.
                 int offsetX = 20 - gameModeText.Length / 2;

@@ -16,6 +16,9 @@ namespace Sor2NewEra.Gameplay
         public void Awake()
         {
             Setup(transform, (ContentPacks.Original.hudProvider as RomHudProvider).hudTexture);
+            // Once the screen has faded in, any button goes on to the main menu.
+            FadeCanvasLocator.Canvas.FadeIn(() => new Menu.SkippableUI(() =>
+                FadeCanvasLocator.Canvas.FadeOut(() => UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu"), 2)));
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using Sor2NewEra.RomExtract;
-using Sor2NewEra.Audio;
 using Sor2NewEra.Music;
 using UnityEngine;
 
@@ -31,7 +30,7 @@ namespace Sor2NewEra.Gameplay
         public string                alternativePalette;
         
 
-        public bool HasExitCode => SceneExitCodeId != SceneExitController.SceneExitType.Nothing;
+        public bool HasExitCode => SceneExitCodeId != SceneExitController.SceneExitType.None;
 
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace Sor2NewEra.Gameplay
                     heldItems[index] = -1;
                 }
                 return true;
-            }, ignoreInactive: true);
+            }, includeInactive: true);
             return heldItems;
         }
 
@@ -74,7 +74,7 @@ namespace Sor2NewEra.Gameplay
             {
                 enemy = default;
                 return true;
-            }, ignoreInactive: true);
+            }, includeInactive: true);
 
             int[] heldItems = null;
             // Weapons carry over only with improvements enabled and never into the first scene of
@@ -100,13 +100,13 @@ namespace Sor2NewEra.Gameplay
                 }
 
                 return true;
-            }, ignoreInactive: true);
+            }, includeInactive: true);
 
             gameState.subItems.Iterate((ref SubItemModel subItem) =>
             {
                 subItem = default;
                 return true;
-            }, ignoreInactive: true);
+            }, includeInactive: true);
             // Indexes are rebuilt after the wholesale clearing so slot bookkeeping matches the
             // emptied arrays.
             gameState.InitializeIndexes();

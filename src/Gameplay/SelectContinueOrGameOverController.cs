@@ -30,7 +30,7 @@ namespace Sor2NewEra.Gameplay
                     character.continues = -1;
                 }
 
-                HudContinueEffect.ContinueState selectState = (player.isSelectingGameOver == true) ? HudContinueEffect.ContinueState.ConfirmGameOver : HudContinueEffect.ContinueState.ConfirmContinue;
+                HudContinueEffect.ContinueState selectState = (player.isSelectingGameOver == true) ? HudContinueEffect.ContinueState.GameOver : HudContinueEffect.ContinueState.SelectPlayer;
                 frameInfo.Schedule(() => { return new HudContinueEffect(selectState, playerNumber, characterId, continuesLeft); });
                 // Reset so the next time the menu opens it starts on "continue".
                 player.isSelectingGameOver = false;

@@ -56,5 +56,14 @@ namespace Sor2NewEra.Gameplay
             int enemyId = subItem.objectIndex;
             frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "29", AudioEffect.Channel.voice, false), 0);
         }
+
+        /// <summary>
+        /// Shared exit of the grab states (1FDCE): both grab flags are dropped and Shiva stands,
+        /// vulnerable again.
+        /// </summary>
+        public static void ReturnToIddle_1FDCE(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ShivaFrontGrabController_1FCBC.ReturnToStanding_1FDCE(ref enemy);
+        }
     }
 }

@@ -1,6 +1,5 @@
 namespace Sor2NewEra.Gameplay
 {
-  using Items;
 
   /// <summary>
   /// Shiva's UpdateMove_0175 for ModeId_0 (Standing).
@@ -423,6 +422,126 @@ namespace Sor2NewEra.Gameplay
       enemy.modeTimer = 0;
       item.objectMode = 48;
       item.SetAnimation(AnimationId.i1A_Dash);
+    }
+
+    /// <summary>
+    /// Re-plans once a mode runs out or the target comes close: with nobody to fight Shiva
+    /// wanders, a target within grab reach is grabbed (Throw_1FBFE), anything else is handled by
+    /// the distance bands of CheckGroundPosition_1FA6E.
+    /// </summary>
+    private void CheckArea_1FA44(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+    {
+      ref GameModel game = ref frameInfo.EditableGameState;
+      enemy.characterModel.itemModel.subItemModel.SetAnimation(AnimationId.i0_Standing);
+
+      EnemyController.CheckDistanceData data = new EnemyController.CheckDistanceData();
+      if (!controller.CheckDistanceToPlayers(ref game, ref enemy, ref data, true))
+      {
+        controller.SetEnemyMode_1(ref game, ref enemy);
+        return;
+      }
+
+      if (data.distance_d2_d3.y <= 7 && data.distance_d2_d3.x < 24)
+      {
+        Throw_1FBFE(frameInfo, ref enemy, controller, ref data);
+        return;
+      }
+
+      CheckGroundPosition_1FA6E(frameInfo, ref enemy, controller, ref data);
+    }
+
+    // Walks straight at the target (mode 8) at the chase speed for the chase time.
+    private void EnemyMode_8_Walk_1FACE(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+    {
+      ref GameModel game = ref frameInfo.EditableGameState;
+      enemy.mode = 8;
+      enemy.movementSpeed = EnemyController.GetRandomValue_1(ref game, enemy.MinSpeedMode_2_ED, enemy.RandomSpeedMode_2_EE);
+      enemy.movingDinrection = (int)controller.GetDirectionTowardsTarget(ref game, ref enemy, ref data);
+      enemy.modeTimer = enemy.TimerMode_2_EC;
+    }
+
+    // Starts the punch chain (modes 9 to 12) after the usual random attack delay.
+    private void Punch_1FB02(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+    {
+      enemy.mode = 9;
+      enemy.modeTimer = EnemyController.GetRandomValue_1(ref frameInfo.EditableGameState, enemy.MinTimerMode_6_FC, enemy.RandomTimerMode_6_FD);
+    }
+
+    /// <summary>
+    /// Jumps at a target 68 to 129 away (mode 46, jump animation 4): the horizontal speed is
+    /// chosen so the 40-frame arc (-5 px start, 0x4000 gravity) lands about 40 px in front of it,
+    /// and the jump controller turns the jump into a jump attack once in reach.
+    /// </summary>
+    private void Jump_1FBD2(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+    {
+      ref ItemModel item = ref enemy.characterModel.itemModel;
+      ref SubItemModel subItem = ref item.subItemModel;
+
+      subItem.IsFacingRight = data.isTargetToTheRight_d1_0;
+      enemy.mode = 0;
+      enemy.modeTimer = 0;
+      item.velocity.x = ((data.distance_d2_d3.x - 40) << 16) / 40;
+      if (!subItem.IsFacingRight)
+        item.velocity.x = -item.velocity.x;
+      item.velocity.y = -(5 << 16);
+      item.velocity3.y = 0;
+      subItem.objectMode = 46;
+      subItem.SetAnimation(AnimationId.i4_Jump);
+
+      int enemyId = subItem.objectIndex;
+      frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE3", AudioEffect.Channel.sfx, false), 0);
+    }
+
+    // Third hit of the chain: the knock-out blow (mode 30 attack, animation 52), if the target is
+    // still in punch range; otherwise Shiva re-plans.
+    private void KnockOut_1F9D4_B(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+    {
+      ref GameModel game = ref frameInfo.EditableGameState;
+      ref SubItemModel item = ref enemy.characterModel.itemModel.subItemModel;
+
+      if (data.distance_d2_d3.y > 7 || data.distance_d2_d3.x >= 68)
+      {
+        CheckArea_1FA44(frameInfo, ref enemy, controller);
+        return;
+      }
+
+      if (enemy.modeTimer-- > 0)
+        return;
+
+      // From 11 this becomes 12 (DefSpecial).
+      enemy.mode++;
+      enemy.modeTimer = EnemyController.GetRandomValue_1(ref game, enemy.ShivaAI_C2, enemy.ShivaAI_C2);
+      item.objectMode = 30;
+      item.SetAnimation(52);
+
+      int enemyId = item.objectIndex;
+      frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE52", AudioEffect.Channel.sfxBgm, false), 0);
+    }
+
+    // Ends the chain with the invincible spinning special (mode 40) while the target is close,
+    // then Shiva is back to idle.
+    private void DefSpecial_1FA14_C(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+    {
+      ref ItemModel item = ref enemy.characterModel.itemModel;
+      ref SubItemModel subItem = ref item.subItemModel;
+
+      if (data.distance_d2_d3.y > 7 || data.distance_d2_d3.x >= 68)
+      {
+        CheckArea_1FA44(frameInfo, ref enemy, controller);
+        return;
+      }
+
+      if (enemy.modeTimer-- > 0)
+        return;
+
+      enemy.mode = 0;
+      enemy.modeTimer = 0;
+      item.invincibilityTimer = 25;
+      subItem.SetAnimation(AnimationId.i3E_DefSpecialByShiva);
+      subItem.objectMode = 40;
+
+      int enemyId = subItem.objectIndex;
+      frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "29", AudioEffect.Channel.voice, false), 0);
     }
   }
 }

@@ -1,6 +1,5 @@
 namespace Sor2NewEra.Gameplay
 {
-  using Items;
 
   /// <summary>
   /// Shiva's UpdateMove_0199 for ModeId_12 (Vault).

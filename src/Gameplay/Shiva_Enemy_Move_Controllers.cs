@@ -153,9 +153,52 @@ namespace Sor2NewEra.Gameplay
         {
             Update(frameInfo, ref enemy, controller);
         }
+        /// <summary>
+        /// Hit stun: a new hit or a grab takes over; once the hit animation ends Shiva goes on
+        /// into the grabbed pose if he is held, or back to standing.
+        /// </summary>
+        public static void Update(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref CharacterModel enemyCharacter = ref enemy.characterModel;
+            ref ItemModel enemyItem = ref enemyCharacter.itemModel;
+            ref SubItemModel enemySubItem = ref enemyItem.subItemModel;
+            if (controller.CheckHitsAndGrabs(frameInfo, ref enemyCharacter))
+            {
+                return;
+            }
+            if (!enemySubItem.IsAnimationOver())
+            {
+                return;
+            }
+            if (enemyItem.status1.HasFlag(ObjectStatus1.b4_IsBeingGrabbed))
+            {
+                enemySubItem.SetAnimation(AnimationId.iC_BeingFrontGrabbed);
+                enemySubItem.objectMode = 12;
+                return;
+            }
+            ShivaFinalCrashController_20672.ReturnToStanding_1FF20(ref enemy);
+        }
     }
     public class ShivaBlockController_20174 : IEnemyMoveController
     {
+        /// <summary>
+        /// Holds the guard set up by the standing controller for modeTimer (15) frames; a blocked
+        /// hit only restarts the guard animation. Then the guard drops and Shiva stands.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref ItemModel enemyItem = ref enemy.characterModel.itemModel;
+            if (controller.CheckHitsAndGrabs(frameInfo, ref enemy.characterModel))
+            {
+                return;
+            }
+            if (--enemy.modeTimer >= 0)
+            {
+                return;
+            }
+            FlagUtilities.SetFlag(ref enemyItem.status5, ObjectStatus5.b0_IsBlocking, false);
+            ShivaFinalCrashController_20672.ReturnToStanding_1FF20(ref enemy);
+        }
     }
     public class ShivaDashController_20442 : IEnemyMoveController
     {
@@ -208,6 +251,23 @@ namespace Sor2NewEra.Gameplay
     }
     public class ShivaFinalCrashController_20672 : IEnemyMoveController
     {
+        /// <summary>
+        /// The stomp that ends a dash: the slide brakes at 0.75 px per frame (set by the dash)
+        /// while the stomp hits whoever it meets, and Shiva stands once both have ended.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref CharacterModel enemyCharacter = ref enemy.characterModel;
+            if (controller.CheckHitsAndGrabs(frameInfo, ref enemyCharacter))
+            {
+                return;
+            }
+            controller.CheckHittingEntities_4FB2(frameInfo, ref enemyCharacter, true, false, false);
+            if (ShivaStopDashController_204D0.Brake_204D6(ref enemy) && enemyCharacter.itemModel.subItemModel.IsAnimationOver())
+            {
+                ReturnToStanding_1FF20(ref enemy);
+            }
+        }
         public static void ReturnToStanding_1FF20(ref EnemyModel enemy)
         {
             ref SubItemModel enemySubitem = ref enemy.characterModel.itemModel.subItemModel;
@@ -374,6 +434,29 @@ namespace Sor2NewEra.Gameplay
     }
     public class ShivaJumpAttackController_2063A : IEnemyMoveController
     {
+        /// <summary>
+        /// The jump kick or punch started from a jump: the arc goes on and the attack hits while
+        /// in the air; after the landing frames Shiva stands.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref CharacterModel enemyCharacter = ref enemy.characterModel;
+            ref ItemModel enemyItem = ref enemyCharacter.itemModel;
+            if (controller.CheckBeingHit(frameInfo, ref enemyCharacter))
+            {
+                return;
+            }
+            if (ShivaJumpController_2051E.HasLanded_20528(ref enemyItem))
+            {
+                if (enemyItem.subItemModel.IsAnimationOver())
+                {
+                    ShivaFinalCrashController_20672.ReturnToStanding_1FF20(ref enemy);
+                }
+                return;
+            }
+            CheckJumpKickOrJumpPunch_2058E(frameInfo, ref enemy, controller);
+            controller.CheckHittingEntities_4FB2(frameInfo, ref enemyCharacter, true, false, false);
+        }
         public static bool CheckJumpKickOrJumpPunch_2058E(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
         {
             ref GameModel game = ref frameInfo.EditableGameState;
@@ -422,9 +505,64 @@ namespace Sor2NewEra.Gameplay
     }
     public class ShivaJumpController_2051E : IEnemyMoveController
     {
+        /// <summary>
+        /// The plain jump set up by Jump_1FBD2: the arc runs until a jump attack starts or Shiva
+        /// lands; after the landing frames of the jump animation he stands.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref ItemModel enemyItem = ref enemy.characterModel.itemModel;
+            if (controller.CheckBeingHit(frameInfo, ref enemy.characterModel))
+            {
+                return;
+            }
+            if (HasLanded_20528(ref enemyItem))
+            {
+                if (enemyItem.subItemModel.IsAnimationOver())
+                {
+                    ShivaFinalCrashController_20672.ReturnToStanding_1FF20(ref enemy);
+                }
+                return;
+            }
+            ShivaJumpAttackController_2063A.CheckJumpKickOrJumpPunch_2058E(frameInfo, ref enemy, controller);
+        }
+
+        /// <summary>
+        /// The landing in CheckJumpKickOrJumpPunch_2058E zeroes the height and both speeds; a jump
+        /// still going always has a speed, so this tells the two apart.
+        /// </summary>
+        public static bool HasLanded_20528(ref ItemModel enemyItem)
+        {
+            return enemyItem.velocity3.y >= 0 && enemyItem.velocity.x == 0 && enemyItem.velocity.y == 0;
+        }
     }
     public class ShivaJumpEntranceController_1FE38 : IEnemyMoveController
     {
+        /// <summary>
+        /// Shiva's leap into the arena when Mr X sends him: the arc has 0x4000 gravity; on landing
+        /// he becomes vulnerable and takes the fight to the players.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref ItemModel enemyItem = ref enemy.characterModel.itemModel;
+            ref SubItemModel enemySubitem = ref enemyItem.subItemModel;
+            enemyItem.velocity2.x = enemyItem.velocity.x;
+            enemyItem.velocity3.y += enemyItem.velocity.y;
+            enemyItem.velocity.y += 0x4000;
+            if (enemyItem.velocity3.y < 0)
+            {
+                return;
+            }
+            enemyItem.velocity3.y = 0;
+            enemyItem.velocity2.x = 0;
+            enemyItem.velocity = IntVector2Model.zero;
+            FlagUtilities.SetFlag(ref enemy.enemyStatus, EnemyStatus.b0_IsExecutingAnEnemyMove, false);
+            FlagUtilities.SetFlag(ref enemyItem.status1, ObjectStatus1.b7_Vulnerable, true);
+            enemyItem.invincibilityTimer = 20;
+            int entityId = enemySubitem.objectIndex;
+            frameInfo.Schedule((() => new AudioEffect(entityId, ContentPacks.OriginalPackHash, "SE2", AudioEffect.Channel.sfx, true)), 0);
+            ShivaFinalCrashController_20672.ReturnToStanding_1FF20(ref enemy);
+        }
     }
     public class ShivaKnockedOutController_1FF3C : IEnemyMoveController
     {
@@ -608,5 +746,30 @@ namespace Sor2NewEra.Gameplay
     }
     public class ShivaPrepareToDashController_203F4 : IEnemyMoveController
     {
+        /// <summary>
+        /// Crouches for the dash animation, then launches the dash (mode 50) at 5 px per frame for
+        /// 40 frames with no braking; the dash controller mirrors the speed for facing.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref CharacterModel enemyCharacter = ref enemy.characterModel;
+            ref ItemModel enemyItem = ref enemyCharacter.itemModel;
+            ref SubItemModel enemySubItem = ref enemyItem.subItemModel;
+            if (controller.CheckHitsAndGrabs(frameInfo, ref enemyCharacter))
+            {
+                return;
+            }
+            if (!enemySubItem.IsAnimationOver())
+            {
+                return;
+            }
+            enemy.modeTimer = 40;
+            enemyItem.velocity.x = 5 << 16;
+            enemyCharacter.lastAttackedCharacterId = 0;
+            enemySubItem.SetAnimation(AnimationId.i1A_Dash);
+            enemySubItem.objectMode = 50;
+            int enemyId = enemySubItem.objectIndex;
+            frameInfo.Schedule((() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE3", AudioEffect.Channel.sfx, false)), 0);
+        }
     }
 }

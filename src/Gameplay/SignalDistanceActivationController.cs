@@ -1,6 +1,5 @@
 namespace Sor2NewEra.Gameplay
 {
-  using Items;
 
   /// <summary>
   /// Signal's UpdateMove_0024 for ModeId_2-3 (Distance Activation / Arcade).

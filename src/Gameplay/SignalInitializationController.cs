@@ -1,6 +1,5 @@
 namespace Sor2NewEra.Gameplay
 {
-  using Items;
 
   /// <summary>
   /// Signal's UpdateMove_0014 for ModeId_0 (Initialization).

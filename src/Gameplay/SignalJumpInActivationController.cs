@@ -1,6 +1,5 @@
 namespace Sor2NewEra.Gameplay
 {
-  using Items;
 
   /// <summary>
   /// Signal's UpdateMove_002B for ModeId_0B (Jump-In Activation).

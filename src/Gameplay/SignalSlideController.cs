@@ -1,6 +1,5 @@
 namespace Sor2NewEra.Gameplay
 {
-  using Items;
 
   /// <summary>
   /// Signal's UpdateMove_0027 for ModeId_7 (Slide).

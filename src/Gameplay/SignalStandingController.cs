@@ -1,5 +1,4 @@
 using Sor2NewEra;
-using ModelUtilities;
 using System.Diagnostics;
 
 namespace Sor2NewEra.Gameplay
@@ -94,7 +93,7 @@ namespace Sor2NewEra.Gameplay
                 enemy.modeTimer = 2;
 
                 Direction movingDirection;
-                if (!controller.CheckDirectionToReachDistance(ref game, ref enemy, ref distanceData, (AverageDistance)120, out movingDirection) || movingDirection == Direction.Invalid)
+                if (!controller.CheckDirectionToReachDistance(ref game, ref enemy, ref distanceData, 120, out movingDirection) || movingDirection == Direction.Invalid)
                 {
                     StayIdle_0(frameInfo, ref enemy, controller, ref distanceData);
                     return;
@@ -427,7 +426,7 @@ namespace Sor2NewEra.Gameplay
             game.ActOnSubItem(enemy.homingTargetId, (ref GameModel game, ref SubItemModel subItem) =>
             {
                 // Any animation id from i30_Jumping upward is treated as attacking.
-                isOpponentAttacking = subItem.nextAnimationId >= AnimationId.i30_Jumping;
+                isOpponentAttacking = subItem.nextAnimationId >= (int)AnimationId.i30_Jumping;
             });
             
             if (isOpponentAttacking || data.distance_d2_d3.x > 50)
@@ -553,7 +552,7 @@ namespace Sor2NewEra.Gameplay
         {
             Direction directionToReachDistance;
             
-            if (!controller.CheckDirectionToReachDistance(ref frameInfo.EditableGameState, ref enemy, ref data, (AverageDistance)enemy.distance, out directionToReachDistance) || directionToReachDistance == Direction.Invalid)
+            if (!controller.CheckDirectionToReachDistance(ref frameInfo.EditableGameState, ref enemy, ref data, enemy.distance, out directionToReachDistance) || directionToReachDistance == Direction.Invalid)
             {
                 StayIdle_0(frameInfo, ref enemy, controller, ref data);
                 return;
@@ -612,6 +611,34 @@ namespace Sor2NewEra.Gameplay
             {
                 UnityEngine.Debug.LogError($"Invalid Signal enemy mode {enemy.mode}");
             }
+        }
+
+        /// <summary>
+        /// Mode 8: once the timer runs out, a target still in reach (7 deep, 50 across) gets the
+        /// back-facing knock: the enemy turns its back on the target and strikes backwards
+        /// (object mode 24). Out of reach it decides again.
+        /// </summary>
+        private void PerformBackFacingKnockAttack_8(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller,
+            ref EnemyController.CheckDistanceData data)
+        {
+            ref var subitem = ref enemy.characterModel.itemModel.subItemModel;
+            if (data.distance_d2_d3.y > 7 || data.distance_d2_d3.x > 50)
+            {
+                CheckArea(frameInfo, ref enemy, controller);
+                return;
+            }
+            if (--enemy.modeTimer >= 0)
+            {
+                return;
+            }
+            enemy.mode = 0;
+            enemy.modeTimer = 0;
+            subitem.IsFacingRight = !data.isTargetToTheRight_d1_0;
+            subitem.SetAnimation(AnimationId.i4C_BackAttack);
+            subitem.objectMode = 24;
+
+            int objectIndex = subitem.objectIndex;
+            frameInfo.Schedule((() => new AudioEffect(objectIndex, ContentPacks.OriginalPackHash, "SE50", AudioEffect.Channel.sfxBgm, false)), 0);
         }
     }
 }

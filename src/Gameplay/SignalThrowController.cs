@@ -1,5 +1,4 @@
 using Sor2NewEra;
-using ModelUtilities;
 
 namespace Sor2NewEra.Gameplay
 {

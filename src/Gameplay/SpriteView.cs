@@ -114,7 +114,7 @@ namespace Sor2NewEra.Gameplay
             ASpriteProvider spriteFrame = data != null && data.imageId >= 0
                 ? spriteFrames[data.imageId]
                 : null;
-            Sprite newSprite = spriteFrame?.GetSprite();
+            UnityEngine.Sprite newSprite = spriteFrame?.GetSprite();
 
             if (viewRenderer.sprite != newSprite)
             {
@@ -139,7 +139,7 @@ namespace Sor2NewEra.Gameplay
             {
                 // A negative line is the negated entity guide index. When the randomizer is off,
                 // the material's palette stays unchanged.
-                if (GameSessionConfiguration.data.enemiesRandomizerMode == EnemiesRandomizerMode.None)
+                if (GameSessionConfiguration.data.enemiesRandomizerMode == GameSessionData.RandomizerMode.None)
                 {
                     return;
                 }

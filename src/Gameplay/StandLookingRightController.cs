@@ -1,4 +1,3 @@
-using ModelUtilities;
 
 namespace Sor2NewEra.Gameplay
 {

@@ -1,6 +1,5 @@
 using Sor2NewEra;
 using Sor2NewEra.Gameplay;
-using ModelUtilities;
 
 namespace Sor2NewEra.Gameplay
 {

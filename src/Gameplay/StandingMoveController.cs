@@ -280,6 +280,74 @@ public partial class StandingMoveController : IPlayerMoveController
         return (walkSpeed, advWalkSpeed);
     }
 
+    /// <summary>
+    /// Walks with the held directions: walkSpeed across, half of it in depth. A held side turns
+    /// the fighter and may grab a character walked into; smooth controls wait for the stiffness
+    /// after a move to run out.
+    /// </summary>
+    private void CheckWalking(IUpdateFrameControllableInfo frameInfo, ref PlayerModel player, ref ItemModel item, ref SubItemModel subItem, PlayerController controller)
+    {
+        if (GameSessionConfiguration.UseSmoothControls && !SmoothCheckIfCanWalk(in player))
+        {
+            return;
+        }
+
+        var (walkSpeed, advWalkSpeed) = GetWalkingSpeed(in subItem);
+        var isWalking = false;
+        if (player.inputState.HasFlag(InputButtons.HoldRight) || player.inputState.HasFlag(InputButtons.HoldLeft))
+        {
+            subItem.IsFacingRight = player.inputState.HasFlag(InputButtons.HoldRight);
+            if (controller != null && controller.CheckGrabWhileMoving(frameInfo, ref player))
+            {
+                return;
+            }
+            item.velocity2.x += subItem.IsFacingRight ? walkSpeed : -walkSpeed;
+            isWalking = true;
+        }
+
+        isWalking |= WalkInDepth(ref player, ref item, advWalkSpeed);
+        if (isWalking)
+        {
+            subItem.SetAnimation(AnimationId.i2_Walk);
+        }
+    }
+
+    /// <summary>
+    /// Moves up or down the depth lanes; returns whether a depth direction was held.
+    /// </summary>
+    private static bool WalkInDepth(ref PlayerModel player, ref ItemModel item, int advWalkSpeed)
+    {
+        if (player.inputState.HasFlag(InputButtons.HoldUp))
+        {
+            item.velocity2.y -= advWalkSpeed;
+            return true;
+        }
+        if (player.inputState.HasFlag(InputButtons.HoldDown))
+        {
+            item.velocity2.y += advWalkSpeed;
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Runs at runSpeed the way the fighter faces while that direction is held; holding it keeps
+    /// the run window (runTimer) open, and letting go ends the run.
+    /// </summary>
+    private void ProcessRun(IUpdateFrameControllableInfo frameInfo, ref PlayerModel player, ref ItemModel item, ref SubItemModel subItem, PlayerController controller, int runSpeed)
+    {
+        if (!player.inputState.HasFlag(subItem.IsFacingRight ? InputButtons.HoldRight : InputButtons.HoldLeft))
+        {
+            FlagUtilities.SetFlag(ref item.status5, ObjectStatus5.b4_DoubleForwardTap, false);
+            return;
+        }
+
+        player.characterModel.runTimer = 16;
+        item.velocity2.x += subItem.IsFacingRight ? runSpeed : -runSpeed;
+        WalkInDepth(ref player, ref item, GetWalkingSpeed(in subItem).Item2);
+        subItem.SetAnimation(AnimationId.i2_Walk);
+    }
+
     private void InitializeHoldBAttack(IUpdateFrameControllableInfo frameInfo, ref SubItemModel subItem)
     {
         subItem.SetAnimation(AnimationId.i62_HoldBAttack);
@@ -340,7 +408,7 @@ public partial class StandingMoveController : IPlayerMoveController
     /// </summary>
     public static void TryClearPauseTimerFix(ref ItemModel item)
     {
-        if (GameSessionConfiguration.data.bufferGlitchFixMode > GameSessionData.BufferGlitchFixMode.None)
+        if (GameSessionConfiguration.data.bufferGlitchFixMode > GameSessionData.BufferGlitchFixMode.NoFix)
         {
             item.hitPauseTimer = 0;
         }

@@ -46,7 +46,7 @@ namespace Sor2NewEra.Gameplay
                         if (IsHoldingItem(item))
                         {
                             (IntVector2Model localPosition, AnimationFrameWeaponData frameData)
-                                = GameController.GetWeaponOffset(item);
+                                = GameController.GetWeaponOffset_11060(item);
                             // Takes away the parent's vertical velocity, so the weapon stays
                             // attached to the hand while the holder is moving up or down.
                             localPosition.y -= item.velocity3.y;
@@ -109,6 +109,17 @@ namespace Sor2NewEra.Gameplay
             );
 
             return result;
+        }
+
+        /// <summary>
+        /// Runs the action on the sub-item with the session's game state. Views draw the present
+        /// state, interpolation only smoothing the way there (UpdatePosition, SpriteView), so no
+        /// frame is displayed in the past whether or not it is skipped.
+        /// </summary>
+        private void ActOnInterpolatedItem(in SubItemModel subItem, SubItems.ObservationOnSubItem action, bool skipInterpolation)
+        {
+            FramesDisplaidInThePast = 0;
+            action(GameSessionBehavior.Instance.GameStateReadonly, subItem);
         }
 
         /// <summary>

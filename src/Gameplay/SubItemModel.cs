@@ -7,7 +7,7 @@ namespace Sor2NewEra.Gameplay
     /// Identity, animation and screen data that every kind of object carries.
     /// </summary>
     [Serializable]
-    public struct SubItemModel
+    public partial struct SubItemModel
     {
         // A reference for each object.
         // Can be a pack, a type and a reference to an animation

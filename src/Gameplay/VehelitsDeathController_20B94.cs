@@ -1,4 +1,3 @@
-using ModelUtilities;
 using UnityEngine;
 
 namespace Sor2NewEra.Gameplay

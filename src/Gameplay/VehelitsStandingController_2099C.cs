@@ -52,5 +52,49 @@ namespace Sor2NewEra.Gameplay
             //0x020A02.
             VehelitsDeathController_20B94.sub_209E0(frameInfo, ref enemy, controller, initialPosX);
         }
+
+        //0x020B4C.
+        /// <summary>
+        /// The flying machine takes hits without being knocked about, so the common hit check
+        /// (which would also free its body chain) is not used. A hit costs health; while health
+        /// or lives remain it flashes for 16 frames (mode 22); the last hit scores the kill and
+        /// sends it into the death flight (mode 6), which ends in the explosion. Returns true on
+        /// a hit.
+        /// </summary>
+        public static bool CheckBeingHit_20B4C(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            ref CharacterModel character = ref enemy.characterModel;
+            ref ItemModel item = ref character.itemModel;
+            ref SubItemModel subItem = ref item.subItemModel;
+
+            if (!item.status1.HasFlag(ObjectStatus1.b2_IsBeingHit))
+                return false;
+
+            FlagUtilities.SetFlag(ref item.status1, ObjectStatus1.b2_IsBeingHit, false);
+            FlagUtilities.SetFlag(ref item.status1, ObjectStatus1.b6_IsKnockedDown, false);
+            character.health -= character.damageTaken;
+            if (character.health <= 0 && character.lives != 0)
+            {
+                character.lives--;
+                CharacterController.UpdateVisualLives(frameInfo, in character);
+                character.health += 104;
+                character.MaximumHealth = 104;
+            }
+            CharacterController.UpdateVisualHealth(frameInfo, in character, character.attackerCharacterId, true, false);
+
+            if (character.health <= 0)
+            {
+                character.health = 0;
+                EnemyDeathController.AddDeathScoreAndIncreaseKOCount(frameInfo, in character, controller);
+                item.status1 = 0;
+                subItem.ignoreRendering = false;
+                subItem.objectMode = 6;
+                return true;
+            }
+
+            item.modeSpecificTimer = 16;
+            subItem.objectMode = 22;
+            return true;
+        }
     }
 }

@@ -10,6 +10,7 @@ namespace Sor2NewEra.Gameplay
         public const int ExtendedUILayerId = 6;
         public const string PaletteTextureName = "_Palette";
         public const float PixelsPerUnit = 100f;
+        public const int FramesPerSecond = 60;
         public const float UnitsPerPixel = 1f / PixelsPerUnit;
         public const float MinimumZOrderDifference = 0.0003f;
         public const float MinimumWeaponZOrderDifference = 0.00001f;

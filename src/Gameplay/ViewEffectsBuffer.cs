@@ -49,6 +49,20 @@ namespace Sor2NewEra.Gameplay
 		private void AddEffectOnBuffer(AViewEffect effect) {
 			reusableEffects.Add(effect);
 		}
+
+		/// <summary>
+		/// Fires an effect produced while simulating frameId, when presentFrameId is the frame on
+		/// screen. An equal effect already fired (before a rollback) is reused instead of played
+		/// again.
+		/// </summary>
+		internal void Schedule(int frameId, int presentFrameId, AViewEffect effect) {
+			effect.FiredFrame = frameId;
+			if(TryReusingEffect(frameId, effect)) {
+				return;
+			}
+			AddEffectOnBuffer(effect);
+			effect.SchedulePlay(presentFrameId, frameId);
+		}
 		
 		/// <summary>
 		/// Two phases: mark effects newer than the rollback frame, then confirm after re-simulation

@@ -1,5 +1,3 @@
-using Sor2NewEra.Gameplay.Effects;
-using Sor2NewEra.Gameplay.Items;
 
 namespace Sor2NewEra.Gameplay
 {

@@ -1,4 +1,3 @@
-using PeltaNia;
 
 namespace Sor2NewEra.Gameplay
 {

@@ -1,4 +1,3 @@
-using Sor2NewEra.Gameplay.ViewEffects;
 
 namespace Sor2NewEra.Gameplay
 {
@@ -197,6 +196,79 @@ namespace Sor2NewEra.Gameplay
             }
         }
 
+        private void loc_178DA(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller,
+            ref EnemyController.CheckDistanceData data)
+        {
+            // Walks the chosen direction and re-decides once the mode timer runs out.
+            controller.UpdateEnemyMoveInertia(ref frameInfo.EditableGameState, ref enemy, 4);
+            SubtractTimerAndDoRandomJumps_178AC(frameInfo, ref enemy, controller, ref data);
+        }
+
+        private void loc_17978(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller,
+            ref EnemyController.CheckDistanceData data)
+        {
+            // Still outside the attack box, so he keeps heading straight for the target.
+            enemy.movingDinrection = (int) controller.GetDirectionTowardsTarget(ref frameInfo.EditableGameState, ref enemy, ref data);
+            loc_178DA(frameInfo, ref enemy, controller, ref data);
+        }
+
+        private void loc_1793E(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller,
+            ref EnemyController.CheckDistanceData data)
+        {
+            ref GameModel game = ref frameInfo.EditableGameState;
+            controller.UpdateEnemyMoveInertia(ref game, ref enemy, 4);
+            if (--enemy.modeTimer >= 0)
+            {
+                return;
+            }
+
+            bool isTargetVulnerable = false;
+            game.ActOnItem(enemy.homingTargetId, (ref GameModel game, ref ItemModel item) => isTargetVulnerable = item.status1.HasFlag(ObjectStatus1.b7_Vulnerable));
+            // A vulnerable target level with him and beyond 88 gets the slide or the roll; anything
+            // else picks a new wander mode, or the approach of mode 8 when none is picked.
+            if (isTargetVulnerable && data.distance_d2_d3.y <= 7 && data.distance_d2_d3.x > 88)
+            {
+                SlideOrRollAttack_17A08(frameInfo, ref enemy, controller, ref data);
+                return;
+            }
+
+            if (controller.SetRandomEnemyMode(ref game, ref enemy))
+            {
+                return;
+            }
+
+            enemy.mode = 8;
+            enemy.movementSpeed = 16;
+            enemy.modeTimer = EnemyController.GetRandomValue_2(ref game, 15, 20);
+        }
+
+        private void loc_17AC8(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller,
+            ref EnemyController.CheckDistanceData data)
+        {
+            ref GameModel game = ref frameInfo.EditableGameState;
+            ref SubItemModel subItem = ref enemy.characterModel.itemModel.subItemModel;
+            bool isTargetGrabbable = false;
+            game.ActOnItem(enemy.homingTargetId, (ref GameModel game, ref ItemModel item) =>
+            {
+                isTargetGrabbable = item.status1.HasFlag(ObjectStatus1.b7_Vulnerable)
+                    && !item.status1.HasFlag(ObjectStatus1.b4_IsBeingGrabbed)
+                    && !item.status1.HasFlag(ObjectStatus1.b5_IsGrabbing)
+                    && item.velocity3.y == 0
+                    && !(GameSessionConfiguration.data.hasImprovements && item.invincibilityTimer > 0);
+            });
+            // Close in: a target that can be taken may be grabbed; otherwise he uppercuts.
+            if (isTargetGrabbable)
+            {
+                loc_17B28(frameInfo, ref enemy, controller, ref data);
+                return;
+            }
+
+            enemy.mode = 0;
+            enemy.modeTimer = 0;
+            subItem.SetAnimation(0x36);
+            subItem.objectMode = 48;
+        }
+
         private void loc_17B28(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller,
             ref EnemyController.CheckDistanceData data)
         {
@@ -251,7 +323,7 @@ namespace Sor2NewEra.Gameplay
             bool isTargetAttacking = false;
             // Any target animation at or past DashAttack2 counts as attacking, and the fighter
             // answers with mode 46.
-            game.ActOnSubItem(enemy.homingTargetId, (ref GameModel game, ref SubItemModel subItem) => isTargetAttacking = subItem.nextAnimationId >= AnimationId.i30_DashAttack2);
+            game.ActOnSubItem(enemy.homingTargetId, (ref GameModel game, ref SubItemModel subItem) => isTargetAttacking = subItem.nextAnimationId >= (int)AnimationId.i30_DashAttack2);
             if (isTargetAttacking)
             {
                 subItem.objectMode = 46;

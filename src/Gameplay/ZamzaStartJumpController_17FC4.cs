@@ -5,6 +5,11 @@ namespace Sor2NewEra.Gameplay
     /// </summary>
     public class ZamzaStartJumpController_17FC4 : IEnemyMoveController
     {
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            // The random jump cannot be interrupted; it only follows its arc until landing.
+            Jump_18000(ref enemy);
+        }
         public static void Jump_18000(ref EnemyModel enemy)
         {
             ref CharacterModel character = ref enemy.characterModel;

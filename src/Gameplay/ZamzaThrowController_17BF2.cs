@@ -1,4 +1,3 @@
-using Sor2NewEra.Gameplay.ViewEffects;
 
 namespace Sor2NewEra.Gameplay
 {

@@ -7,7 +7,6 @@ using Sor2NewEra.Netplay;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.Controls;
-using UnityEngine.InputSystem.Layouts;
 using UnityEngine.InputSystem.LowLevel;
 using UnityEngine.InputSystem.Utilities;
 
@@ -22,6 +21,18 @@ namespace Sor2NewEra.Menu
 		private const int MinControlsToConsiderJoystick = 9;
 
 		private const string PlayerPrefsUIPrefix = "UI";
+
+		/// <summary>
+		/// The four direction slots, in the order Bind lays them out. Being 0 to 3, they also name
+		/// the four player slots, so binding all four hands every player's buttons to one screen.
+		/// </summary>
+		public static class ControlIndexes
+		{
+			public const int Up = 0;
+			public const int Down = 1;
+			public const int Left = 2;
+			public const int Right = 3;
+		}
 		
 		private bool controlsChangedEventCalledThisFrame = false;
 
@@ -474,7 +485,7 @@ namespace Sor2NewEra.Menu
 			}
 			else
 			{
-				playerInputs[playerId] = new InputEntity(null, GetDefaultOrEmptyIfTouch(playerId));
+				playerInputs[playerId] = new InputEntity(null, GetDefaultOrEmptyIfTouch(playerId), playerId);
 			}
 			
 			playerInputs[playerId].Binds = current;
@@ -877,9 +888,9 @@ namespace Sor2NewEra.Menu
 		void Load (InputControl[] defaultControls)
 		{
 			string prefix = playerPrefsPrefix ?? (defaultControls != null ? GetControllerName(defaultControls[0]) : null);
-			// Saved paths are read only when the prefix marker is present. A path that no longer
-			// resolves falls back to the default control.
-			bool thereAreCustomBinds = PlayerPrefs.GetInt(prefix, -1) != -1;
+			// Saved paths are read only when the prefix marker is present, whatever player id it
+			// holds (-1 for the UI). A path that no longer resolves falls back to the default control.
+			bool thereAreCustomBinds = PlayerPrefs.HasKey(prefix);
 			
 			for (int i = 0; i < controls.Length; ++i)
 			{

@@ -1,4 +1,5 @@
 using Sor2NewEra.Gameplay;
+using Sor2NewEra.Realm;
 using Sor2NewEra.RomExtract;
 using System;
 using System.Collections;
@@ -41,7 +42,7 @@ namespace Sor2NewEra.Menu
                 lastRomPath = DefaultSor2SteamPath;
             }
             FadeCanvasLocator.Canvas.FadeIn(
-                midFadeInAction: () =>
+                onFadeInAction: () =>
                 {
                     ownRomText.gameObject.SetActive(true);
                     // The open button appears whenever the automatic load fails; LoadData later
@@ -161,6 +162,9 @@ namespace Sor2NewEra.Menu
         private void LoadData(string romPath)
         {
             SetupRomData(romPath);
+            // A failed extraction stays on the popup with its error: the title screen needs the pack
+            if (RomContentPackSetup.exception != null)
+                return;
             SetupLocalData();
             // When the player picked the file by hand, go straight to the title screen; an
             // automatic load waits for any button so the ownership notice is seen.

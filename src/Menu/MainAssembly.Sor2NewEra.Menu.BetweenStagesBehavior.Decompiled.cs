@@ -172,7 +172,7 @@ public class BetweenStagesBehavior : MonoBehaviour
 	{
 		FadeCanvasLocator.Canvas.Reset(0f);
 		WorldFader.Reset(1f);
-		Hud?.SetHUDVisible(value: false);
+		Hud?.SetHUDVisible(visible: false);
 		StopAndClearRoutines();
 		StartCoroutine(StageStartEnumerator(pack, stageId, sceneId, onAnimationEndAction));
 	}
@@ -196,7 +196,7 @@ public class BetweenStagesBehavior : MonoBehaviour
 			yield return new WaitForSeconds(num);
 		}
 		yield return bigLetters.ReverseAnimation();
-		Hud?.SetHUDVisible(value: true);
+		Hud?.SetHUDVisible(visible: true);
 		((Behaviour)bigLetters).enabled = false;
 		WorldFader.Reset(1f);
 		FadeCanvasLocator.Canvas.Reset(1f);
@@ -332,7 +332,7 @@ public class BetweenStagesBehavior : MonoBehaviour
 			new HudScoreEffect(i, num2).SchedulePlay();
 			if (extraLivesFromScoreUpdate > 0)
 			{
-				AudioEffect.PlaySound("SE8", loop: false, null, null, AudioEffect.Channel.prioritary);
+				AudioEffect.PlaySound("SE8", false, null, null, AudioEffect.Channel.prioritary);
 				new HudLivesEffect(i, playersPreviousLives[i]).SchedulePlay();
 			}
 		}

@@ -43,10 +43,10 @@ public class CreditsBehaviour : MonoBehaviour, IUIInputBinder, IInputBinder
 		StartCoroutine(ScrollCreditsEnumerator());
 		GlobalInput.IsActive = true;
 		GlobalInput.Instance.BindUI(this);
-		GlobalInput.Instance.Bind(PlayerAction.Up, this);
-		GlobalInput.Instance.Bind(PlayerAction.Down, this);
-		GlobalInput.Instance.Bind(PlayerAction.Left, this);
-		GlobalInput.Instance.Bind(PlayerAction.Right, this);
+		GlobalInput.Instance.Bind(GlobalInput.ControlIndexes.Up, this);
+		GlobalInput.Instance.Bind(GlobalInput.ControlIndexes.Down, this);
+		GlobalInput.Instance.Bind(GlobalInput.ControlIndexes.Left, this);
+		GlobalInput.Instance.Bind(GlobalInput.ControlIndexes.Right, this);
 		// Skipping through SkippableUI takes the same exit as the buttons.
 		skippable = new SkippableUI(FadeToNextObject);
 	}

@@ -42,7 +42,7 @@ namespace Sor2NewEra.Menu
         private IEnumerator Start()
         {
             var pack = ContentPacks.Get(ContentPacks.OriginalPackHash);
-            MusicBehaviour.Instance.PlayAsync(ContentPacks.Original.GetMusic("M25"), cachedSong: true, loop: true);
+            MusicBehaviour.Instance.PlayAsync(ContentPacks.Original.GetMusic("M25"), ignoreIfAlreadyPlaying: true, loop: true);
 
             for (int i = 0; i < pack.endingScreens.Count; i++)
             {
@@ -69,7 +69,7 @@ namespace Sor2NewEra.Menu
             // Global input is switched off so no further presses reach this screen during the
             // fade.
             GlobalInput.Instance.gameObject.SetActive(false);
-            finalTextCanvasObject.GetComponentInChildren<FadeTextBehaviour>().FadeOut(1);            
+            finalTextCanvasObject.GetComponentInChildren<FadeTextBehaviour>()?.FadeOut(1);            
             FadeCanvasLocator.Canvas.FadeOut(() =>
             {
                 finalTextCanvasObject.SetActive(false);

@@ -20,9 +20,9 @@ namespace Sor2NewEra.Menu
         {
             int parsedScene;
             // Input is one-based; the stored index is clamped to be at least 0 and at most the
-            // level count.
+            // last level's index.
             if (int.TryParse(stageString, out parsedScene))
-                GameSessionConfiguration.levelSelect = Math.Min(Math.Max(parsedScene - 1, 0), ContentPacks.Original.Levels.Length);
+                GameSessionConfiguration.levelSelect = Math.Min(Math.Max(parsedScene - 1, 0), ContentPacks.Original.Levels.Length - 1);
         }
 
         public void OnSceneChanged(string sceneString)

@@ -55,7 +55,7 @@ namespace Sor2NewEra.Music
         /// Playing the same player again skips loading and starts at once; a different player is
         /// loaded first by a coroutine.
         /// </summary>
-        public void PlayAsync(AMusicPlayer musicPlayer, bool loop, bool ignoreIfAlreadyPlaying = true)
+        public void PlayAsync(AMusicPlayer musicPlayer, bool loop = true, bool ignoreIfAlreadyPlaying = true)
         {
             if(ignoreIfAlreadyPlaying)
             {

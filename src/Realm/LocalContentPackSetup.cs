@@ -1,5 +1,5 @@
 using System.IO;
-using Sor2NewEra.Audio;
+using Sor2NewEra.Gameplay;
 using Sor2NewEra.Music;
 using System.Linq;
 

@@ -50,19 +50,19 @@ namespace Sor2NewEra.RomExtract {
 			MemoryStream ms = new MemoryStream();
 			reader.BaseStream.CopyTo(ms);
 			byte[] residualData = ms.ToArray();
-			DataDecryptor additionalDataReader = new DataDecryptor(
-				additionalData.bytes,
-				residualData
-			);
-			DataDecryptor extraDataReader = new DataDecryptor(
-				extraData.bytes,
-				residualData
-			);
 
 			// Palettes are preloaded before entities and effects are built, and audio and levels
 			// follow; any exception aborts the whole pack so it is never registered half-built and
 			// is reported through exception instead.
 			try {
+				DataDecryptor additionalDataReader = new DataDecryptor(
+					additionalData.bytes,
+					residualData
+				);
+				DataDecryptor extraDataReader = new DataDecryptor(
+					extraData.bytes,
+					residualData
+				);
 				SetupOtherPalettes(reader, originalPack);
 				SetupEntities(reader, originalPack);
 				SetupEntityPalettes(reader, originalPack);

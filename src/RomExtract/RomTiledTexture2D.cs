@@ -8,15 +8,15 @@ namespace Sor2NewEra.RomExtract {
     public class RomTiledTexture2D {
         public readonly Texture2D texture;
         public int NumTiles => texture.width / 10;
-        private readonly Sprite[] sprites;
+        private readonly UnityEngine.Sprite[] sprites;
 
         public RomTiledTexture2D(Texture2D texture) {
             this.texture = texture;
 
-            sprites = new Sprite[NumTiles];
+            sprites = new UnityEngine.Sprite[NumTiles];
             for(int i = 0; i < NumTiles; i++) {
                 // Skip the 1-pixel border: the tile at index i starts at x = i * 10 + 1, y = 1.
-                sprites[i] = Sprite.Create(texture, new Rect(i * 10 + 1, 1, 8, 8), new Vector2(0.5f, 0.5f), 100);
+                sprites[i] = UnityEngine.Sprite.Create(texture, new Rect(i * 10 + 1, 1, 8, 8), new Vector2(0.5f, 0.5f), 100);
             }
         }
 
@@ -26,7 +26,7 @@ namespace Sor2NewEra.RomExtract {
             }
         }
 
-        public Sprite GetSprite(int index) {
+        public UnityEngine.Sprite GetSprite(int index) {
             return sprites[index];
         }
     }
