@@ -6,5 +6,11 @@ namespace Sor2NewEra.Gameplay {
 /// Enemy move controller.
 /// </summary>
 public class AbadedeController_1342A : IEnemyMoveController {
+    /// <summary>
+    /// The punch (object mode 22) plays out as the shared attack.
+    /// </summary>
+    public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller) {
+        EnemyAttackController.Update(frameInfo, ref enemy, controller);
+    }
 }
 }

@@ -30,5 +30,16 @@ public class AbadedeController_13954 : IEnemyMoveController {
 
         frameInfo.Schedule(() => new AudioEffect(-1, ContentPacks.OriginalPackHash, "SE44", AudioEffect.Channel.sfx), 0);
     }
+
+    /// <summary>
+    /// After the back slam is released: the boss stays in the slam until its animation ends,
+    /// then the move ends and he stands, hittable again.
+    /// </summary>
+    public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller) {
+        if (!enemy.characterModel.itemModel.subItemModel.IsAnimationOver())
+            return;
+        FlagUtilities.SetFlag(ref enemy.enemyStatus, EnemyStatus.b0_IsExecutingAnEnemyMove, false);
+        loc_1397C(ref enemy);
+    }
 }
 }

@@ -7,5 +7,13 @@ namespace Sor2NewEra.Gameplay
     /// </summary>
     public class BearController_12462 : IEnemyMoveController
     {
+        /// <summary>
+        /// Only the animation set on entry plays; the bear stands when it ends.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            if (enemy.characterModel.itemModel.subItemModel.IsAnimationOver())
+                EnemyController.ReturnToStanding(ref enemy);
+        }
     }
 }

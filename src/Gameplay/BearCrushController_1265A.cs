@@ -204,6 +204,9 @@ namespace Sor2NewEra.Gameplay
 		return;
 	}
 
-
+	public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+	{
+		loc_12666(frameInfo, ref enemy, controller);
+	}
     }
 }

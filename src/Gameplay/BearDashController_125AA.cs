@@ -93,6 +93,9 @@ namespace Sor2NewEra.Gameplay
 		}
     }
 
-
+	public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+	{
+		loc_125B6(frameInfo, ref enemy, controller);
+	}
     }
 }

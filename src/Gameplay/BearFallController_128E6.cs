@@ -7,5 +7,13 @@ namespace Sor2NewEra.Gameplay
     /// </summary>
     public class BearFallController_128E6 : IEnemyMoveController
     {
+        /// <summary>
+        /// Only the shared drop runs here; the bear stands on landing.
+        /// </summary>
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
+            if (GalsiaFallFromSkyController.Fall(frameInfo, ref enemy))
+                EnemyController.ReturnToStanding(ref enemy);
+        }
     }
 }

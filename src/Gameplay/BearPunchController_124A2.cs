@@ -56,6 +56,18 @@ namespace Sor2NewEra.Gameplay
 		}
     }
 
-
+	/// <summary>
+	/// Runs the punch sequence; the punch hits in its invulnerable phase. When the last phase
+	/// has ended with the bear still in this mode, he stands.
+	/// </summary>
+	public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+	{
+		ref SubItemModel enemySubItem = ref enemy.characterModel.itemModel.subItemModel;
+		loc_124A2(frameInfo, ref enemy, controller);
+		if (enemy.mode == 2)
+			controller.CheckHittingEntities_4FB2(frameInfo, ref enemy.characterModel, true, false, false);
+		else if (enemy.mode == 3 && enemySubItem.objectMode == 22 && enemySubItem.IsAnimationOver())
+			EnemyController.ReturnToStanding(ref enemy);
+	}
     }
 }

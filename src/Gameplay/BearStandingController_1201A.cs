@@ -375,5 +375,67 @@ namespace Sor2NewEra.Gameplay
             game.ActOnCharacter(enemy.homingTargetId, onBeingGrabbed);
             controller.CheckGrab(frameInfo, ref character);
         }
+
+        /// <summary>
+        /// Mode 9: after the wind-up the punch combo starts (object mode 22); the bear first runs
+        /// in on the target.
+        /// </summary>
+        private void InitPunchCombo_12172_9(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref var subItem = ref enemy.characterModel.itemModel.subItemModel;
+            if (0 <= --enemy.modeTimer)
+                return;
+            subItem.objectMode = 22;
+            subItem.SetAnimation(AnimationId.i1A_Dash);
+            this.ClearEnemyMode_12200(ref enemy);
+        }
+
+        /// <summary>
+        /// Mode 10: after the wind-up the crush jump starts (object mode 34) from its crouch.
+        /// </summary>
+        private void Crunch_1219E_A(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref var subItem = ref enemy.characterModel.itemModel.subItemModel;
+            if (0 <= --enemy.modeTimer)
+                return;
+            subItem.objectMode = 34;
+            subItem.SetAnimation(6);
+            this.ClearEnemyMode_12200(ref enemy);
+        }
+
+        /// <summary>
+        /// The jumping uppercut (object mode 36), also the answer to a target in the air.
+        /// </summary>
+        private void Uppercut_121C2(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref var subItem = ref enemy.characterModel.itemModel.subItemModel;
+            subItem.objectMode = 36;
+            subItem.SetAnimation(AnimationId.i40_ComboEndB);
+            this.ClearEnemyMode_12200(ref enemy);
+            int enemyId = subItem.objectIndex;
+            frameInfo.Schedule(() => new AudioEffect(enemyId, ContentPacks.OriginalPackHash, "SE51", AudioEffect.Channel.sfxBgm, false), 0);
+        }
+
+        /// <summary>
+        /// Target in line but 95 or more away: from on screen, the blitz dash (mode 12) when the
+        /// roll of 0 to 99 falls under MinTimerMode_7_FE, else a random mode; off screen the bear
+        /// circles in.
+        /// </summary>
+        private void loc_12268(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, ref EnemyController.CheckDistanceData data)
+        {
+            ref var game = ref frameInfo.EditableGameState;
+            if (!EnemyController.IsItemInScreenBounds_1A94C(ref game, ref enemy.characterModel.itemModel))
+            {
+                controller.SetEnemyMode_4(ref game, ref enemy);
+                return;
+            }
+            if (((game.GetRandomValue_2(100) & 0xff) - enemy.MinTimerMode_7_FE) >= 0)
+            {
+                controller.SetRandomEnemyMode(ref game, ref enemy);
+                return;
+            }
+            enemy.mode = 12; // Blitz
+            InitModeTimer_122EA(frameInfo, ref enemy);
+        }
     }
 }

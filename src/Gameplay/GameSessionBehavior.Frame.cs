@@ -42,7 +42,9 @@ namespace Sor2NewEra.Gameplay
                 if (IsOnSceneTransition(in game))
                     UpdatePlayerPalettes();
                 CheckHudExistance(in game);
-                gameView.UpdateView(in game, IsGameRunning);
+                // A scene not started yet has nothing to show: the stage banner plays until the game runs.
+                if (IsGameRunning || game.sceneState != SceneState.Uninitialized)
+                    gameView.UpdateView(in game, IsGameRunning);
             }
 
             // One pause toggle per rendered frame.

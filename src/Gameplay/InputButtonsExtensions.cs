@@ -1,8 +1,8 @@
 namespace Sor2NewEra.Gameplay
 {
     /// <summary>
-    /// Each button has an edge bit (Up, A, ...) set on press and cleared on release, and a Hold bit
-    /// set on press that only ClearPresses or a full clear removes.
+    /// Each button has an edge bit (Up, A, ...) set on press that ClearPresses drops the next frame,
+    /// and a Hold bit set on press and cleared on release.
     /// </summary>
     public static class InputButtonsExtensions
     {
@@ -43,39 +43,39 @@ namespace Sor2NewEra.Gameplay
         public static void Apply(ref this InputButtons buttons, InputEvent inputEvent)
         {
             // Press is applied before release, so an event that both presses and releases a button
-            // in one step leaves only the Hold bit set.
+            // in one step leaves only the edge bit set.
             if (inputEvent.up.GotPressed())
                 buttons |= InputButtons.Up | InputButtons.HoldUp;
             if (inputEvent.up.GotReleased())
-                buttons &= ~InputButtons.Up;
+                buttons &= ~InputButtons.HoldUp;
             if (inputEvent.down.GotPressed())
                 buttons |= InputButtons.Down | InputButtons.HoldDown;
             if (inputEvent.down.GotReleased())
-                buttons &= ~InputButtons.Down;
+                buttons &= ~InputButtons.HoldDown;
             if (inputEvent.left.GotPressed())
                 buttons |= InputButtons.Left | InputButtons.HoldLeft;
             if (inputEvent.left.GotReleased())
-                buttons &= ~InputButtons.Left;
+                buttons &= ~InputButtons.HoldLeft;
             if (inputEvent.right.GotPressed())
                 buttons |= InputButtons.Right | InputButtons.HoldRight;
             if (inputEvent.right.GotReleased())
-                buttons &= ~InputButtons.Right;
+                buttons &= ~InputButtons.HoldRight;
             if (inputEvent.a.GotPressed())
                 buttons |= InputButtons.A | InputButtons.HoldA;
             if (inputEvent.a.GotReleased())
-                buttons &= ~InputButtons.A;
+                buttons &= ~InputButtons.HoldA;
             if (inputEvent.b.GotPressed())
                 buttons |= InputButtons.B | InputButtons.HoldB;
             if (inputEvent.b.GotReleased())
-                buttons &= ~InputButtons.B;
+                buttons &= ~InputButtons.HoldB;
             if (inputEvent.c.GotPressed())
                 buttons |= InputButtons.C | InputButtons.HoldC;
             if (inputEvent.c.GotReleased())
-                buttons &= ~InputButtons.C;
+                buttons &= ~InputButtons.HoldC;
             if (inputEvent.start.GotPressed())
                 buttons |= InputButtons.Start | InputButtons.HoldStart;
             if (inputEvent.start.GotReleased())
-                buttons &= ~InputButtons.Start;
+                buttons &= ~InputButtons.HoldStart;
         }
     }
 }

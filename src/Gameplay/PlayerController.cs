@@ -319,13 +319,14 @@ namespace Sor2NewEra.Gameplay
         }
 
         /// <summary>
-        /// The fighters' hit check; it hands on to the shared CheckHittingEntities and returns
-        /// whether someone was hit this frame.
+        /// The fighters' hit check: by default it strikes enemies, other players (with friendly
+        /// damage on) and containers (see CheckHittingEntities); returns whether someone was hit
+        /// this frame.
         /// </summary>
         internal bool CheckHittingEntities_4FB2(IUpdateFrameControllableInfo frameInfo, ref CharacterModel character,
-                                                bool holdCannotHitIfGrabbed = true, bool checkGrabs = true, bool checkDoubleGrabs = true)
+                                                bool checkOpponents = true, bool checkAllies = true, bool checkContainers = true)
         {
-            return CheckHittingEntities(frameInfo, ref character, holdCannotHitIfGrabbed, checkGrabs, checkDoubleGrabs);
+            return CheckHittingEntities(frameInfo, ref character, checkOpponents, checkAllies, checkContainers);
         }
 
         /// <summary>

@@ -380,9 +380,12 @@ namespace Sor2NewEra.Gameplay
 
         private void HandleTouchScreen()
         {
-            // Touchscreen.current is read without a check, so this path needs a touchscreen device
-            // present.
-            var primaryTouch = UnityEngine.InputSystem.Touchscreen.current.primaryTouch;
+            // Without a touchscreen device there is nothing to handle.
+            var touchscreen = UnityEngine.InputSystem.Touchscreen.current;
+            if (touchscreen == null)
+                return;
+
+            var primaryTouch = touchscreen.primaryTouch;
 
             if (primaryTouch.isInProgress)
             {

@@ -119,7 +119,11 @@ namespace Sor2NewEra.Gameplay
         private void ActOnInterpolatedItem(in SubItemModel subItem, SubItems.ObservationOnSubItem action, bool skipInterpolation)
         {
             FramesDisplaidInThePast = 0;
-            action(GameSessionBehavior.Instance.GameStateReadonly, subItem);
+            // The select screen's previews have no session: they are drawn with an empty game state.
+            if (GameSessionBehavior.Instance == null)
+                action(default, subItem);
+            else
+                action(GameSessionBehavior.Instance.GameStateReadonly, subItem);
         }
 
         /// <summary>

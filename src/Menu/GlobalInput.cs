@@ -275,6 +275,17 @@ namespace Sor2NewEra.Menu
 				}
 			}
 
+			// The keyboard plays after the pads and joysticks, with its fixed default keys.
+			if (Keyboard.current != null)
+			{
+				outControls[connectedControlsCount++] = GetPlayerDefayltKeyboardControls(Keyboard.current);
+
+				if (connectedControlsCount == 4)
+				{
+					return outControls;
+				}
+			}
+
 			if (Touchscreen.current != null)
 			{
 				// A null entry stands for the touch screen; LoadControls turns a null entry into a

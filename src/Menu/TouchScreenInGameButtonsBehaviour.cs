@@ -81,6 +81,17 @@ namespace Sor2NewEra.Menu
         }
 
         /// <summary>
+        /// In config mode the touch drags the buttons, once the delayed setup has placed them.
+        /// </summary>
+        private void Update()
+        {
+            if (isInitialized && IsConfigMode && Touchscreen.current != null)
+            {
+                UpdateConfigureMode();
+            }
+        }
+
+        /// <summary>
         /// Anchors the control to the canvas corner of the quadrant it sits in, e.g. localPosition
         /// (-300, 50) gets anchor (0, 1), so it stays near that corner across aspect ratios.
         /// </summary>

@@ -29,7 +29,7 @@ namespace Sor2NewEra.Netplay
 
         public override void OnDisconnect()
         {
-            selectScreenUI.OnBack(quitOnline: true, passively: false);
+            selectScreenUI.OnBack(pressed: true, secondPassage: false);
         }
 
         // Called when you are the host and a new thing has been selected by a player

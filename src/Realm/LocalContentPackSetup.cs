@@ -51,6 +51,7 @@ namespace Sor2NewEra.Realm
             {
                 string path = paths[i];
                 IAudioClipProvider provider = new LocalAudioClipProvider(pack.Name, path);
+                for (System.Collections.IEnumerator load = provider.LoadEnumerator(); load.MoveNext();) { }
                 // Sounds are keyed by file name without extension, so two files that differ only
                 // by extension collide on Add.
                 pack.sounds.Add(Path.GetFileNameWithoutExtension(path), provider);

@@ -1,5 +1,5 @@
 // Stands in for UnityEngine's asset helpers: JsonUtility (on System.Text.Json, public fields included),
-// Resources.Load from the "Resources" folder under Application.dataPath, ScriptableObject and TextAsset.
+// Resources.Load from the "Resources" folder beside the program (the game ships it in its build output), ScriptableObject and TextAsset.
 using System;
 using System.IO;
 using System.Text.Json;
@@ -22,7 +22,7 @@ namespace UnityEngine
         // of its shader; anything else loads as a TextAsset.
         public static T Load<T>(string path) where T : Object
         {
-            string folder = Path.Combine(Application.dataPath, "Resources", Path.GetDirectoryName(path) ?? "");
+            string folder = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
             string file = Directory.Exists(folder) ? Array.Find(Directory.GetFiles(folder), f => Path.GetFileNameWithoutExtension(f) == Path.GetFileName(path)) : null;
             if (file == null)
             {

@@ -60,6 +60,14 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            // Torn down as at quit: OnDisable and OnDestroy run, so what the objects hold (files, events) is let go.
+            foreach (GameObject go in Objects.ToArray())
+            {
+                if (go.transform.parent is null)
+                {
+                    DestroyGameObject(go);
+                }
+            }
             foreach (GameObject go in Objects.ToArray())
             {
                 go.destroyed = true;
@@ -70,7 +78,10 @@ namespace UnityEngine
             }
             Objects.Clear();
             behaviours.Clear();
-            destroyQueue.Clear();
+            lock (destroyQueue)
+            {
+                destroyQueue.Clear();
+            }
             buildingScene = false;
             AudioSource.playing.Clear();
             SceneManagement.SceneManager.Reset();
@@ -86,18 +97,30 @@ namespace UnityEngine
 
         internal static void QueueDestroy(Object obj)
         {
-            if (!destroyQueue.Contains(obj))
+            // Finalizers (the GC's thread) destroy too: the queue is shared with the frame loop.
+            lock (destroyQueue)
             {
-                destroyQueue.Add(obj);
+                if (!destroyQueue.Contains(obj))
+                {
+                    destroyQueue.Add(obj);
+                }
             }
         }
 
         private static void ProcessDestroyQueue()
         {
-            while (destroyQueue.Count > 0)
+            while (true)
             {
-                Object obj = destroyQueue[0];
-                destroyQueue.RemoveAt(0);
+                Object obj;
+                lock (destroyQueue)
+                {
+                    if (destroyQueue.Count == 0)
+                    {
+                        return;
+                    }
+                    obj = destroyQueue[0];
+                    destroyQueue.RemoveAt(0);
+                }
                 if (!obj.destroyed)
                 {
                     obj.DestroyNow();

@@ -1,5 +1,6 @@
 // Stands in for UnityEngine.PlayerPrefs: typed values kept in memory and saved as JSON to
-// Application.persistentDataPath/playerprefs.json whenever they change (there is no quit to save them on).
+// Application.persistentDataPath/playerprefs.json whenever they change (there is no quit to save them on). A null
+// key reads as the empty key, as in Unity.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -29,42 +30,42 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0)
         {
-            return Values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : defaultValue;
+            return Values.TryGetValue(key ?? "", out JsonElement v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : defaultValue;
         }
 
         public static float GetFloat(string key, float defaultValue = 0f)
         {
-            return Values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
+            return Values.TryGetValue(key ?? "", out JsonElement v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
         }
 
         public static string GetString(string key, string defaultValue = "")
         {
-            return Values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
+            return Values.TryGetValue(key ?? "", out JsonElement v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
         }
 
         public static void SetInt(string key, int value)
         {
-            Values[key] = JsonSerializer.SerializeToElement(value);
+            Values[key ?? ""] = JsonSerializer.SerializeToElement(value);
             Save();
         }
 
         public static void SetFloat(string key, float value)
         {
-            Values[key] = JsonSerializer.SerializeToElement(value);
+            Values[key ?? ""] = JsonSerializer.SerializeToElement(value);
             Save();
         }
 
         public static void SetString(string key, string value)
         {
-            Values[key] = JsonSerializer.SerializeToElement(value);
+            Values[key ?? ""] = JsonSerializer.SerializeToElement(value);
             Save();
         }
 
-        public static bool HasKey(string key) => Values.ContainsKey(key);
+        public static bool HasKey(string key) => Values.ContainsKey(key ?? "");
 
         public static void DeleteKey(string key)
         {
-            Values.Remove(key);
+            Values.Remove(key ?? "");
             Save();
         }
 

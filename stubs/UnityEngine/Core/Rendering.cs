@@ -33,6 +33,11 @@ namespace UnityEngine
             name = shader?.name;
         }
 
+        public Material(Material source) : this(source.shader)
+        {
+            properties = new Dictionary<string, object>(source.properties);
+        }
+
         internal Shader shader { get; }
 
         public void SetColor(string name, Color value) => properties[name] = value;
@@ -73,7 +78,28 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
 
-        public Material material { get; set; }
+        private Material materialValue;
+        private bool materialInstanced;
+
+        // As in Unity, the first read gives this renderer its own copy of the material set, so values set on it
+        // change this renderer only.
+        public Material material
+        {
+            get
+            {
+                if (!materialInstanced && materialValue != null)
+                {
+                    materialValue = new Material(materialValue);
+                    materialInstanced = true;
+                }
+                return materialValue;
+            }
+            set
+            {
+                materialValue = value;
+                materialInstanced = false;
+            }
+        }
     }
 
     public sealed class SpriteRenderer : Renderer

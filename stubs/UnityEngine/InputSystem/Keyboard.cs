@@ -114,7 +114,8 @@ namespace UnityEngine.InputSystem
         {
             while (m_PendingText.Count > 0)
             {
-                onTextInput?.Invoke(m_PendingText.Dequeue());
+                char character = m_PendingText.Dequeue();
+                onTextInput?.Invoke(character);
             }
         }
     }

@@ -5,14 +5,17 @@ namespace Sor2NewEra.Gameplay
     /// </summary>
     public static class EntityType
     {
-        public const int Galsia = 4;
-        public const int Donovan = 5;
+        // RomGuide.SceneAltPaletteNames reads three palettes of Galsia, Donovan and Jack and two
+        // of Electra and Shiva, so these name the guide rows holding that many (the rows labelled
+        // Galsia, Donovan, Electra and Shiva hold only the default palette).
+        public const int Galsia = 17;
+        public const int Donovan = 7;
         public const int Jack = 6;
-        public const int Electra = 8;
+        public const int Electra = 18;
         public const int Hakuyo = 13;
         public const int Particle = 22;
         public const int Homer = 24;
-        public const int Shiva = 25;
+        public const int Shiva = 19;
         public const int Grenade = 35;
     }
 

@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Sor2NewEra.Start
+{
+    /// <summary>
+    /// The game's start: builds the scenes, loads the boot scene and runs a frame every 1/60 s, pressing the keys
+    /// typed on the terminal. A terminal gives no key releases, so a typed key is held for a few frames. Ctrl+B
+    /// clicks the button on screen; Ctrl+Q or F10 quits.
+    /// </summary>
+    public static class Program
+    {
+        private const int HeldFrames = 10;
+
+        private static readonly BlockingCollection<ConsoleKeyInfo> typed = new BlockingCollection<ConsoleKeyInfo>();
+        private static readonly Dictionary<Key, int> held = new Dictionary<Key, int>();
+
+        public static void Main()
+        {
+            Scenes.RegisterAll();
+            SceneManager.LoadScene(0);
+
+            // One reader owns the terminal; a file dialog's ReadLine takes its line from the same typed keys.
+            TextReader input = Console.In;
+            new Thread(() => ReadTerminal(input)) { IsBackground = true }.Start();
+            Console.SetIn(new TypedLineReader());
+            Console.WriteLine("[start] arrows move, A S D C X fight, Enter = Start, Esc = Back, Ctrl+B clicks the button shown, Ctrl+Q or F10 quits");
+
+            Stopwatch clock = Stopwatch.StartNew();
+            string shownButtons = "";
+            for (long frame = 1; !typed.IsCompleted; frame++)
+            {
+                while (typed.TryTake(out ConsoleKeyInfo info))
+                {
+                    if (info.Key == ConsoleKey.F10 || IsControl(info, ConsoleKey.Q))
+                    {
+                        return;
+                    }
+                    if (IsControl(info, ConsoleKey.B))
+                    {
+                        // What follows a click may be a file dialog's answer: it stays for the dialog.
+                        Scenes.Buttons.FirstOrDefault(IsShown)?.onClick.Invoke();
+                        break;
+                    }
+                    Press(info.Key);
+                }
+
+                Engine.Frame();
+
+                foreach (Key key in held.Keys.ToArray())
+                {
+                    if (--held[key] == 0)
+                    {
+                        held.Remove(key);
+                        Keyboard.current.SetKey(key, false);
+                    }
+                }
+                Scenes.Buttons.RemoveAll(button => button == null);
+                string buttons = string.Join(", ", Scenes.Buttons.Where(IsShown).Select(button => button.name));
+                if (buttons != shownButtons)
+                {
+                    shownButtons = buttons;
+                    Console.WriteLine(buttons.Length > 0 ? "[buttons] " + buttons + " (Ctrl+B clicks the first)" : "[buttons] none");
+                }
+
+                long wait = frame * 1000 / 60 - clock.ElapsedMilliseconds;
+                if (wait > 0)
+                {
+                    Thread.Sleep((int)wait);
+                }
+            }
+        }
+
+        private static bool IsShown(Button button) => button.interactable && button.gameObject.activeInHierarchy;
+
+        private static bool IsControl(ConsoleKeyInfo info, ConsoleKey key) => info.Key == key && (info.Modifiers & ConsoleModifiers.Control) != 0;
+
+        private static void Press(ConsoleKey consoleKey)
+        {
+            Key? key = consoleKey switch
+            {
+                >= ConsoleKey.A and <= ConsoleKey.Z => Key.A + (consoleKey - ConsoleKey.A),
+                ConsoleKey.D0 => Key.Digit0,
+                >= ConsoleKey.D1 and <= ConsoleKey.D9 => Key.Digit1 + (consoleKey - ConsoleKey.D1),
+                >= ConsoleKey.F1 and <= ConsoleKey.F12 => Key.F1 + (consoleKey - ConsoleKey.F1),
+                ConsoleKey.Spacebar => Key.Space,
+                ConsoleKey.Enter => Key.Enter,
+                ConsoleKey.Tab => Key.Tab,
+                ConsoleKey.Escape => Key.Escape,
+                ConsoleKey.Backspace => Key.Backspace,
+                ConsoleKey.LeftArrow => Key.LeftArrow,
+                ConsoleKey.RightArrow => Key.RightArrow,
+                ConsoleKey.UpArrow => Key.UpArrow,
+                ConsoleKey.DownArrow => Key.DownArrow,
+                _ => null
+            };
+            if (key.HasValue)
+            {
+                Keyboard.current.SetKey(key.Value, true);
+                held[key.Value] = HeldFrames;
+            }
+        }
+
+        // A terminal gives keys; piped input gives characters, read as the keys that type them.
+        private static void ReadTerminal(TextReader input)
+        {
+            if (!Console.IsInputRedirected)
+            {
+                while (true)
+                {
+                    typed.Add(Console.ReadKey(true));
+                }
+            }
+            for (int c = input.Read(); c >= 0; c = input.Read())
+            {
+                char ch = (char)c;
+                ConsoleKey key = ch switch
+                {
+                    '\n' or '\r' => ConsoleKey.Enter,
+                    '\t' => ConsoleKey.Tab,
+                    '\b' or '\x7f' => ConsoleKey.Backspace,
+                    '\x1b' => ConsoleKey.Escape,
+                    ' ' => ConsoleKey.Spacebar,
+                    >= '\x01' and <= '\x1a' => ConsoleKey.A + (ch - 1),
+                    >= 'a' and <= 'z' => ConsoleKey.A + (ch - 'a'),
+                    >= 'A' and <= 'Z' => ConsoleKey.A + (ch - 'A'),
+                    >= '0' and <= '9' => ConsoleKey.D0 + (ch - '0'),
+                    _ => 0
+                };
+                typed.Add(new ConsoleKeyInfo(ch, key, false, false, ch >= '\x01' && ch <= '\x1a' && key >= ConsoleKey.A));
+            }
+            typed.CompleteAdding();
+        }
+
+        // Console.In while the start runs: a line is read from the typed keys, echoed as it is typed.
+        private sealed class TypedLineReader : TextReader
+        {
+            public override string ReadLine()
+            {
+                StringBuilder line = new StringBuilder();
+                foreach (ConsoleKeyInfo info in typed.GetConsumingEnumerable())
+                {
+                    if (info.Key == ConsoleKey.Enter)
+                    {
+                        Console.WriteLine();
+                        return line.ToString();
+                    }
+                    if (info.Key == ConsoleKey.Backspace && line.Length > 0)
+                    {
+                        line.Length--;
+                        Console.Write("\b \b");
+                    }
+                    else if (!char.IsControl(info.KeyChar))
+                    {
+                        line.Append(info.KeyChar);
+                        Console.Write(info.KeyChar);
+                    }
+                }
+                return line.Length > 0 ? line.ToString() : null;
+            }
+        }
+    }
+}
