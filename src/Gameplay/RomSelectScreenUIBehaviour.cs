@@ -967,7 +967,7 @@ namespace Sor2NewEra.Gameplay
             // offline, the touch's own slot is used for both.
             int playerId = NetplayBehaviour.Instance.IsConnected ? NetplayBehaviour.Instance.LocalPlayerId : GlobalInput.Instance.GetTouchScreenPlayerId();
             int localPlayer = NetplayBehaviour.Instance.IsConnected ? 0 : playerId;
-            if (playerId < 0) {
+            if (playerId < 0 || Touchscreen.current == null) {
                 return;
             }
             TouchControl touches = Touchscreen.current.primaryTouch;

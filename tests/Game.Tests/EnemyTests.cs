@@ -13,8 +13,15 @@ namespace Sor2NewEra.Tests
     /// test pack registered; then the rules the enemies share.
     /// </summary>
     [Collection("Engine")]
-    public class EnemyTests
+    public class EnemyTests : IDisposable
     {
+        // The boss stages change the level, scene and difficulty a game starts at: back to the defaults.
+        public void Dispose()
+        {
+            GameSessionConfiguration.levelSelect = GameSessionConfiguration.sceneSelect = 0;
+            GameSessionConfiguration.difficulty = 4;
+        }
+
         // Code id, entrance (the bosses without a plain one come in their own way), and the outcomes this
         // deterministic fight does not reach within its frames (reported, not hidden).
         public static TheoryData<int, string, int, string> EnemyTypes => new TheoryData<int, string, int, string>
@@ -61,6 +68,7 @@ namespace Sor2NewEra.Tests
                 SceneData scene = pack.Levels[0].Scenes[0];
                 if (codeId == 16)
                 {
+                    // Entrance 0 holds him in his initialisation; on level 1 from Difficultest it becomes the rise.
                     pack.Levels = new[] { pack.Levels[0], pack.Levels[0] };
                     GameSessionConfiguration.levelSelect = 1;
                     GameSessionConfiguration.difficulty = DifficultyMode.Difficultest;
@@ -218,7 +226,6 @@ namespace Sor2NewEra.Tests
                         PlayerModes.Add(p.itemModel.subItemModel.objectMode);
                     }
                     lastMode = e.characterModel.itemModel.subItemModel.objectMode;
-                    if (Environment.GetEnvironmentVariable("FIGHT_DEBUG") is string dbg && (dbg == "1" ? f % 100 == 0 : f >= int.Parse(dbg.Split(':')[0]) && f < int.Parse(dbg.Split(':')[1]))) File.AppendAllText("/tmp/boss_fight.txt", $"{codeId} f{f} state {g.sceneState} cam {g.cameraPosition.x} e {e.IsActive} mode {lastMode} pos {e.characterModel.itemModel.position.x >> 16},{e.characterModel.itemModel.position.y >> 16} h {e.characterModel.itemModel.velocity3.y >> 16} p {p.itemModel.position.x >> 16},{p.itemModel.position.y >> 16} pm {p.itemModel.subItemModel.objectMode} em {e.mode} et {e.modeTimer} ht {e.homingTimer} ef {e.characterModel.itemModel.subItemModel.IsFacingRight} hp {e.characterModel.health}/{e.characterModel.lives} es {e.enemyStatus} s1 {e.characterModel.itemModel.status1} pf {p.itemModel.subItemModel.IsFacingRight} anim {e.characterModel.itemModel.subItemModel.currentAnimationId}\n");
                     EnemyModel first = foe >= 0 ? Enemy(in g, foe) : default;
                     Press(Decide(f, in p, in (first.IsActive ? ref first : ref e).characterModel));
                     int health = p.health;

@@ -109,8 +109,11 @@ namespace Sor2NewEra.Tests
             fight.Hold(B.B);
             Assert.Contains(fight.Mode, new[] { 22, 30, 42 });
             Assert.True(fight.RunUntil(() => fight.Enemy.health < health, 60));
-            // The grab ends with the enemy let go (Blaze's slam and the throws need the pack's throw offsets).
-            Assert.True(fight.RunUntil(() => !fight.Player.itemModel.status1.HasFlag(ObjectStatus1.b5_IsGrabbing), 300));
+            // The grab ends with the enemy let go (Blaze's slam and the throws need the pack's throw offsets); Skate's B is
+            // a knee of the grab combo, back to the hold until the third hit.
+            for (int hit = 0; hit < 2 && !fight.RunUntil(() => !fight.Player.itemModel.status1.HasFlag(ObjectStatus1.b5_IsGrabbing), 100); hit++)
+                fight.Hold(B.B);
+            Assert.True(fight.RunUntil(() => !fight.Player.itemModel.status1.HasFlag(ObjectStatus1.b5_IsGrabbing), 100));
         }
 
         [Theory, MemberData(nameof(Fighters))]
@@ -224,6 +227,13 @@ namespace Sor2NewEra.Tests
                 // Every attack of the fighter strikes; the combo ends knock down.
                 Strike(fighter, (int)AnimationId.i34_StaticJumpAttack >> 1, (int)AnimationId.i4E_StaticGrabAttack >> 1, false);
                 Strike(fighter, (int)AnimationId.i3E_ComboEndA >> 1, (int)AnimationId.i40_ComboEndB >> 1, true);
+                // The throws, at the animations the ROM gives them (front and back throw, Blaze's slam, Max's air throw,
+                // Skate's front throw): the enemy held in front, then let go up and away for 8 damage.
+                foreach (int animation in new[] { 24, 25, 39, 40, 41 })
+                    pack.GetEntity(fighter).GetLogicData().animationsLogic[animation].throwLogic = new ThrowLogicData
+                    {
+                        offsets = new[] { new OffsetData { offset = new IntVector2Model(24, 0) } }, releaseVelocity = new IntVector2Model(2, -0x40000), releaseDamage = 8,
+                    };
                 GameSessionConfiguration.playersId = new[] { fighter, -1, -1, -1 };
                 GameModel game = default;
                 GameSessionBehavior.SetupInitialGameState(ref game);

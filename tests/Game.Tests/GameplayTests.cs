@@ -77,7 +77,9 @@ namespace Sor2NewEra.Tests
         public void F5_saves_the_state_to_SavedState_nes_and_F8_loads_it_back()
         {
             StartGame();
-            string file = Path.Combine(Path.GetDirectoryName(ReplayService.RecordFilePath), "SavedState.nes");
+            // The session fixes its save state's path on first use, as the replay's, but maybe in another test's folder.
+            string file = (string)typeof(GameSessionBehavior).GetField("SaveStateFileName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.Delete(file);
             Keyboard.current.SetKey(Key.F5, true);
             TestPack.Frames(1);

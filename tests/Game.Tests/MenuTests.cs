@@ -320,6 +320,7 @@ namespace Sor2NewEra.Tests
             int[] scores = { 19000, -1, -1, -1 };
             int[] lives = { 2, 0, 0, 0 };
             bool ended = false;
+            GameSessionBehavior.Instance.IsGameRunning = false;   // as StageClearEffect does: a running game clears the banner
             banner.ShowStageClear(0, 3000, 2000, 1000, () => ended = true, scores, lives);
             Assert.True(TestPack.RunUntil(() => Shown("Left text") && Shows(GameObject.Find("Left text"), "CLEAR BONUS"), 600));
             Tap(Key.Space);                        // skips the count
@@ -363,7 +364,8 @@ namespace Sor2NewEra.Tests
             // In game the layout is loaded and the buttons act.
             TestPack.StartGame(10);
             Assert.Equal(new Vector3(200, -40, 0), GameObject.Find("A").transform.localPosition);
-            Assert.True(TestPack.RunUntil(() => GameSessionBehavior.Instance.IsGameRunning, 900));
+            // Pausing is refused until the scene has started (its first frame ran).
+            Assert.True(TestPack.RunUntil(() => GameSessionBehavior.Instance.IsGameRunning && GameSessionBehavior.Instance.GameStateReadonly.sceneState == SceneState.InGame, 900));
             Click("pauseButton");
             Assert.True(GameSessionBehavior.Instance.IsGamePaused);
             Click("saveButton");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -11,6 +12,7 @@ using Sor2NewEra.Netplay;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Sor2NewEra.Tests
@@ -25,13 +27,11 @@ namespace Sor2NewEra.Tests
     {
         private readonly Peer host;
         private readonly Peer client;
-        private readonly TMP_Text errorText;
 
         public NetplayTests()
         {
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "netplay-tests"));
-            Engine.Reset();
-            errorText = new GameObject("Error text").AddComponent<ErrorDisplayBehaviour>().GetComponent<TMP_Text>();
+            TestPack.Register();
+            new GameObject("Error text").AddComponent<ErrorDisplayBehaviour>();
             host = new Peer("Host");
             client = new Peer("Client");
         }
@@ -75,7 +75,7 @@ namespace Sor2NewEra.Tests
 
             // Generated codes never hold a 0.
             Assert.False(Run(client, () => client.Netplay.JoinPrivateLobby("0000", host.Netplay.Region)));
-            Assert.Equal("Unable to join '0000': GameNotFound", errorText.text);
+            Assert.Equal("Unable to join '0000': GameNotFound", ErrorText.text);
             Assert.True(Run(client, () => client.Netplay.JoinPrivateLobby(code, host.Netplay.Region)));
             Assert.Equal(code, client.Netplay.LobbyCode);
         }
@@ -123,6 +123,159 @@ namespace Sor2NewEra.Tests
             Assert.Equal((240, 240), (hostState.PauseFrame, clientState.PauseFrame));
         }
 
+        [Fact]
+        public void SelectScreenPicksReachTheHostWhichStartsBothWithItsSessionData()
+        {
+            RomSelectScreenUIBehaviour screen = EnterSelectScreen();
+
+            // The client picks Blaze and is ready (what its screen sends): the host's screen shows it.
+            var clientState = (SelectScreenNetworkBehaviour)client.Netplay.CurrentState;
+            client.TakeStatics();
+            clientState.RPC_PlayerCharacterSelection(2);
+            clientState.RPC_PlayerPaletteSelection(1);
+            clientState.RPC_PlayerSetReady(true);
+            Frames(2);
+            Assert.True(screen.IsPlayersReady(1));
+            Assert.Equal((2, 1), (GameSessionConfiguration.playersId[1], GameSessionConfiguration.playersPaletteId[1]));
+
+            // The host gets ready: it starts, and its session data replace the client's own picks.
+            host.TakeStatics();
+            screen.OnP1Action(true, null);
+            GameSessionConfiguration.playersId = new[] { 3, 3, 3, 3 };
+            Frame(client);
+            Assert.Equal(new[] { 0, 2, -1, -1 }, GameSessionConfiguration.playersId);
+            Assert.False(host.Netplay.IsPublic || host.Netplay.CurrentState.Runner.SessionInfo.IsOpen);
+
+            // After its fade the host spawns the game's state, which reaches the client, and loads the game.
+            Assert.True(RunUntil(host, () => GameSessionBehavior.Instance != null, 300));
+            Frames(1);
+            Assert.IsType<GameNetworkBehaviour>(host.Netplay.CurrentState);
+            Assert.IsType<GameNetworkBehaviour>(client.Netplay.CurrentState);
+        }
+
+        [Fact]
+        public void InGameInputsAreRelayedWithTheirFrameAndAChecksumMismatchResyncs()
+        {
+            RomSelectScreenUIBehaviour screen = EnterSelectScreen();
+            client.TakeStatics();
+            ((SelectScreenNetworkBehaviour)client.Netplay.CurrentState).RPC_PlayerCharacterSelection(2);
+            ((SelectScreenNetworkBehaviour)client.Netplay.CurrentState).RPC_PlayerSetReady(true);
+            Frames(2);
+            host.TakeStatics();
+            screen.OnP1Action(true, null);
+            Assert.True(RunUntil(host, () => GameSessionBehavior.Instance != null, 300));
+            Frames(1);
+            var hostState = (GameNetworkBehaviour)host.Netplay.CurrentState;
+            var clientState = (GameNetworkBehaviour)client.Netplay.CurrentState;
+            GameSessionBehavior game = GameSessionBehavior.Instance;
+            var cycle = (GameCycle)Get(game, "gameCycle");
+
+            // The client's game is ready too (what its session sends): the host's game runs.
+            client.TakeStatics();
+            clientState.RPC_OnPlayerReady(true, 0);
+            Assert.True(RunUntil(host, () => game.IsGameRunning, 600));
+
+            // The client's input reaches the host's game for the frame it was made at.
+            var added = new List<(int player, int frame, InputEventState right)>();
+            cycle.InputBuffer.OnInputAdded += (player, frame, input) => added.Add((player, frame, input.right));
+            int inputFrame = game.CurrentFrame + 2;
+            client.TakeStatics();
+            clientState.OnPlayerInput(inputFrame, new InputEvent { right = InputEventState.Pressed });
+            Frame(host);
+            Assert.Equal(new[] { (1, inputFrame, InputEventState.Pressed) }, added);
+
+            // Every 180 frames the host sends the checksum of a past frame. The client's state of frame 180 is
+            // made to differ: it asks for a resync, and the host sends its state to everyone.
+            Assert.True(RunUntil(host, () => (int)Get(hostState, "lastSyncFrame") == 180, 600));
+            var states = (GameModel[])Get(cycle, "statesBuffer");
+            states[180 % states.Length].randomNumber++;
+            Frame(client);
+            Assert.Equal("Resynching...", ErrorText.text);
+            Assert.False(game.IsGameRunning);
+
+            // Each side takes the frames its routines wait: the client asks a frame later; the host stops, sends
+            // its state and runs on, a frame apart; the client waits for its game, stops, loads the state and runs on.
+            foreach (Peer side in new[] { client, host, host, host, client, client, client, host })
+            {
+                Frame(side);
+            }
+            Assert.True((int)Get(clientState, "lastSyncFrame") > 180);
+            Assert.Equal(Get(hostState, "lastSyncFrame"), Get(clientState, "lastSyncFrame"));
+            Assert.True(game.IsGameRunning);
+        }
+
+        [Fact]
+        public void ClientReturnsToTheMainMenuWithItsOwnSettingsWhenTheHostLeaves()
+        {
+            // The client's own settings, in its preferences, are normal; the host's game is hard.
+            EnterSelectScreen(client, () =>
+            {
+                GameSessionConfiguration.difficulty = 2;
+                GameSessionConfiguration.SaveToPlayerPrefs();
+                GameSessionConfiguration.difficulty = 6;
+            });
+            Assert.Equal(6, GameSessionConfiguration.difficulty);
+
+            host.TakeStatics();
+            host.Netplay.Disconnect();
+            // The host restores its own settings: in this one process, the client's are the host's again.
+            GameSessionConfiguration.difficulty = 6;
+            Assert.True(RunUntil(client, () => GameObject.Find("Main menu") != null, 300));
+            Assert.Equal(2, GameSessionConfiguration.difficulty);
+            Assert.False(client.Netplay.IsConnected);
+        }
+
+        [Fact]
+        public void ClientLoadsTheGameTheHostStartsAndLeavesItWhenTheHostLeaves()
+        {
+            EnterSelectScreen(client, () => GameSessionConfiguration.SaveToPlayerPrefs());
+
+            // What the host's screen does once all are ready: it sends its session data and, after its fade,
+            // spawns the game's state. The client's screen loads the game with the host's picks.
+            host.TakeStatics();
+            GameSessionConfiguration.playersId = new[] { 0, 2, -1, -1 };
+            var session = new MemoryStream();
+            GameSessionConfiguration.Write(new BinaryWriter(session), false, true, true);
+            ((SelectScreenNetworkBehaviour)host.Netplay.CurrentState).RPC_AllPlayersReady(session.ToArray());
+            host.Netplay.SpawnGameNetworkState();
+            // The client's own picks, until the host's session data arrive.
+            GameSessionConfiguration.playersId = new[] { 0, -1, -1, -1 };
+            Assert.True(RunUntil(client, () => GameSessionBehavior.Instance != null, 300));
+            Assert.IsType<GameNetworkBehaviour>(client.Netplay.CurrentState);
+            Assert.Equal(new[] { 0, 2, -1, -1 }, GameSessionConfiguration.playersId);
+
+            // The host leaves (restoring its own settings in this one process): the client's game returns to the
+            // main menu with the client's own picks.
+            host.TakeStatics();
+            host.Netplay.Disconnect();
+            GameSessionConfiguration.playersId = new[] { 0, 2, -1, -1 };
+            Assert.True(RunUntil(client, () => GameObject.Find("Main menu") != null, 300));
+            Assert.Equal(new[] { 0, -1, -1, -1 }, GameSessionConfiguration.playersId);
+            Assert.False(client.Netplay.IsConnected);
+        }
+
+        // The boot scene's lasting objects and the settings as the intro loads them, host and client in one
+        // session, and the select screen loaded on one side's frame: the one scene graph holds that side's screen,
+        // the other side has only its network objects.
+        private RomSelectScreenUIBehaviour EnterSelectScreen(Peer side = null, Action settings = null)
+        {
+            side ??= host;
+            side.TakeStatics();
+            SceneManager.LoadScene(0);
+            Frame(side);
+            GameSessionConfiguration.LoadFromPlayerPrefs();
+            GlobalInput.Instance.LoadControls();
+            GameSessionConfiguration.data = GameModes.GetGameSessionDataForGameMode(GameSessionConfiguration.gameMode);
+            GameSessionConfiguration.playersId = new[] { 0, -1, -1, -1 };
+            GameSessionConfiguration.playersPaletteId = new[] { 0, 0, 0, 0 };
+            settings?.Invoke();
+            Connect();
+            side.TakeStatics();
+            SceneManager.LoadScene("SelectScreen");
+            Frame(side);
+            return GameObject.Find("Select screen").GetComponent<RomSelectScreenUIBehaviour>();
+        }
+
         // Host and client in the same session, on the select screen's network state.
         private void Connect()
         {
@@ -153,6 +306,23 @@ namespace Sor2NewEra.Tests
             }
         }
 
+        // Steps one side's frames (both sides' with none) until the condition holds.
+        private bool RunUntil(Peer side, Func<bool> condition, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames && !condition(); i++)
+            {
+                if (side == null)
+                {
+                    Frames(1);
+                }
+                else
+                {
+                    Frame(side);
+                }
+            }
+            return condition();
+        }
+
         private void Frame(Peer side)
         {
             side.TakeStatics();
@@ -169,6 +339,7 @@ namespace Sor2NewEra.Tests
             public Peer(string name)
             {
                 var root = new GameObject(name);
+                UnityEngine.Object.DontDestroyOnLoad(root);
                 Netplay = Child(root, "Netplay").AddComponent<NetplayBehaviour>();
                 Set(Netplay, "selectScreenNetworkPrefab", Prefab<SelectScreenNetworkBehaviour>(root));
                 Set(Netplay, "gameNetworkPrefab", Prefab<GameNetworkBehaviour>(root));
@@ -216,6 +387,9 @@ namespace Sor2NewEra.Tests
                 return go.AddComponent<T>();
             }
         }
+
+        private static TMP_Text ErrorText => ((ErrorDisplayBehaviour)typeof(ErrorDisplayBehaviour)
+            .GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).GetComponent<TMP_Text>();
 
         private static void Set(object target, string field, object value)
         {

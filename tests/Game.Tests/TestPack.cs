@@ -36,6 +36,12 @@ namespace Sor2NewEra.Tests
         {
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
             Engine.Reset();
+            // The game fixes the replay's path on first use (a player's data folder never moves): an earlier test's
+            // last run is not this one's.
+            if (File.Exists(ReplayService.RecordFilePath))
+            {
+                File.Delete(ReplayService.RecordFilePath);
+            }
             Start.Scenes.RegisterAll();
             var pack = new ContentPack("Test pack");
             var keys = RomGuide.entityGuides.Where(g => g != null).SelectMany(g => g.PaletteAddresses).Concat(RomGuide.EnemyAltPaletteAddresses)
