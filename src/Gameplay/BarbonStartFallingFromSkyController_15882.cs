@@ -18,22 +18,7 @@ namespace Sor2NewEra.Gameplay
         /// </summary>
         public static void CheckFalling(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
         {
-            ref var game = ref frameInfo.EditableGameState;
-            ref var itemModel = ref enemy.characterModel.itemModel;
-            ref var subItemModel = ref itemModel.subItemModel;
-            EnemyController.CheckDistanceData data = default;
-            bool hasTarget = controller.CheckDistanceToPlayers(ref game, ref enemy, ref data, false);
-            if (game.cameraPosition.x + (itemModel.position.x >> 16) >= 0 && (!hasTarget || data.distance_d2_d3.x > 64))
-            {
-                FlagUtilities.SetFlag(ref enemy.enemyStatus, EnemyStatus.b4_IgnoreWalls, true);
-                return;
-            }
-            subItemModel.IsFacingRight = data.isTargetToTheRight_d1_0;
-            FlagUtilities.SetFlag(ref enemy.enemyStatus, EnemyStatus.b0_IsExecutingAnEnemyMove, false);
-            subItemModel.ignoreRendering = false;
-            subItemModel.objectMode = 50;
-            subItemModel.SetAnimation(AnimationId.i1E_FallingFromSky);
-            itemModel.velocity = IntVector2Model.zero;
+            BearInitializeFallController_128BE.Update(frameInfo, ref enemy, controller, 50);
         }
     }
 }

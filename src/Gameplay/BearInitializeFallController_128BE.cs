@@ -14,9 +14,9 @@ namespace Sor2NewEra.Gameplay
 
 	/// <summary>
 	/// Holds the bear hidden above the screen until a player is within 64 horizontally (or he is
-	/// left of the screen), then shows him and starts the fall of mode 42 from rest.
+	/// left of the screen), then shows him and starts the fall of mode 42 (Barbon: 50, Abadede: 52) from rest.
 	/// </summary>
-	public static void Update(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+	public static void Update(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, int fallMode = 42)
 	{
 		ref GameModel game = ref frameInfo.EditableGameState;
 		ref ItemModel enemyItem = ref enemy.characterModel.itemModel;
@@ -31,7 +31,7 @@ namespace Sor2NewEra.Gameplay
 		enemySubItem.IsFacingRight = data.isTargetToTheRight_d1_0;
 		FlagUtilities.SetFlag(ref enemy.enemyStatus, EnemyStatus.b0_IsExecutingAnEnemyMove, false);
 		enemySubItem.ignoreRendering = false;
-		enemySubItem.objectMode = 42;
+		enemySubItem.objectMode = fallMode;
 		enemySubItem.SetAnimation(AnimationId.i1E_FallingFromSky);
 		enemyItem.velocity = IntVector2Model.zero;
 	}

@@ -12,9 +12,9 @@ namespace Sor2NewEra.Gameplay
 
         /// <summary>
         /// Starts the drop of an enemy waiting hidden above the screen: it faces the nearest
-        /// player, shows again and falls from rest in mode 32.
+        /// player, shows again and falls from rest in mode 32 (the particle enemy: 40).
         /// </summary>
-        public static void Update(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        public static void Update(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, int fallMode = 32)
         {
             ref GameModel game = ref frameInfo.EditableGameState;
             ref ItemModel item = ref enemy.characterModel.itemModel;
@@ -24,7 +24,7 @@ namespace Sor2NewEra.Gameplay
             subItem.IsFacingRight = data.isTargetToTheRight_d1_0;
             FlagUtilities.SetFlag(ref enemy.enemyStatus, EnemyStatus.b0_IsExecutingAnEnemyMove, false);
             subItem.ignoreRendering = false;
-            subItem.objectMode = 32;
+            subItem.objectMode = fallMode;
             subItem.SetAnimation(AnimationId.i1E_FallingFromSky);
             item.velocity = IntVector2Model.zero;
         }

@@ -41,10 +41,12 @@ namespace Sor2NewEra.Gameplay
                 // A new scene reloads the palette lines, so the players' palettes are set again.
                 if (IsOnSceneTransition(in game))
                     UpdatePlayerPalettes();
-                CheckHudExistance(in game);
                 // A scene not started yet has nothing to show: the stage banner plays until the game runs.
                 if (IsGameRunning || game.sceneState != SceneState.Uninitialized)
+                {
+                    CheckHudExistance(in game);
                     gameView.UpdateView(in game, IsGameRunning);
+                }
             }
 
             // One pause toggle per rendered frame.

@@ -9,6 +9,14 @@ namespace Sor2NewEra.Gameplay
 	{
 		public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
 		{
+			Update(frameInfo, ref enemy, controller);
+		}
+
+		/// <summary>
+		/// Shared with the sword slash of NinjaController_1C004.
+		/// </summary>
+		public static void Update(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+		{
 			ref CharacterModel character = ref enemy.characterModel;
 			ref ItemModel item = ref character.itemModel;
 			if (controller.CheckBeingHit(frameInfo, ref character))

@@ -9,24 +9,8 @@ namespace Sor2NewEra.Gameplay
 	{
 		public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
 		{
-			ref CharacterModel character = ref enemy.characterModel;
-			ref ItemModel item = ref character.itemModel;
-			if (controller.CheckBeingHit(frameInfo, ref character))
-			{
-				return;
-			}
-			if (item.hitPauseTimer != 0)
-			{
-				item.hitPauseTimer--;
-				return;
-			}
-			// Sword slash (mode 60): it hits while the animation plays, then the ninja stands again.
-			item.velocity2 = IntVector2Model.zero;
-			controller.CheckHittingEntities_4FB2(frameInfo, ref character, true, false, false);
-			if (item.subItemModel.IsAnimationOver())
-			{
-				NinjaController_1BDA6.ReturnToStanding_1BBB4(ref enemy);
-			}
+			// Sword slash (mode 60): it plays out like the kunai stab (mode 36).
+			NinjaController_1BC46.Update(frameInfo, ref enemy, controller);
 		}
 	}
 }

@@ -494,9 +494,9 @@ public partial class NinjaStandingKunaiController_1B2C4 : IEnemyMoveController
 
     /// <summary>
     /// Copies this ninja into a free enemy slot as one of the evade shadows (mode 54), keeping its
-    /// spawn position in otherwise unused counters.
+    /// spawn position in otherwise unused counters. The sword ninja's shadows use his own animation.
     /// </summary>
-    private void NinjaShadow_1B648(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, int shadowEnemyIndex)
+    internal static void NinjaShadow_1B648(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, int shadowEnemyIndex, AnimationId animation = AnimationId.i74_Flashing)
     {
         int shadowObjectIndex = shadowEnemyIndex + 1;
         EnemyModel enemyCopy = enemy;
@@ -508,7 +508,7 @@ public partial class NinjaStandingKunaiController_1B2C4 : IEnemyMoveController
             ref SubItemModel shadowSubItem = ref shadowItemModel.subItemModel;
             shadowSubItem.objectIndex = shadowObjectIndex;
             shadowSubItem.objectMode = 54;
-            shadowSubItem.SetAnimation(AnimationId.i74_Flashing);
+            shadowSubItem.SetAnimation(animation);
             enemy.enemyStatus.SetFlag(EnemyStatus.b0_IsExecutingAnEnemyMove, true);
             shadowItemModel.invincibilityTimer -= 2;
             shadowItemModel.killCount = shadowCharacterModel.runTimer = shadowItemModel.position.x;

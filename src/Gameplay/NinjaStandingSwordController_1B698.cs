@@ -466,22 +466,7 @@ namespace Sor2NewEra.Gameplay
         /// </summary>
         private void NinjaShadow_1B9D8(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller, int shadowEnemyIndex)
         {
-            int shadowObjectIndex = shadowEnemyIndex + 1;
-            EnemyModel enemyCopy = enemy;
-            frameInfo.EditableGameState.ActOnEnemy(shadowEnemyIndex, (ref GameModel game, ref EnemyModel enemy) =>
-            {
-                enemy = enemyCopy;
-                ref CharacterModel shadowCharacterModel = ref enemy.characterModel;
-                ref ItemModel shadowItemModel = ref shadowCharacterModel.itemModel;
-                ref SubItemModel shadowSubItem = ref shadowItemModel.subItemModel;
-                shadowSubItem.objectIndex = shadowObjectIndex;
-                shadowSubItem.objectMode = 54;
-                shadowSubItem.SetAnimation(AnimationId.i4A_LandingOnHead);
-                enemy.enemyStatus.SetFlag(EnemyStatus.b0_IsExecutingAnEnemyMove, true);
-                shadowItemModel.invincibilityTimer -= 2;
-                shadowItemModel.killCount = shadowCharacterModel.runTimer = shadowItemModel.position.x;
-                shadowCharacterModel.continues = shadowCharacterModel.comboCount = shadowItemModel.position.y;
-            });
+            NinjaStandingKunaiController_1B2C4.NinjaShadow_1B648(frameInfo, ref enemy, controller, shadowEnemyIndex, AnimationId.i4A_LandingOnHead);
         }
 
 }

@@ -93,19 +93,7 @@ namespace Sor2NewEra.Gameplay
         /// </summary>
         public static void Update(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
         {
-            ref var game = ref frameInfo.EditableGameState;
-            ref var item = ref enemy.characterModel.itemModel;
-            ref var subItem = ref item.subItemModel;
-
-            EnemyController.CheckDistanceData data = default;
-            controller.CheckDistanceToPlayers(ref game, ref enemy, ref data, false);
-            subItem.IsFacingRight = data.isTargetToTheRight_d1_0;
-
-            enemy.enemyStatus.SetFlag(EnemyStatus.b0_IsExecutingAnEnemyMove, false);
-            subItem.ignoreRendering = false;
-            subItem.SetAnimation(AnimationId.i1E_FallingFromSky);
-            subItem.objectMode = 40;
-            item.velocity = IntVector2Model.zero;
+            GalsiaController_143B4.Update(frameInfo, ref enemy, controller, 40);
         }
     }
 

@@ -32,12 +32,12 @@ namespace Sor2NewEra.Gameplay
 
                 HudContinueEffect.ContinueState selectState = (player.isSelectingGameOver == true) ? HudContinueEffect.ContinueState.GameOver : HudContinueEffect.ContinueState.SelectPlayer;
                 frameInfo.Schedule(() => { return new HudContinueEffect(selectState, playerNumber, characterId, continuesLeft); });
-                // Reset so the next time the menu opens it starts on "continue".
-                player.isSelectingGameOver = false;
-                if (RespawnMoveController.IsGameOver(frameInfo.EditableGameState))
+                if (player.isSelectingGameOver && RespawnMoveController.IsGameOver(frameInfo.EditableGameState))
                 {
                     frameInfo.Schedule(() => { return new HudGameOverEffect(); });
                 }
+                // Reset so the next time the menu opens it starts on "continue".
+                player.isSelectingGameOver = false;
             }
         }
     }

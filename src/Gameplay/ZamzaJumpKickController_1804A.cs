@@ -8,6 +8,14 @@ namespace Sor2NewEra.Gameplay
         //0x01804C.
         public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
         {
+            Update(frameInfo, ref enemy, controller);
+        }
+
+        /// <summary>
+        /// Shared with the uppercut of ZamzaUppercutController_1823E.
+        /// </summary>
+        public static void Update(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        {
             ref CharacterModel character = ref enemy.characterModel;
             ref ItemModel item = ref character.itemModel;
 

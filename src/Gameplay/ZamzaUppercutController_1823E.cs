@@ -7,23 +7,8 @@ namespace Sor2NewEra.Gameplay
     {
         public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
         {
-            ref CharacterModel character = ref enemy.characterModel;
-            ref ItemModel item = ref character.itemModel;
-
-            if (controller.CheckBeingHit(frameInfo, ref character))
-                return;
-
-            if (item.hitPauseTimer != 0)
-            {
-                item.hitPauseTimer--;
-                return;
-            }
-
-            // The uppercut hits while its animation plays, then he stands again.
-            item.velocity2 = IntVector2Model.zero;
-            controller.CheckHittingEntities_4FB2(frameInfo, ref character, true, false, false);
-            if (item.subItemModel.IsAnimationOver())
-                ZamzaThrowEndController_17E30.loc_17E4E(frameInfo, ref enemy, controller);
+            // The uppercut hits while its animation plays, then he stands again, as the counter kick does.
+            ZamzaJumpKickController_1804A.Update(frameInfo, ref enemy, controller);
         }
     }
 }

@@ -117,6 +117,31 @@ namespace Sor2NewEra.Tests
         }
 
         [Theory, MemberData(nameof(Fighters))]
+        public void Throws(int fighter)
+        {
+            var fight = new Fight(fighter);
+            fight.Approach(0);
+            Assert.True(fight.RunUntil(() => fight.Mode == SuleObjectMode.b1A_StaticGrabPerformFront, 60, fight.Toward));
+            fight.Hold(0);
+            int health = fight.Enemy.health;
+            // Toward the held enemy and B throws; Skate's toward and B is a knee, he throws from the vault (C, then B).
+            if (fighter == 3)
+            {
+                fight.Hold(B.C);
+                Assert.True(fight.RunUntil(() => fight.Mode == ObjectModes.AtomicDrop, 30, B.B));
+            }
+            else
+                fight.Hold(fight.Toward | B.B);
+            Assert.Equal(fighter == 3 ? ObjectModes.AtomicDrop : 30, fight.Mode);
+            Assert.True(fight.RunUntil(() => fight.Enemy.itemModel.subItemModel.objectMode == 16, 5));
+            Assert.True(fight.RunUntil(() => fight.Enemy.itemModel.subItemModel.objectMode == SuleObjectMode.b0A_Flying, 120));
+            Assert.True(fight.RunUntil(() => fight.Enemy.health < health, 120));
+            Assert.Equal(health - 8, fight.Enemy.health);
+            Assert.True(fight.RunUntil(() => fight.Mode == ObjectModes.Standing, 120));
+            Assert.False(fight.Player.itemModel.status1.HasFlag(ObjectStatus1.b5_IsGrabbing));
+        }
+
+        [Theory, MemberData(nameof(Fighters))]
         public void Blitz(int fighter)
         {
             var fight = new Fight(fighter);
@@ -234,6 +259,8 @@ namespace Sor2NewEra.Tests
                     {
                         offsets = new[] { new OffsetData { offset = new IntVector2Model(24, 0) } }, releaseVelocity = new IntVector2Model(2, -0x40000), releaseDamage = 8,
                     };
+                // The vault over the held enemy lasts 24 ticks (Skate's B from its 10th to 17th tick drops the enemy).
+                pack.GetEntity(fighter).GetLogicData().animationsLogic[(int)AnimationId.i6_GrabJump >> 1].duration = 24;
                 GameSessionConfiguration.playersId = new[] { fighter, -1, -1, -1 };
                 GameModel game = default;
                 GameSessionBehavior.SetupInitialGameState(ref game);

@@ -84,7 +84,7 @@ namespace Sor2NewEra.Tests
         private static bool Shown(string name) => GameObject.Find(name) != null;
 
         // Lines up with the first enemy on screen, then punches it.
-        private static void Punch(GameSessionBehavior session)
+        internal static void Punch(GameSessionBehavior session)
         {
             GameModel game = session.GameStateReadonly;
             IntVector2Model player = game.players.player1.characterModel.itemModel.position;

@@ -49,12 +49,13 @@ namespace Sor2NewEra.Tests
         /// The start's game scene, run until the game is in play; the session's file paths are fixed on first use,
         /// so their folder is made again.
         /// </summary>
-        private static void StartGame()
+        internal static void StartGame(SpeedrunService.SpeedrunReferenceMode speedrunMode = SpeedrunService.SpeedrunReferenceMode.None)
         {
             TestPack.Register();
             Directory.CreateDirectory(Path.GetDirectoryName(ReplayService.RecordFilePath));
-            TestPack.StartGame(1);
-            Assert.True(TestPack.RunUntil(() => Session.IsGameRunning && Game.sceneState == SceneState.InGame, 900));
+            TestPack.StartGame(0);
+            GameSessionConfiguration.speedrunMode = speedrunMode;
+            Assert.True(TestPack.RunUntil(() => Session != null && Session.IsGameRunning && Game.sceneState == SceneState.InGame, 900));
         }
 
         [Fact]
@@ -197,6 +198,41 @@ namespace Sor2NewEra.Tests
         }
 
         [Fact]
+        public void Choosing_continue_goes_to_character_select_and_max_respawns_with_the_starting_lives_and_the_game_goes_on()
+        {
+            int gameOvers = 0;
+            System.Action<int> onGameOver = skipFrames => gameOvers++;
+            HudGameOverEffect.OnPlayEvent += onGameOver;
+            try
+            {
+                var sim = new Sim(effects: new ViewEffectsBuffer());
+                sim.ToInGame();
+                sim.Edit((ref GameModel game) =>
+                {
+                    ref CharacterModel max = ref game.players.player1.characterModel;
+                    max.lives = 0;
+                    max.damageTaken = max.health;
+                    max.itemModel.status1 |= ObjectStatus1.b2_IsBeingHit;
+                });
+                Assert.True(sim.StepUntil(g => Max(g).itemModel.subItemModel.objectMode == ObjectMode.SELECTCONTINUEOROVER, 600));
+
+                sim.Hold(InputButtons.Start, 1);
+                Assert.Equal(ObjectMode.SELECTCHARACTERTOCONTINUE, Max(sim.Game).itemModel.subItemModel.objectMode);
+                sim.Hold(InputButtons.None, 1);
+                sim.Hold(InputButtons.Start, 1);
+                Assert.Equal(GameSessionConfiguration.startingLives, Max(sim.Game).lives);
+                Assert.Equal(GameSessionConfiguration.startingContinues - 1, Max(sim.Game).continues);
+                Assert.True(sim.StepUntil(g => Max(g).itemModel.subItemModel.objectMode == ObjectModes.Standing, 300));
+                Assert.False(RespawnMoveController.IsGameOver(sim.Game));
+                Assert.Equal(0, gameOvers);
+            }
+            finally
+            {
+                HudGameOverEffect.OnPlayEvent -= onGameOver;
+            }
+        }
+
+        [Fact]
         public void With_galsia_gone_the_scene_advances_to_the_next_one_and_its_loadcue_spawns()
         {
             var sim = new Sim();
@@ -309,7 +345,7 @@ namespace Sor2NewEra.Tests
             public readonly GameCycle Cycle;
             private InputButtons held;
 
-            public Sim(int difficulty = 4, int lives = 2)
+            public Sim(int difficulty = 4, int lives = 2, ViewEffectsBuffer effects = null)
             {
                 TestPack.Register();
                 GameSessionConfiguration.gameMode = GameMode.Anniversary;
@@ -325,7 +361,7 @@ namespace Sor2NewEra.Tests
                 GameSessionConfiguration.recordedInputFilePath = null;
                 GameModel game = default;
                 GameSessionBehavior.SetupInitialGameState(ref game);
-                Cycle = new GameCycle(in game, new GameController(), 600, 600);
+                Cycle = new GameCycle(in game, new GameController(), 600, 600, effects);
             }
 
             public ref readonly GameModel Game => ref Cycle.GameStateReadOnly;

@@ -63,8 +63,8 @@ namespace Sor2NewEra.Tests
                 pack.entities.Add(player);
             }
             pack.entities.Add(new Entity("Galsia", Enemy, 35, 0x100, false));
-            // The other enemies, items and effects (the stage banner's letters are entity 79) are blank.
-            while (pack.entities.Count <= 80)
+            // The other enemies, items and effects (the stage banner's letters, shadow, hit sparks and dust are entities 79 to 84) are blank.
+            while (pack.entities.Count <= 84)
             {
                 pack.entities.Add(new Entity("Entity " + pack.entities.Count, pack.entities.Count, 64, 0, false));
             }
