@@ -89,6 +89,9 @@ namespace Sor2NewEra.Gameplay
             AViewEffect.Cleanup();
             if (IsInitialized)
                 gameView?.Reset(in GameStateReadonly);
+            // The HUD only follows the game's changes: it is built again from the new state.
+            if (GetHud() != null)
+                Destroy(GetHud().gameObject);
             ResetGameCycle(in gameState, startingFrameId);
         }
 

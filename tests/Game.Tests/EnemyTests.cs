@@ -27,7 +27,7 @@ namespace Sor2NewEra.Tests
         public static TheoryData<int, string, int, string> EnemyTypes => new TheoryData<int, string, int, string>
         {
             { 4, "Galsia", 0, "" }, { 5, "Donovan", 0, "" }, { 6, "Jack", 0, "" }, { 7, "Barbon", 0, "" },
-            { 8, "Electra", 0, "" }, { 9, "Signal", 0, "" }, { 10, "Biker", 0, "death" }, { 11, "Ninja", 0, "" },
+            { 8, "Electra", 0, "" }, { 9, "Signal", 0, "" }, { 10, "Biker", 0, "" }, { 11, "Ninja", 0, "" },
             { 12, "Bongo", 0, "" }, { 13, "Hakuyo", 0, "" }, { 15, "Kickboxer", 0, "" }, { 16, "Jet (flies in)", 1, "grab" },
             { 17, "Zamza", 0, "" }, { 18, "Bear", 0, "" }, { 19, "Abadede", 0, "" }, { 22, "Particle", 0, "" },
             { 25, "Shiva", 1, "" }, { 26, "Dan", 0, "" }, { 27, "Donovan (ninja moves)", 0, "" }
@@ -227,7 +227,7 @@ namespace Sor2NewEra.Tests
                     }
                     lastMode = e.characterModel.itemModel.subItemModel.objectMode;
                     EnemyModel first = foe >= 0 ? Enemy(in g, foe) : default;
-                    Press(Decide(f, in p, in (first.IsActive ? ref first : ref e).characterModel));
+                    Press(Decide(f, in p, in (first.IsActive ? ref first : ref e).characterModel, g.cameraPosition.x));
                     int health = p.health;
                     cycle.UpdateFrame();
                     PlayerHurt |= cycle.GameStateReadOnly.players.player1.characterModel.health < health;
@@ -256,20 +256,23 @@ namespace Sor2NewEra.Tests
                 return found;
             }
 
-            private InputButtons Decide(int frame, in CharacterModel player, in CharacterModel enemy)
+            private InputButtons Decide(int frame, in CharacterModel player, in CharacterModel enemy, int cameraX)
             {
                 InputButtons buttons = 0;
                 int dx = (enemy.itemModel.position.x >> 16) - (player.itemModel.position.x >> 16);
                 int dy = (enemy.itemModel.position.y >> 16) - (player.itemModel.position.y >> 16);
                 InputButtons toward = dx > 0 ? InputButtons.Right : InputButtons.Left;
                 bool punching = frame / 400 % 2 == 0;
+                // The Biker retreats off the left edge of the screen, where the player cannot follow him:
+                // from that edge he punches at him instead.
+                bool atEdge = codeId == 10 && dx < 0 && (player.itemModel.position.x >> 16) + cameraX <= 16 - GameModel.HalfScreenExtraWidth;
                 if (player.itemModel.status1.HasFlag(ObjectStatus1.b4_IsBeingGrabbed))
                     return 0;
                 if (player.itemModel.status1.HasFlag(ObjectStatus1.b5_IsGrabbing))
                     return frame % 30 < 20 ? 0 : toward | (frame % 2 == 0 ? InputButtons.B : 0);
                 if (dy > 2) buttons |= InputButtons.Down;
                 if (dy < -2) buttons |= InputButtons.Up;
-                if (Math.Abs(dx) > (punching ? 24 : 4)) buttons |= toward;
+                if (Math.Abs(dx) > (punching ? 24 : 4) && !(punching && atEdge)) buttons |= toward;
                 // A flier is met with a jump kick.
                 else if (enemy.itemModel.velocity3.y < -(16 << 16) && Math.Abs(dx) < 48)
                     buttons |= frame % 16 == 0 ? InputButtons.C : frame % 16 == 6 ? InputButtons.B : 0;

@@ -141,6 +141,28 @@ namespace Sor2NewEra.Tests
             Assert.False(fight.Player.itemModel.status1.HasFlag(ObjectStatus1.b5_IsGrabbing));
         }
 
+        // Axel and Blaze reach the hold from behind by vaulting (C) over the held enemy (Max's C is his grab jump,
+        // and Skate's B from behind is his teleport into the alternative grab attack).
+        [Theory, InlineData(1), InlineData(2)]
+        public void Back_grab_throw(int fighter)
+        {
+            var fight = new Fight(fighter);
+            fight.Approach(0);
+            Assert.True(fight.RunUntil(() => fight.Mode == SuleObjectMode.b1A_StaticGrabPerformFront, 60, fight.Toward));
+            fight.Hold(0);
+            // B from behind throws him back over (mode 32).
+            fight.Hold(B.C);
+            Assert.True(fight.RunUntil(() => fight.Mode == SuleObjectMode.b1C_StaticGrabPerformBack, 60));
+            int health = fight.Enemy.health;
+            fight.Hold(B.B);
+            Assert.Equal(32, fight.Mode);
+            Assert.Equal((int)AnimationId.i32_BackGrabThrow, fight.Animation);
+            Assert.True(fight.RunUntil(() => fight.Enemy.health < health, 120));
+            Assert.Equal(health - 8, fight.Enemy.health);
+            Assert.True(fight.RunUntil(() => fight.Mode == ObjectModes.Standing, 120));
+            Assert.False(fight.Player.itemModel.status1.HasFlag(ObjectStatus1.b5_IsGrabbing));
+        }
+
         [Theory, MemberData(nameof(Fighters))]
         public void Blitz(int fighter)
         {

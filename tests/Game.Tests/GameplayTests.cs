@@ -88,12 +88,19 @@ namespace Sor2NewEra.Tests
             Keyboard.current.SetKey(Key.F5, false);
             Assert.True(File.Exists(file));
 
-            TestPack.Frames(60);
+            // Past the next second, so the HUD's clock shows a later time than the saved one.
+            Assert.True(TestPack.RunUntil(() => (Game.timeLimit + 99) / 100 < (savedTime + 99) / 100, 120));
+            TestPack.Frames(2);
             Keyboard.current.SetKey(Key.F8, true);
             TestPack.Frames(1);
             Assert.True(GameSessionConfiguration.UsedSaveStates);
             Assert.InRange(Game.timeLimit, savedTime - 2, savedTime);
             Keyboard.current.SetKey(Key.F8, false);
+            // The HUD is rebuilt from the loaded state: its clock shows the saved seconds again.
+            TestPack.Frames(1);
+            int seconds = (Game.timeLimit + 99) / 100;
+            var clock = RomHudBehaviour.Instance.transform.GetChild(0).GetComponent<UnityEngine.Tilemaps.Tilemap>();
+            Assert.Equal(ViewTests.BigDigit(seconds % 10), ViewTests.Tile(clock, 20, 25));
         }
 
         [Fact]

@@ -158,7 +158,7 @@ namespace Sor2NewEra.Tests
         private static System.Collections.Generic.IEnumerable<UnityEngine.Sprite> Sprites(ContentPack pack, int entity) =>
             pack.GetEntity(entity).GetSpriteFrames().Select(frame => frame.GetSprite());
 
-        private static int BigDigit(int digit) => 60 + 2 * digit;
+        internal static int BigDigit(int digit) => 60 + 2 * digit;
 
         private delegate void GameEdit(ref GameModel game);
 
@@ -201,7 +201,7 @@ namespace Sor2NewEra.Tests
         }
 
         // The full-size cell's tile index (-1: none); the tilemap's cells are half size.
-        private static int Tile(Tilemap map, int x, int y) => Index(map.GetTilesBlock(new BoundsInt(new Vector3Int(2 * x, 2 * y, 0), new Vector3Int(1, 1, 1)))[0]);
+        internal static int Tile(Tilemap map, int x, int y) => Index(map.GetTilesBlock(new BoundsInt(new Vector3Int(2 * x, 2 * y, 0), new Vector3Int(1, 1, 1)))[0]);
 
         // The full-size cell where the text starts.
         private static (int x, int y) Find(Tilemap map, string text)

@@ -11,11 +11,11 @@ namespace Sor2NewEra.Gameplay
         public const int Unused = 0x00;
         public const int i00_Standby = 0x00;
         public const int NotStarted2 = 0x00;
-        // Below the standing mode, so a standing player counts as in normal play.
-        public const int Falling = 0x00;
         // Not the grab jump mode, so the grabbed character is always dragged along.
         public const int DUCK = 0x00;
         public const int STAND = 0x02;
+        // SceneEnterController sets mode 2 with the comment "Falling".
+        public const int Falling = 0x02;
         public const int i02_Walking = 0x02;
         public const int i02_AttackAndMovementEnabled = 0x02;
         public const int i2_GoingTowardsTarget = 2;
