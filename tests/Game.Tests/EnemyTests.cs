@@ -22,22 +22,23 @@ namespace Sor2NewEra.Tests
             GameSessionConfiguration.difficulty = 4;
         }
 
-        // Code id, entrance (the bosses without a plain one come in their own way), and the outcomes this
-        // deterministic fight does not reach within its frames (reported, not hidden).
-        public static TheoryData<int, string, int, string> EnemyTypes => new TheoryData<int, string, int, string>
+        // Code id, entrance (the bosses without a plain one come in their own way), the outcomes this
+        // deterministic fight does not reach within its frames (reported, not hidden), and the cue health: the
+        // ones the player seldom lands a blow on get less.
+        public static TheoryData<int, string, int, string, int> EnemyTypes => new TheoryData<int, string, int, string, int>
         {
-            { 4, "Galsia", 0, "" }, { 5, "Donovan", 0, "" }, { 6, "Jack", 0, "" }, { 7, "Barbon", 0, "" },
-            { 8, "Electra", 0, "" }, { 9, "Signal", 0, "" }, { 10, "Biker", 0, "" }, { 11, "Ninja", 0, "" },
-            { 12, "Bongo", 0, "" }, { 13, "Hakuyo", 0, "" }, { 15, "Kickboxer", 0, "" }, { 16, "Jet (flies in)", 1, "grab" },
-            { 17, "Zamza", 0, "" }, { 18, "Bear", 0, "" }, { 19, "Abadede", 0, "" }, { 22, "Particle", 0, "" },
-            { 25, "Shiva", 1, "" }, { 26, "Dan", 0, "" }, { 27, "Donovan (ninja moves)", 0, "" }
+            { 4, "Galsia", 0, "", 0x10 }, { 5, "Donovan", 0, "", 0x10 }, { 6, "Jack", 0, "", 0x10 }, { 7, "Barbon", 0, "", 0x08 },
+            { 8, "Electra", 0, "", 0x10 }, { 9, "Signal", 0, "", 0x08 }, { 10, "Biker", 0, "", 0x10 }, { 11, "Ninja", 0, "", 0x10 },
+            { 12, "Bongo", 0, "", 0x10 }, { 13, "Hakuyo", 0, "", 0x10 }, { 15, "Kickboxer", 0, "", 0x10 }, { 16, "Jet (flies in)", 1, "grab", 0x10 },
+            { 17, "Zamza", 0, "", 0x10 }, { 18, "Bear", 0, "", 0x10 }, { 19, "Abadede", 0, "", 0x10 }, { 22, "Particle", 0, "", 0x01 },
+            { 25, "Shiva", 1, "", 0x10 }, { 26, "Dan", 0, "", 0x10 }, { 27, "Donovan (ninja moves)", 0, "", 0x10 }
         };
 
         [Theory]
         [MemberData(nameof(EnemyTypes))]
-        public void Enemy_enters_approaches_attacks_is_hit_grabbed_thrown_knocked_down_gets_up_and_dies(int codeId, string name, int entrance, string notReached)
+        public void Enemy_enters_approaches_attacks_is_hit_grabbed_thrown_knocked_down_gets_up_and_dies(int codeId, string name, int entrance, string notReached, int health)
         {
-            var fight = new Fight(codeId, 0x10, entrance);
+            var fight = new Fight(codeId, health, entrance);
             fight.Run(8000);
 
             Assert.True(fight.Modes.Contains(2), name + " never stood");
@@ -263,9 +264,9 @@ namespace Sor2NewEra.Tests
                 int dy = (enemy.itemModel.position.y >> 16) - (player.itemModel.position.y >> 16);
                 InputButtons toward = dx > 0 ? InputButtons.Right : InputButtons.Left;
                 bool punching = frame / 400 % 2 == 0;
-                // The Biker retreats off the left edge of the screen, where the player cannot follow him:
-                // from that edge he punches at him instead.
-                bool atEdge = codeId == 10 && dx < 0 && (player.itemModel.position.x >> 16) + cameraX <= 16 - GameModel.HalfScreenExtraWidth;
+                // The Biker retreats, and a respawn knocks enemies, off the left edge of the screen, where the
+                // player cannot follow: from that edge he punches at them instead.
+                bool atEdge = dx < 0 && (player.itemModel.position.x >> 16) + cameraX <= 16 - GameModel.HalfScreenExtraWidth;
                 if (player.itemModel.status1.HasFlag(ObjectStatus1.b4_IsBeingGrabbed))
                     return 0;
                 if (player.itemModel.status1.HasFlag(ObjectStatus1.b5_IsGrabbing))

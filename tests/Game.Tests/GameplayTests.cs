@@ -310,6 +310,26 @@ namespace Sor2NewEra.Tests
         }
 
         [Fact]
+        public void A_respawn_knocks_the_enemies_on_screen_down_and_they_get_up_with_their_health()
+        {
+            var sim = new Sim(lives: 2);
+            sim.ToInGame();
+            sim.Edit((ref GameModel game) =>
+            {
+                ref CharacterModel max = ref game.players.player1.characterModel;
+                max.health = 4;
+                max.damageTaken = 10;
+                max.itemModel.status1 |= ObjectStatus1.b2_IsBeingHit;
+            });
+            Assert.True(sim.StepUntil(g => Max(g).lives == 1, 600));
+            int health = Galsia(sim.Game).health;
+            Assert.Equal((int)SuleObjectMode.b0A_Flying, Galsia(sim.Game).itemModel.subItemModel.objectMode);
+            Assert.True(sim.StepUntil(g => Galsia(g).itemModel.subItemModel.objectMode == ObjectModes.Standing, 600));
+            Assert.True(Galsia(sim.Game).itemModel.IsActive);
+            Assert.Equal(health, Galsia(sim.Game).health);
+        }
+
+        [Fact]
         public void Time_over_when_the_clock_reaches_zero_kills_max()
         {
             var sim = new Sim(lives: 2);

@@ -21,7 +21,7 @@ namespace Sor2NewEra.Gameplay
         public const int i2_GoingTowardsTarget = 2;
         public const int i6_Dying = 6;
         public const int Death1 = 0x06;
-        public const int EnemyThrown = 0x06;
+        public const int EnemyThrown = 0x0A;
         public const int Death2 = 0x08;
         public const int Blinking = 0x08;
         public const int i10_BeingThrown = 10;
