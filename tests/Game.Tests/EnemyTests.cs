@@ -155,7 +155,7 @@ namespace Sor2NewEra.Tests
             public bool PlayerHurt, Hit, GotUp, Died;
             public int FirstDistance = -1, ClosestDistance = int.MaxValue;
             private readonly GameCycle cycle;
-            private readonly InputEvent held = new InputEvent();
+            private InputButtons held;
             private readonly int codeId, foe;
             private int enemyIndex = -1, lastMode, startLives;
 
@@ -283,23 +283,8 @@ namespace Sor2NewEra.Tests
 
             private void Press(InputButtons buttons)
             {
-                var input = new InputEvent
-                {
-                    up = Edge(ref held.up, buttons.HasFlag(InputButtons.Up)),
-                    down = Edge(ref held.down, buttons.HasFlag(InputButtons.Down)),
-                    left = Edge(ref held.left, buttons.HasFlag(InputButtons.Left)),
-                    right = Edge(ref held.right, buttons.HasFlag(InputButtons.Right)),
-                    b = Edge(ref held.b, buttons.HasFlag(InputButtons.B)),
-                    c = Edge(ref held.c, buttons.HasFlag(InputButtons.C))
-                };
-                cycle.InputBuffer.AddPlayerInput(0, cycle.CurrentFrame, input);
-            }
-
-            private static InputEventState Edge(ref InputEventState state, bool down)
-            {
-                InputEventState was = state;
-                state = down ? InputEventState.Pressed : InputEventState.Unchanged;
-                return was == state ? InputEventState.Unchanged : down ? InputEventState.Pressed : InputEventState.Released;
+                cycle.InputBuffer.AddPlayerInput(0, cycle.CurrentFrame, GameplayTests.Input(held, buttons));
+                held = buttons;
             }
         }
     }

@@ -353,11 +353,7 @@ namespace Sor2NewEra.Tests
             {
                 for (int i = 0; i < frames; i++)
                 {
-                    var input = new InputEvent
-                    {
-                        up = Edge(B.Up, buttons), down = Edge(B.Down, buttons), left = Edge(B.Left, buttons), right = Edge(B.Right, buttons),
-                        a = Edge(B.A, buttons), b = Edge(B.B, buttons), c = Edge(B.C, buttons)
-                    };
+                    InputEvent input = GameplayTests.Input(held, buttons);
                     held = buttons;
                     cycle.InputBuffer.AddPlayerInput(0, cycle.CurrentFrame, input);
                     cycle.UpdateFrame();
@@ -374,12 +370,6 @@ namespace Sor2NewEra.Tests
                 for (int i = 0; i < frames && !condition(); i++)
                     Hold(buttons);
                 return condition();
-            }
-
-            private InputEventState Edge(InputButtons button, InputButtons buttons)
-            {
-                bool was = held.HasFlag(button), now = buttons.HasFlag(button);
-                return was == now ? InputEventState.Unchanged : now ? InputEventState.Pressed : InputEventState.Released;
             }
         }
     }

@@ -29,33 +29,33 @@ namespace Sor2NewEra.Tests
             SceneManager.LoadScene(0);
             Assert.True(TestPack.RunUntil(() => log.ToString().Contains("(press any button to continue)"), 900), log.ToString());
             TestPack.Press(Key.Enter);
-            Assert.True(TestPack.RunUntil(() => Shown("Title screen"), 300), log.ToString());
+            Assert.True(TestPack.RunUntil(() => MenuTests.Shown("Title screen"), 300), log.ToString());
 
             TestPack.Frames(120);
             TestPack.Press(Key.Space);
-            Assert.True(TestPack.RunUntil(() => Shown("Main menu"), 300), log.ToString());
+            Assert.True(TestPack.RunUntil(() => MenuTests.Shown("Main menu"), 300), log.ToString());
 
             // OPTIONS and back.
             TestPack.Frames(90);
             TestPack.Press(Key.DownArrow);
             TestPack.Frames(10);
             TestPack.Press(Key.Enter);
-            Assert.True(TestPack.RunUntil(() => Shown("Options"), 300), log.ToString());
+            Assert.True(TestPack.RunUntil(() => MenuTests.Shown("Options"), 300), log.ToString());
             TestPack.Frames(90);
             TestPack.Press(Key.Escape);
-            Assert.True(TestPack.RunUntil(() => Shown("Main menu"), 300), log.ToString());
+            Assert.True(TestPack.RunUntil(() => MenuTests.Shown("Main menu"), 300), log.ToString());
 
             // PLAY MODE: LOCAL, then Max is ready on the select screen.
             TestPack.Frames(90);
             TestPack.Press(Key.Enter);
-            Assert.True(TestPack.RunUntil(() => Shown("Select screen"), 300), log.ToString());
+            Assert.True(TestPack.RunUntil(() => MenuTests.Shown("Select screen"), 300), log.ToString());
             TestPack.Frames(90);
             TestPack.Press(Key.LeftArrow);
             TestPack.Frames(10);
             TestPack.Press(Key.LeftArrow);
             TestPack.Frames(10);
             TestPack.Press(Key.Enter);
-            Assert.True(TestPack.RunUntil(() => Shown("Game session"), 600), log.ToString());
+            Assert.True(TestPack.RunUntil(() => MenuTests.Shown("Game session"), 600), log.ToString());
 
             // Walk up to Galsia and punch until the scene is clear.
             GameSessionBehavior session = GameSessionBehavior.Instance;
@@ -70,18 +70,16 @@ namespace Sor2NewEra.Tests
             {
                 Punch(session);
             }
-            Assert.True(TestPack.RunUntil(() => Shown("Ending screens"), 3000), log.ToString());
+            Assert.True(TestPack.RunUntil(() => MenuTests.Shown("Ending screens"), 3000), log.ToString());
 
             // The ending, the credits, and back to the title.
             TestPack.Frames(120);
             TestPack.Press(Key.Enter);
-            Assert.True(TestPack.RunUntil(() => Shown("Credits"), 300), log.ToString());
+            Assert.True(TestPack.RunUntil(() => MenuTests.Shown("Credits"), 300), log.ToString());
             TestPack.Frames(120);
             TestPack.Press(Key.Enter);
-            Assert.True(TestPack.RunUntil(() => Shown("Title screen"), 300), log.ToString());
+            Assert.True(TestPack.RunUntil(() => MenuTests.Shown("Title screen"), 300), log.ToString());
         }
-
-        private static bool Shown(string name) => GameObject.Find(name) != null;
 
         // Lines up with the first enemy on screen, then punches it.
         internal static void Punch(GameSessionBehavior session)

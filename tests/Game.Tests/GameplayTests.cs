@@ -365,6 +365,22 @@ namespace Sor2NewEra.Tests
         public delegate void GameEdit(ref GameModel game);
 
         /// <summary>
+        /// Player 1's input event for holding these buttons after those held before: each pressed, let go or unchanged.
+        /// </summary>
+        internal static InputEvent Input(InputButtons held, InputButtons buttons)
+        {
+            return new InputEvent
+            {
+                up = State(InputButtons.Up), down = State(InputButtons.Down), left = State(InputButtons.Left), right = State(InputButtons.Right),
+                a = State(InputButtons.A), b = State(InputButtons.B), c = State(InputButtons.C), start = State(InputButtons.Start),
+            };
+
+            InputEventState State(InputButtons button) =>
+                buttons.HasFlag(button) == held.HasFlag(button) ? InputEventState.Unchanged
+                : buttons.HasFlag(button) ? InputEventState.Pressed : InputEventState.Released;
+        }
+
+        /// <summary>
         /// The simulation as game-jobs 3.4 runs it: the initial state, a game cycle, input events of player 1.
         /// </summary>
         private sealed class Sim
@@ -417,18 +433,9 @@ namespace Sor2NewEra.Tests
             /// </summary>
             public void Hold(InputButtons buttons, int frames)
             {
-                var input = new InputEvent
-                {
-                    up = State(InputButtons.Up), down = State(InputButtons.Down), left = State(InputButtons.Left), right = State(InputButtons.Right),
-                    a = State(InputButtons.A), b = State(InputButtons.B), c = State(InputButtons.C), start = State(InputButtons.Start),
-                };
-                Cycle.InputBuffer.AddPlayerInput(0, Cycle.CurrentFrame, input);
+                Cycle.InputBuffer.AddPlayerInput(0, Cycle.CurrentFrame, Input(held, buttons));
                 held = buttons;
                 Step(frames);
-
-                InputEventState State(InputButtons button) =>
-                    buttons.HasFlag(button) == held.HasFlag(button) ? InputEventState.Unchanged
-                    : buttons.HasFlag(button) ? InputEventState.Pressed : InputEventState.Released;
             }
 
             /// <summary>

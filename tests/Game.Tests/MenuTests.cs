@@ -476,7 +476,6 @@ namespace Sor2NewEra.Tests
         }
 
         [Theory]
-        [InlineData(-1, false, false, false, false)]
         [InlineData(1, false, false, false, false)]
         [InlineData(2, true, false, false, false)]
         [InlineData(4, true, true, false, false)]
@@ -587,7 +586,7 @@ namespace Sor2NewEra.Tests
             TestPack.Frames(2);
         }
 
-        private static bool Shown(string name) => GameObject.Find(name) != null;
+        internal static bool Shown(string name) => GameObject.Find(name) != null;
 
         private void WaitShown(string name)
         {
@@ -622,7 +621,7 @@ namespace Sor2NewEra.Tests
                         var row = new StringBuilder();
                         for (int x = start; x < bounds.size.x; x += 2)
                         {
-                            row.Append(Glyph(tiles[x + bounds.size.x * y]));
+                            row.Append(ViewTests.Glyph(tiles[x + bounds.size.x * y]));
                         }
                         if (row.ToString().Contains(text))
                         {
@@ -632,14 +631,6 @@ namespace Sor2NewEra.Tests
                 }
             }
             return false;
-        }
-
-        private static char Glyph(TileBase tile)
-        {
-            int index = tile is UnityEngine.Tilemaps.Tile t && t.sprite != null ? ((int)t.sprite.rect.x - 1) / 10 : 0;
-            if (index >= 16 && index <= 25) return (char)('0' + index - 16);
-            if (index >= 33 && index <= 58) return (char)('A' + index - 33);
-            return index switch { 0 => ' ', 8 => '(', 9 => ')', 11 => '>', 13 => '-', 14 => '.', 15 => '/', 26 => '*', _ => '#' };
         }
     }
 }

@@ -160,10 +160,8 @@ namespace Sor2NewEra.Tests
 
         internal static int BigDigit(int digit) => 60 + 2 * digit;
 
-        private delegate void GameEdit(ref GameModel game);
-
         // Changes the session's present state, as a loaded state would.
-        private static void EditGame(GameEdit edit)
+        private static void EditGame(GameplayTests.GameEdit edit)
         {
             GameSessionBehavior session = GameSessionBehavior.Instance;
             var game = StructTools.RawDeserialize<GameModel>(session.SerializeGameState(-1, false));
@@ -242,12 +240,12 @@ namespace Sor2NewEra.Tests
 
         private static int Index(TileBase tile) => tile is Tile t && t.sprite != null ? ((int)t.sprite.rect.x - 1) / 10 : -1;
 
-        private static char Glyph(TileBase tile)
+        internal static char Glyph(TileBase tile)
         {
             int index = Index(tile);
             if (index >= 16 && index <= 25) return (char)('0' + index - 16);
             if (index >= 33 && index <= 58) return (char)('A' + index - 33);
-            return index switch { 0 => ' ', 27 => '»', 14 => '.', 13 => '-', 11 => '>', -1 => ' ', _ => '#' };
+            return index switch { 0 => ' ', 8 => '(', 9 => ')', 11 => '>', 13 => '-', 14 => '.', 15 => '/', 26 => '*', 27 => '»', -1 => ' ', _ => '#' };
         }
     }
 }
