@@ -38,13 +38,9 @@ namespace Sor2NewEra.Gameplay
                 return;
             }
 
-            var animationsLogic = ContentPacksUtils.GetLogicData(subItem)?.animationsLogic;
-            int animationIndex = subItem.currentAnimationId >> 1;
             // Animations with no logic data (the pack's extra effects) run on without wrapping; the
             // view then keeps their last frame.
-            int duration = animationsLogic != null && animationIndex < animationsLogic.Length && animationsLogic[animationIndex] != null
-                ? animationsLogic[animationIndex].duration
-                : 0;
+            int duration = subItem.GetCurrentAnimationLogic()?.duration ?? 0;
             subItem.currentAnimationFrameProgress++;
             if (duration > 0 && subItem.currentAnimationFrameProgress >= duration)
             {

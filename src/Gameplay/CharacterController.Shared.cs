@@ -34,12 +34,7 @@ namespace Sor2NewEra.Gameplay {
         /// The hitbox active on the current tick of the current animation, or null.
         /// </summary>
         private static HitboxData GetCurrentHitbox(in SubItemModel subItem) {
-            var animationsLogic = ContentPacksUtils.GetLogicData(subItem)?.animationsLogic;
-            int animationIndex = subItem.currentAnimationId >> 1;
-            if (animationsLogic == null || subItem.currentAnimationId < 0 || animationIndex >= animationsLogic.Length) {
-                return null;
-            }
-            AnimationLogicData animationLogic = animationsLogic[animationIndex];
+            AnimationLogicData animationLogic = subItem.GetCurrentAnimationLogic();
             if (animationLogic?.hitboxes == null) {
                 return null;
             }

@@ -85,6 +85,19 @@ namespace Sor2NewEra.Gameplay
             return currentAnimationFrameProgress >= currentAnimationDuration - 1;
         }
 
+        /// <summary>
+        /// The logic of the current animation, or null when there is none (-1) or its entity has
+        /// no logic data for it.
+        /// </summary>
+        public AnimationLogicData GetCurrentAnimationLogic()
+        {
+            var animationsLogic = ContentPacksUtils.GetLogicData(this)?.animationsLogic;
+            int animationIndex = currentAnimationId >> 1;
+            if (animationsLogic == null || currentAnimationId < 0 || animationIndex >= animationsLogic.Length)
+                return null;
+            return animationsLogic[animationIndex];
+        }
+
         public void SetAnimation(int animationId)
         {
             // Keep the facing
