@@ -11,7 +11,6 @@ namespace Sor2NewEra.Gameplay
         /// </summary>
         public void Reset()
         {
-            StopDelayedSceneLoadingCoroutine();
             if (entitiesViews != null)
             {
                 foreach (var view in entitiesViews)
