@@ -41,8 +41,6 @@ public partial class MrXDeathController_1F37C : IEnemyMoveController
         Update(frameInfo, ref enemy, controller);
     }
 
-    private static readonly EnemyDeathController deathController = new EnemyDeathController();
-
     /// <summary>
     /// Mr X goes down like any enemy, but casings keep spilling from his gun every 8th frame
     /// while he falls.
@@ -51,7 +49,7 @@ public partial class MrXDeathController_1F37C : IEnemyMoveController
     {
         if ((frameInfo.EditableGameState.globalTimer & 7) == 0)
             TrySpawnBulletRicochet_1F550(frameInfo, ref enemy, controller);
-        deathController.UpdateMove(frameInfo, ref enemy, controller);
+        EnemyDeathController.Update(frameInfo, ref enemy, controller);
     }
 
     private static void TrySpawnBulletRicochet_1F550(IUpdateFrameControllableInfo frameInfo,

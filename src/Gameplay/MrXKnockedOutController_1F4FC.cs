@@ -2,8 +2,6 @@ namespace Sor2NewEra.Gameplay
 {
     public partial class MrXKnockedOutController_1F4FC : IEnemyMoveController
     {
-        private static readonly EnemyKnockOutController knockOutController = new EnemyKnockOutController();
-
         /// <summary>
         /// Knocked down like any enemy; a burst still running is over, so its angle step is
         /// cleared before the common knock-out takes over.
@@ -11,7 +9,7 @@ namespace Sor2NewEra.Gameplay
         public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
         {
             enemy.abadedeSpecific_C2 = 0;
-            knockOutController.UpdateMove(frameInfo, ref enemy, controller);
+            EnemyKnockOutController.Update(frameInfo, ref enemy, controller);
         }
     }
 }
