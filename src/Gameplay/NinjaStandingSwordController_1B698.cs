@@ -397,7 +397,7 @@ namespace Sor2NewEra.Gameplay
             enemy.modeTimer = EnemyController.GetRandomValue_2(ref game, 15, 20);
         }
 
-            public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
+        public void UpdateMove(IUpdateFrameControllableInfo frameInfo, ref EnemyModel enemy, EnemyController controller)
         {
             ref GameModel game = ref frameInfo.EditableGameState;
             // The unarmed controller already made him vulnerable and grounded this frame.
@@ -468,6 +468,5 @@ namespace Sor2NewEra.Gameplay
         {
             NinjaStandingKunaiController_1B2C4.NinjaShadow_1B648(frameInfo, ref enemy, controller, shadowEnemyIndex, AnimationId.i4A_LandingOnHead);
         }
-
-}
+    }
 }
