@@ -20,22 +20,16 @@ namespace Sor2NewEra.Music
         /// <summary>
         /// File names of the pack's sounds, extension included; none when the folder is missing.
         /// </summary>
-        public static string[] ListSoundsAtPack(string packName)
+        public static string[] ListSoundsAtPack(string packName) =>
+            ListWavFiles(packName, SoundsFolder).Select(Path.GetFileName).ToArray();
+
+        public static string[] ListMusicsAtPack(string packName) =>
+            ListWavFiles(packName, MusicsFolder).Select(Path.GetFileNameWithoutExtension).ToArray();
+
+        private static string[] ListWavFiles(string packName, string folder)
         {
-            string folder = GetPackFolder(packName, SoundsFolder);
-            if (!Directory.Exists(folder))
-                return new string[0];
-
-            return Directory.GetFiles(folder, WavPattern).Select(Path.GetFileName).ToArray();
-        }
-
-        public static string[] ListMusicsAtPack(string packName)
-        {
-            string folder = GetPackFolder(packName, MusicsFolder);
-            if (!Directory.Exists(folder))
-                return new string[0];
-
-            return Directory.GetFiles(folder, WavPattern).Select(Path.GetFileNameWithoutExtension).ToArray();
+            string path = GetPackFolder(packName, folder);
+            return Directory.Exists(path) ? Directory.GetFiles(path, WavPattern) : new string[0];
         }
 
         internal static string GetSoundPath(string packName, string fileName) =>
