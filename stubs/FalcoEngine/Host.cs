@@ -98,7 +98,9 @@ namespace FalcoEngine
             {
                 focus.MouseUp(0);
             }
-            foreach (MonoBehaviour script in Scripts())
+            // One list for the frame: scripts added during it are not started, so they wait for the next frame anyway.
+            List<MonoBehaviour> scripts = Scripts();
+            foreach (MonoBehaviour script in scripts)
             {
                 if (!script.started)
                 {
@@ -111,7 +113,7 @@ namespace FalcoEngine
                 quiet = false;
                 PrintShown();
             }
-            foreach (MonoBehaviour script in Scripts())
+            foreach (MonoBehaviour script in scripts)
             {
                 if (script.started && script.enabled && !script.gameObject.destroyed)
                 {
@@ -120,7 +122,7 @@ namespace FalcoEngine
             }
             if (Time.timeScale > 0)
             {
-                foreach (MonoBehaviour script in Scripts())
+                foreach (MonoBehaviour script in scripts)
                 {
                     if (script.started && script.enabled && !script.gameObject.destroyed)
                     {
