@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
@@ -16,7 +17,8 @@ namespace Sor2NewEra.Start
     /// <summary>
     /// The game's start: builds the scenes, loads the boot scene and runs a frame every 1/60 s, pressing the keys
     /// typed on the terminal. A terminal gives no key releases, so a typed key is held for a few frames. Ctrl+B
-    /// clicks the button on screen; Ctrl+Q or F10 quits.
+    /// clicks the button on screen; Ctrl+F clicks into the next input field shown, which then takes the typed
+    /// characters until Enter or Esc; Ctrl+Q or F10 quits.
     /// </summary>
     public static class Program
     {
@@ -24,6 +26,8 @@ namespace Sor2NewEra.Start
 
         private static readonly BlockingCollection<ConsoleKeyInfo> typed = new BlockingCollection<ConsoleKeyInfo>();
         private static readonly Dictionary<Key, int> held = new Dictionary<Key, int>();
+        // The input field being typed into, as a click into it would select it.
+        private static TMP_InputField typingField;
 
         public static void Main()
         {
@@ -34,10 +38,11 @@ namespace Sor2NewEra.Start
             TextReader input = Console.In;
             new Thread(() => ReadTerminal(input)) { IsBackground = true }.Start();
             Console.SetIn(new TypedLineReader());
-            Console.WriteLine("[start] arrows move, A S D C X fight, Enter = Start, Esc = Back, Ctrl+B clicks the button shown, Ctrl+Q or F10 quits");
+            Console.WriteLine("[start] arrows move, A S D C X fight, Enter = Start, Esc = Back, Ctrl+B clicks the button shown, Ctrl+F types into the next field shown, Ctrl+Q or F10 quits");
 
             Stopwatch clock = Stopwatch.StartNew();
             string shownButtons = "";
+            string shownFields = "";
             for (long frame = 1; !typed.IsCompleted; frame++)
             {
                 while (typed.TryTake(out ConsoleKeyInfo info))
@@ -51,6 +56,16 @@ namespace Sor2NewEra.Start
                         // What follows a click may be a file dialog's answer: it stays for the dialog.
                         Scenes.Buttons.FirstOrDefault(IsShown)?.onClick.Invoke();
                         break;
+                    }
+                    if (IsControl(info, ConsoleKey.F))
+                    {
+                        TMP_InputField[] fields = Scenes.InputFields.Where(IsShown).ToArray();
+                        typingField = fields.Length == 0 ? null : fields[(Array.IndexOf(fields, typingField) + 1) % fields.Length];
+                        Console.WriteLine(typingField == null ? "[typing] no field shown" : "[typing] " + typingField.name + ": \"" + typingField.text + "\" (Enter or Esc ends)");
+                    }
+                    else if (typingField != null && (info.Modifiers & ConsoleModifiers.Control) == 0 && Type(info))
+                    {
+                        continue;
                     }
                     Press(info.Key);
                 }
@@ -66,11 +81,12 @@ namespace Sor2NewEra.Start
                     }
                 }
                 Scenes.Buttons.RemoveAll(button => button == null);
-                string buttons = string.Join(", ", Scenes.Buttons.Where(IsShown).Select(button => button.name));
-                if (buttons != shownButtons)
+                Scenes.InputFields.RemoveAll(field => field == null);
+                Announce("buttons", Scenes.Buttons.Where(IsShown).Select(button => button.name), ref shownButtons, " (Ctrl+B clicks the first)");
+                Announce("fields", Scenes.InputFields.Where(IsShown).Select(field => field.name), ref shownFields, " (Ctrl+F types into the next)");
+                if (typingField != null && !IsShown(typingField))
                 {
-                    shownButtons = buttons;
-                    Console.WriteLine(buttons.Length > 0 ? "[buttons] " + buttons + " (Ctrl+B clicks the first)" : "[buttons] none");
+                    typingField = null;
                 }
 
                 long wait = frame * 1000 / 60 - clock.ElapsedMilliseconds;
@@ -81,7 +97,38 @@ namespace Sor2NewEra.Start
             }
         }
 
-        private static bool IsShown(Button button) => button.interactable && button.gameObject.activeInHierarchy;
+        private static bool IsShown(Selectable selectable) => selectable.interactable && selectable.gameObject.activeInHierarchy;
+
+        private static void Announce(string list, IEnumerable<string> names, ref string shown, string hint)
+        {
+            string now = string.Join(", ", names);
+            if (now != shown)
+            {
+                shown = now;
+                Console.WriteLine("[" + list + "] " + (now.Length > 0 ? now + hint : "none"));
+            }
+        }
+
+        // A key typed into the field being typed into: true when the field took it. Enter and Esc end the typing;
+        // Enter is pressed too, so a screen that accepts on Start takes what was typed.
+        private static bool Type(ConsoleKeyInfo info)
+        {
+            if (info.Key == ConsoleKey.Enter || info.Key == ConsoleKey.Escape)
+            {
+                Console.WriteLine("[typing] " + typingField.name + ": \"" + typingField.text + "\"");
+                typingField = null;
+                return info.Key == ConsoleKey.Escape;
+            }
+            if (info.Key == ConsoleKey.Backspace)
+            {
+                typingField.text = typingField.text.Length > 0 ? typingField.text[..^1] : "";
+            }
+            else if (!char.IsControl(info.KeyChar))
+            {
+                typingField.text += info.KeyChar;
+            }
+            return true;
+        }
 
         private static bool IsControl(ConsoleKeyInfo info, ConsoleKey key) => info.Key == key && (info.Modifiers & ConsoleModifiers.Control) != 0;
 

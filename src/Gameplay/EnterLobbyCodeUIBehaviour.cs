@@ -13,7 +13,7 @@ namespace Sor2NewEra.Gameplay
 	/// Join screen for a private lobby code and region. It disables all of its inputs while a join
 	/// is in progress.
 	/// </summary>
-	public class EnterLobbyCodeUIBehaviour : MonoBehaviour, IUIInputBinder
+	public class EnterLobbyCodeUIBehaviour : MonoBehaviour, IUIInputBinder, IInputBinder
 	{
 		[SerializeField] private TMP_InputField codeInputField;
 		[SerializeField] private TMP_InputField regionInputField;
@@ -30,8 +30,12 @@ namespace Sor2NewEra.Gameplay
 			FadeCanvasLocator.Canvas.FadeIn(null, 2);
 			SetElementsActive(true);
 			
-			// The menu controls (directions, Start, Back) are bound to this screen.
+			// The menu controls and every player's buttons are bound to this screen.
 			GlobalInput.Instance.BindUI(this);
+			GlobalInput.Instance.Bind(GlobalInput.ControlIndexes.Up, this);
+			GlobalInput.Instance.Bind(GlobalInput.ControlIndexes.Down, this);
+			GlobalInput.Instance.Bind(GlobalInput.ControlIndexes.Left, this);
+			GlobalInput.Instance.Bind(GlobalInput.ControlIndexes.Right, this);
 			GlobalInput.IsActive = true;
 		}
 

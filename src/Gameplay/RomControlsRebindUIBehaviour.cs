@@ -13,7 +13,7 @@ using InputDevice = UnityEngine.InputSystem.InputDevice;
 namespace Sor2NewEra.Gameplay
 {
     [RequireComponent(typeof(AudioSource))]
-    public class RomControlsRebindUIBehaviour : RomUIBehaviour, IUIInputBinder
+    public class RomControlsRebindUIBehaviour : RomUIBehaviour, IUIInputBinder, IInputBinder
     {
         /// <summary>
         /// UI bind rows map to UI control ids starting at 6, so CHAT (row 2, control 0) is UI
@@ -220,6 +220,11 @@ namespace Sor2NewEra.Gameplay
         private void OnEnable()
         {
             GlobalInput.Instance.BindUI(this);
+
+            GlobalInput.Instance.Bind(0, this);
+            GlobalInput.Instance.Bind(1, this);
+            GlobalInput.Instance.Bind(2, this);
+            GlobalInput.Instance.Bind(3, this);
 
             GlobalInput.IsActive = true;
 

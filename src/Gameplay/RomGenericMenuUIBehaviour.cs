@@ -9,7 +9,7 @@ namespace Sor2NewEra.Gameplay
     /// pointer marks SelectedOption, and keyboard, pad and touch all feed the same handlers.
     /// </summary>
     [RequireComponent(typeof(AudioSource))]
-    public abstract class RomGenericMenuUIBehaviour : RomUIBehaviour, IUIInputBinder
+    public abstract class RomGenericMenuUIBehaviour : RomUIBehaviour, IUIInputBinder, IInputBinder
     {
         protected abstract MenuOption[] Options { get; }
 
@@ -70,6 +70,10 @@ namespace Sor2NewEra.Gameplay
         protected void OnEnableSetup()
         {
             Menu.GlobalInput.Instance.BindUI(this);
+            Menu.GlobalInput.Instance.Bind(Menu.GlobalInput.ControlIndexes.Up, this);
+            Menu.GlobalInput.Instance.Bind(Menu.GlobalInput.ControlIndexes.Down, this);
+            Menu.GlobalInput.Instance.Bind(Menu.GlobalInput.ControlIndexes.Left, this);
+            Menu.GlobalInput.Instance.Bind(Menu.GlobalInput.ControlIndexes.Right, this);
             Menu.GlobalInput.IsActive = true;
 
             // Reset to fully covered first, so the fade-in always starts from black even if a

@@ -90,6 +90,25 @@ namespace Sor2NewEra.Tests
             TestPack.Frames(30);
             Tap(Key.Escape);
             WaitShown("Main menu");
+
+            // The select screen's players are the menu's again: one entry down is OPTIONS.
+            TestPack.Frames(30);
+            OpenOptions();
+        }
+
+        [Fact]
+        public void After_a_game_over_the_main_menu_takes_the_players_keys_again()
+        {
+            GameplayTests.StartGame();
+            Engine.Output = log;
+            ViewTests.EditGame((ref GameModel g) => { g.players.player1.characterModel.lives = 0; g.timeLimit = 2; });
+            Assert.True(TestPack.RunUntil(() => GameSessionBehavior.Instance.GameStateReadonly.players.player1.characterModel.itemModel.subItemModel.objectMode == ObjectMode.SELECTCONTINUEOROVER, 600));
+            TestPack.Frames(30);
+            Tap(Key.DownArrow);
+            Tap(Key.Enter);
+            Assert.True(TestPack.RunUntil(() => Shown("Main menu"), 1200), log.ToString());
+            TestPack.Frames(60);
+            OpenOptions();
         }
 
         [Fact]
@@ -384,15 +403,6 @@ namespace Sor2NewEra.Tests
             Boot(null);
             SceneManager.LoadScene("MainMenu");
             TestPack.Frames(2);
-            Transform menus = GameObject.Find("Menus").transform;
-            for (int i = 0; i < menus.childCount; i++)
-            {
-                if (menus.GetChild(i).gameObject.name == "Debug")
-                {
-                    menus.GetChild(i).gameObject.SetActive(true);
-                }
-            }
-            TestPack.Frames(2);
             TMP_InputField[] fields = { GameObject.Find("Stage").GetComponent<TMP_InputField>(), GameObject.Find("Scene").GetComponent<TMP_InputField>() };
             Assert.Equal("1", fields[0].text);
             fields[0].text = "2";
@@ -402,8 +412,17 @@ namespace Sor2NewEra.Tests
             Assert.False(GameSessionConfiguration.IsValidPlay);
             fields[0].text = "9";
             Assert.Equal(1, GameSessionConfiguration.levelSelect);
-            fields[0].text = "1";
+
+            // LOCAL, Max ready: the game starts at stage 2.
             fields[1].text = "1";
+            TestPack.Frames(60);
+            Tap(Key.Enter);
+            WaitShown("Select screen");
+            TestPack.Frames(90);
+            Tap(Key.Enter);
+            WaitShown("Game session");
+            Assert.Equal(1, GameSessionBehavior.Instance.GameStateReadonly.levelId);
+            GameSessionConfiguration.levelSelect = 0;
         }
 
         [Fact]

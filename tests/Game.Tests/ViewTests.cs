@@ -90,6 +90,13 @@ namespace Sor2NewEra.Tests
             Assert.Equal(BigDigit(seconds / 10), Tile(map, 19, 25));
             Assert.Equal(BigDigit(seconds % 10), Tile(map, 20, 25));
 
+            // An offensive special (Right+A) with no opponent shows no panels for the absent players 2-4.
+            Keyboard.current.SetKey(Key.RightArrow, true);
+            TestPack.Press(Key.A, 2);
+            Keyboard.current.SetKey(Key.RightArrow, false);
+            TestPack.Frames(60);
+            Assert.Single(map.GetTilesBlock(map.cellBounds), tile => Glyph(tile) == 'M');
+
             // A punch that lands puts a big spark (entity 83, damage 8) in front and the enemy's name and bar on the HUD.
             Punch();
             GameObject spark = GameObject.Find("Entity 83");
@@ -161,7 +168,7 @@ namespace Sor2NewEra.Tests
         internal static int BigDigit(int digit) => 60 + 2 * digit;
 
         // Changes the session's present state, as a loaded state would.
-        private static void EditGame(GameplayTests.GameEdit edit)
+        internal static void EditGame(GameplayTests.GameEdit edit)
         {
             GameSessionBehavior session = GameSessionBehavior.Instance;
             var game = StructTools.RawDeserialize<GameModel>(session.SerializeGameState(-1, false));
