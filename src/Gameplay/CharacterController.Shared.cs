@@ -92,7 +92,8 @@ namespace Sor2NewEra.Gameplay {
                 bool isFighting = otherObjectId >= 0
                     ? otherObjectId == playerIndex
                     : playerCharacter.attackedCharacterId == objectIndex || playerCharacter.attackerCharacterId == objectIndex;
-                if (!isSelf && !isFighting) {
+                // Only players in the game get HUD effects: empty slots keep their ids at 0.
+                if (!player.IsActive || !isSelf && !isFighting) {
                     return;
                 }
                 var data = new HealthEffectData() {

@@ -101,7 +101,7 @@ namespace Sor2NewEra.Gameplay
 
         void SetIfNotUnchanged(ref InputEventState state, InputEventState otherState)
         {
-            // Fields that are NotPressed in the other event keep the value they already have.
+            // Fields that are Unchanged in the other event keep the value they already have.
             state = otherState == InputEventState.Unchanged ? state : otherState;
         }
 

@@ -58,6 +58,7 @@ namespace Sor2NewEra.Menu
         private RomIntegrityChecker.RomIntegrityIssues TryStartLoadingRomData(string path)
         {
             var issues = RomIntegrityChecker.RomIntegrityIssues.None;
+            requestedPath = path;
             try
             {
                 // Any read or parse exception is reported as InvalidFile rather than thrown.
@@ -87,8 +88,6 @@ namespace Sor2NewEra.Menu
             // The stored path is cleared up front and written back only after the chosen file
             // passes the check.
             PlayerPrefs.DeleteKey(RomPathPrefsKey);
-
-            requestedPath = null;
 
             var filter = new SimpleFileBrowser.FileBrowser.Filter("Mega Drive ROM", ".bin", ".68K", ".SGD", ".smd", ".md");
             SimpleFileBrowser.FileBrowser.SetFilters(true, filter);
@@ -130,7 +129,7 @@ namespace Sor2NewEra.Menu
         }
 
         /// <summary>
-        /// Lets the player load a file that failed the integrity check, using the last picked path.
+        /// Lets the player load a file that failed the integrity check or the extraction, using the last tried path.
         /// </summary>
         public void ProceedWithRequestedPath()
         {
@@ -219,6 +218,7 @@ namespace Sor2NewEra.Menu
             {
                 Debug.LogException(RomContentPackSetup.exception);
                 ShowInvalidRomPopupWithError(RomContentPackSetup.exception.ToString());
+                openRomButton.SetActive(true);
             }
         }
 

@@ -22,8 +22,7 @@ namespace Sor2NewEra.RomExtract {
 
 		public const string PlayerPalettePrefix = "PP"; // Prefix applied to custom player palettes when stored in the available palettes dictionary
 
-		// Should be updated, if there was an error when setting up the game
-		// The game would continue with priorly extracted data or with no data
+		// Set when the setup failed; the loading screen then shows it and does not go on
 		public static Exception exception;
 
 		public static void Setup(

@@ -31,7 +31,9 @@ namespace Sor2NewEra.Tests
             TestPack.Press(Key.Enter);
             Assert.True(TestPack.RunUntil(() => MenuTests.Shown("Title screen"), 300), log.ToString());
 
+            // The title waits; any button goes to the main menu.
             TestPack.Frames(120);
+            Assert.True(MenuTests.Shown("Title screen"));
             TestPack.Press(Key.Space);
             Assert.True(TestPack.RunUntil(() => MenuTests.Shown("Main menu"), 300), log.ToString());
 

@@ -290,7 +290,7 @@ namespace Sor2NewEra.Tests
         }
 
         [Fact]
-        public void A_lost_life_with_lives_left_respawns_max_with_full_health_and_a_fresh_clock()
+        public void A_lost_life_with_lives_left_respawns_max_with_full_health_and_a_fresh_clock_and_knocks_the_enemies_down()
         {
             var sim = new Sim(lives: 2);
             sim.ToInGame();
@@ -307,21 +307,7 @@ namespace Sor2NewEra.Tests
             Assert.Equal(104, Max(sim.Game).health);
             Assert.Equal(120, Max(sim.Game).itemModel.invincibilityTimer);
             Assert.InRange(sim.Game.timeLimit, 9899, 9900);
-        }
-
-        [Fact]
-        public void A_respawn_knocks_the_enemies_on_screen_down_and_they_get_up_with_their_health()
-        {
-            var sim = new Sim(lives: 2);
-            sim.ToInGame();
-            sim.Edit((ref GameModel game) =>
-            {
-                ref CharacterModel max = ref game.players.player1.characterModel;
-                max.health = 4;
-                max.damageTaken = 10;
-                max.itemModel.status1 |= ObjectStatus1.b2_IsBeingHit;
-            });
-            Assert.True(sim.StepUntil(g => Max(g).lives == 1, 600));
+            // The enemies on screen are knocked down and get up with their health.
             int health = Galsia(sim.Game).health;
             Assert.Equal((int)SuleObjectMode.b0A_Flying, Galsia(sim.Game).itemModel.subItemModel.objectMode);
             Assert.True(sim.StepUntil(g => Galsia(g).itemModel.subItemModel.objectMode == ObjectModes.Standing, 600));

@@ -43,16 +43,6 @@ namespace Sor2NewEra.Tests
         }
 
         [Fact]
-        public void Title_screen_waits_and_any_button_goes_to_the_main_menu()
-        {
-            Boot("TitleScreen");
-            TestPack.Frames(120);
-            Assert.True(Shown("Title screen"));
-            Tap(Key.Space);
-            WaitShown("Main menu");
-        }
-
-        [Fact]
         public void Every_main_menu_entry_opens_its_screen_and_back_returns_credits_scroll()
         {
             Boot("MainMenu");

@@ -50,7 +50,7 @@ namespace Sor2NewEra.Tests
         }
 
         [Fact]
-        public void PassingFileIsSavedAndTriedAgainAtTheNextStart()
+        public void PassingFileIsSavedAndTriedAgainAtTheNextStartWhereProceedAndOpenRomStillWork()
         {
             string rom = TestPack.WriteSyntheticRom();
             Boot();
@@ -65,8 +65,19 @@ namespace Sor2NewEra.Tests
             RomContentPackSetup.exception = null;
             SceneManager.LoadScene(0);
             Assert.True(TestPack.RunUntil(() => RomContentPackSetup.exception != null, 600));
-            Assert.Null(GameObject.Find("Open ROM"));
+            Assert.NotNull(GameObject.Find("Open ROM"));
             Assert.Contains("found at:\n\"" + rom + "\"", Log.ToString());
+
+            // Proceed retries the path that was tried and shows the same error; Open ROM then picks as before.
+            string error = Shown("Errors");
+            Click("Proceed anyway");
+            TestPack.Frames(3);
+            Assert.Equal(error, Shown("Errors"));
+            Assert.Null(GameObject.Find("Loading text"));
+            Pick(rom);
+            TestPack.Frames(3);
+            Assert.Equal(rom, PlayerPrefs.GetString(LoadingBehaviour.RomPathPrefsKey));
+            Assert.Equal(error, Shown("Errors"));
         }
 
         [Fact]

@@ -33,7 +33,7 @@ namespace UnityEngine
 
         public static string dataPath => DataRoot;
 
-        // Set by the host from the product's version ("major.minor").
+        // The product's version ("major.minor"); the start sets none, so it stays "1.0".
         public static string version { get; set; } = "1.0";
 
         public static int targetFrameRate { get; set; } = -1;
