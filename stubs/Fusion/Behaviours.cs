@@ -23,7 +23,6 @@ namespace Fusion
     public sealed class NetworkObject : MonoBehaviour
     {
         internal int Id;
-        internal NetworkBehaviour Prefab;
         internal NetworkBehaviour Behaviour;
     }
 

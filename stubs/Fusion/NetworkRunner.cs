@@ -1,7 +1,8 @@
-// Stands in for Photon Fusion 1.x's NetworkRunner, run in this process: sessions live in a static registry, so the
-// runners of one process (a host and its clients) find each other by session name, lobby and region. What one
-// runner sends to another (joins, spawns, RPCs, shutdowns) waits in the receiver's inbox until its next Update,
-// the way a message waits for the next network tick.
+// Stands in for Photon Fusion 1.x's NetworkRunner. Its sessions and lobbies are kept by the cloud stand-in
+// (Cloud.cs), so the runners of one start (a host and its clients) and those of the other starts on this machine
+// find each other by session name, lobby and region. What reaches a runner (the cloud's answers, joins, spawns, RPCs,
+// shutdowns) waits in its inbox until its next Update, the way a message waits for the next network tick. The
+// best-region pick and the ping are the stand-in's own values, not measured.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -15,22 +16,22 @@ namespace Fusion
 {
     public class NetworkRunner : MonoBehaviour
     {
-        // Every region is as near as any other in one process; the best-region pick settles on this one.
+        // Every region is as near as any other on one machine; the best-region pick settles on this one.
         private const string BestRegion = "eu";
         // The lobby of host sessions created without a custom lobby name.
         private const string ClientServerLobby = "ClientServer";
         // Fusion's default player count, for a host that names none.
         private const int DefaultPlayerCount = 10;
 
-        internal static readonly List<SessionInfo> Sessions = new List<SessionInfo>();
-        private static readonly List<NetworkRunner> lobbyRunners = new List<NetworkRunner>();
-
         private readonly List<INetworkRunnerCallbacks> callbacks = new List<INetworkRunnerCallbacks>();
         private readonly ConcurrentQueue<Action> inbox = new ConcurrentQueue<Action>();
         private readonly Dictionary<int, NetworkObject> objects = new Dictionary<int, NetworkObject>();
+        private readonly List<PlayerRef> players = new List<PlayerRef>();
+        private Link link;
+        private TaskCompletionSource<StartGameResult> starting;
         private SessionInfo session;
-        private string lobby;
-        private string region;
+        private int lastObjectId;
+        private bool shutDown;
 
         static NetworkRunner()
         {
@@ -46,98 +47,47 @@ namespace Fusion
         // Shared mode is not used by the game: a host is the server.
         public bool IsSharedModeMasterClient => false;
 
-        public IEnumerable<PlayerRef> ActivePlayers
-        {
-            get
-            {
-                lock (Sessions)
-                {
-                    return session == null ? new PlayerRef[0] : session.Runners.Select(r => r.LocalPlayer).ToArray();
-                }
-            }
-        }
+        public IEnumerable<PlayerRef> ActivePlayers => players.ToArray();
 
         public void AddCallbacks(params INetworkRunnerCallbacks[] callbacks)
         {
             this.callbacks.AddRange(callbacks);
         }
 
-        // Messages cross within the process, so no time is spent on a wire; the value is in seconds.
+        // The stand-in counts no time on the wire of one machine; the value is in seconds.
         public double GetPlayerRtt(PlayerRef player) => 0d;
 
         public Task<StartGameResult> JoinSessionLobby(SessionLobby sessionLobby, string lobbyID = null)
         {
-            lock (Sessions)
-            {
-                Prune();
-                region = CurrentRegion();
-                lobby = sessionLobby == SessionLobby.Custom ? lobbyID : sessionLobby.ToString();
-                if (!lobbyRunners.Contains(this))
-                {
-                    lobbyRunners.Add(this);
-                }
-                PostSessionList(this);
-            }
+            Send(Op.Lobby, sessionLobby == SessionLobby.Custom ? lobbyID : sessionLobby.ToString(), CurrentRegion());
             return Task.FromResult(new StartGameResult(ShutdownReason.Ok));
         }
 
         public Task<StartGameResult> StartGame(StartGameArgs args)
         {
-            lock (Sessions)
+            starting = new TaskCompletionSource<StartGameResult>(TaskCreationOptions.RunContinuationsAsynchronously);
+            IsServer = args.GameMode == GameMode.Host;
+            if (IsServer)
             {
-                Prune();
-                region = CurrentRegion();
-                var existing = Sessions.FirstOrDefault(s => s.Name == args.SessionName && s.Region == region);
-                if (args.GameMode == GameMode.Host)
-                {
-                    if (existing != null)
-                    {
-                        return Task.FromResult(new StartGameResult(ShutdownReason.GameIdAlreadyExists));
-                    }
-                    session = new SessionInfo(args.SessionName, region, args.CustomLobbyName ?? ClientServerLobby,
-                        args.PlayerCount ?? DefaultPlayerCount, args.SessionProperties);
-                    IsServer = true;
-                    LocalPlayer = new PlayerRef(session.MaxPlayers - 1);
-                    session.Runners.Add(this);
-                    Sessions.Add(session);
-                    LeaveLobby();
-                    UpdateLobby(session.Lobby, session.Region);
-                    Post(() => Raise(c => c.OnPlayerJoined(this, LocalPlayer)));
-                    return Task.FromResult(new StartGameResult(ShutdownReason.Ok));
-                }
-                if (existing == null)
-                {
-                    return Task.FromResult(new StartGameResult(ShutdownReason.GameNotFound));
-                }
-                if (!existing.IsOpen)
-                {
-                    return Task.FromResult(new StartGameResult(ShutdownReason.GameClosed));
-                }
-                if (existing.Runners.Count >= existing.MaxPlayers)
-                {
-                    return Task.FromResult(new StartGameResult(ShutdownReason.GameIsFull));
-                }
-                // The host hears the request at its next update and accepts or refuses it.
-                var result = new TaskCompletionSource<StartGameResult>(TaskCreationOptions.RunContinuationsAsynchronously);
-                var host = existing.Runners[0];
-                host.Post(() => host.ConnectRequested(this, existing, result));
-                return result.Task;
+                Send(Op.Host, new SessionInfo(args.SessionName, CurrentRegion(), args.CustomLobbyName ?? ClientServerLobby,
+                    args.PlayerCount ?? DefaultPlayerCount, args.SessionProperties).ToValues());
             }
+            else
+            {
+                Send(Op.Join, args.SessionName, CurrentRegion());
+            }
+            return starting.Task;
         }
 
         public T Spawn<T>(T prefab) where T : NetworkBehaviour
         {
             RpcDelivery.Patch(prefab.GetType());
-            NetworkObject spawned;
-            lock (Sessions)
+            var spawned = CreateCopy(prefab.GetType(), prefab.name, ++lastObjectId);
+            RpcDelivery.CopySerializedFields(prefab, spawned.Behaviour);
+            RpcDelivery.SetNetworkedDefaults(spawned.Behaviour);
+            foreach (var player in players.Where(p => p != LocalPlayer))
             {
-                int id = ++session.LastObjectId;
-                spawned = CreateCopy(prefab, id, null);
-                session.Objects.Add(spawned);
-                foreach (var runner in session.Runners.Where(r => r != this))
-                {
-                    runner.Post(() => runner.CreateCopy(prefab, id, spawned.Behaviour));
-                }
+                SendSpawn(spawned, player);
             }
             spawned.Behaviour.Spawned();
             return (T)spawned.Behaviour;
@@ -150,13 +100,9 @@ namespace Fusion
             {
                 return;
             }
-            lock (Sessions)
+            foreach (var player in players.Where(p => p != LocalPlayer))
             {
-                session.Objects.Remove(networkObject);
-                foreach (var runner in session.Runners.Where(r => r != this))
-                {
-                    runner.Post(() => runner.DestroyCopy(networkObject.Id));
-                }
+                Send(Op.Despawn, player, networkObject.Id);
             }
             DestroyCopy(networkObject.Id);
         }
@@ -175,20 +121,131 @@ namespace Fusion
             }
         }
 
+        // A runner let go without a shutdown (as at quit) leaves its session too.
+        private void OnDestroy()
+        {
+            link?.Close();
+            link = null;
+        }
+
         internal void Post(Action message)
         {
             inbox.Enqueue(message);
         }
 
-        internal IEnumerable<NetworkRunner> SessionRunners()
+        // Sends a message to the cloud, connecting first; what comes back from this connection only is read.
+        internal void Send(Op op, params object[] values)
         {
-            lock (Sessions)
+            if (link == null)
             {
-                return session == null ? new NetworkRunner[0] : session.Runners.ToArray();
+                Link opened = null;
+                opened = link = Cloud.Connect(message => Post(() =>
+                {
+                    if (link == opened)
+                    {
+                        Receive(message);
+                    }
+                }));
+            }
+            link.Send(Cloud.Message(op, values));
+        }
+
+        internal bool IsHostPlayer(PlayerRef player) => session != null && player == session.HostPlayer;
+
+        internal NetworkBehaviour FindCopy(int id) => objects.TryGetValue(id, out var copy) ? copy.Behaviour : null;
+
+        private void Receive(byte[] message)
+        {
+            var values = Cloud.Values(message);
+            switch ((Op)message[0])
+            {
+                case Op.Sessions:
+                    var list = values.Select(v => SessionInfo.FromValues((object[])v)).ToList();
+                    Raise(c => c.OnSessionListUpdated(this, list));
+                    break;
+                case Op.Started:
+                    Started((ShutdownReason)(int)values[0], values);
+                    break;
+                case Op.ConnectRequest:
+                    var request = new NetworkRunnerCallbackArgs.ConnectRequest();
+                    Raise(c => c.OnConnectRequest(this, request, null));
+                    Send(Op.Accept, values[0], request.Accepted);
+                    break;
+                case Op.Joined:
+                    var joined = (PlayerRef)values[0];
+                    players.Add(joined);
+                    // A player joining later gets the host's spawned objects with their current values.
+                    foreach (var copy in IsServer ? objects.Values.OrderBy(o => o.Id).ToArray() : new NetworkObject[0])
+                    {
+                        SendSpawn(copy, joined);
+                    }
+                    Raise(c => c.OnPlayerJoined(this, joined));
+                    break;
+                case Op.Left:
+                    var left = (PlayerRef)values[0];
+                    players.Remove(left);
+                    Raise(c => c.OnPlayerLeft(this, left));
+                    break;
+                case Op.Closed:
+                    Leave(ShutdownReason.DisconnectedByPluginLogic, true, session != null);
+                    break;
+                case Op.Spawn:
+                    var type = Type.GetType((string)values[2]);
+                    RpcDelivery.Patch(type);
+                    var spawned = CreateCopy(type, (string)values[3], (int)values[1]).Behaviour;
+                    RpcDelivery.SetState(spawned, (object[])values[4]);
+                    spawned.Spawned();
+                    break;
+                case Op.Despawn:
+                    DestroyCopy((int)values[1]);
+                    break;
+                case Op.Rpc:
+                    RpcDelivery.Deliver(FindCopy((int)values[1]), (string)values[2], (object[])values[3]);
+                    break;
+                case Op.Networked:
+                    RpcDelivery.SetNetworked(FindCopy((int)values[1]), (string)values[2], values[3]);
+                    break;
             }
         }
 
-        internal NetworkBehaviour FindCopy(int id) => objects.TryGetValue(id, out var copy) ? copy.Behaviour : null;
+        // The cloud's answer to StartGame: the session, this runner's player and the players already in it.
+        private void Started(ShutdownReason reason, object[] values)
+        {
+            if (reason == ShutdownReason.Ok)
+            {
+                session = SessionInfo.FromValues((object[])values[1]);
+                session.Host = IsServer ? this : null;
+                LocalPlayer = (PlayerRef)values[2];
+                players.AddRange(((object[])values[3]).Cast<PlayerRef>());
+                if (!IsServer)
+                {
+                    Raise(c => c.OnConnectedToServer(this));
+                }
+                foreach (var player in players.ToArray())
+                {
+                    Raise(c => c.OnPlayerJoined(this, player));
+                }
+            }
+            else
+            {
+                // A runner that could not start stays out of the cloud until it starts again.
+                link.Close();
+                link = null;
+                IsServer = false;
+                if (reason == ShutdownReason.ConnectionRefused)
+                {
+                    Raise(c => c.OnConnectFailed(this, default, NetConnectFailedReason.ServerRefused));
+                }
+            }
+            starting?.TrySetResult(new StartGameResult(reason));
+            starting = null;
+        }
+
+        private void SendSpawn(NetworkObject spawned, PlayerRef player)
+        {
+            Send(Op.Spawn, player, spawned.Id, spawned.Behaviour.GetType().AssemblyQualifiedName, spawned.gameObject.name,
+                RpcDelivery.State(spawned.Behaviour));
+        }
 
         private void Raise(Action<INetworkRunnerCallbacks> callback)
         {
@@ -198,85 +255,24 @@ namespace Fusion
             }
         }
 
-        // Sessions of a destroyed host, and destroyed lobby runners, are gone (as after Engine.Reset).
-        private static void Prune()
-        {
-            Sessions.RemoveAll(s => !s.Runners[0]);
-            lobbyRunners.RemoveAll(r => !r);
-        }
-
         private static string CurrentRegion()
         {
             var fixedRegion = PhotonAppSettings.Instance.AppSettings.FixedRegion;
             return string.IsNullOrEmpty(fixedRegion) ? BestRegion : fixedRegion;
         }
 
-        private void ConnectRequested(NetworkRunner client, SessionInfo requested, TaskCompletionSource<StartGameResult> result)
+        // Makes this runner's copy of a spawned object; its values are set by the caller.
+        private NetworkObject CreateCopy(Type type, string name, int id)
         {
-            var request = new NetworkRunnerCallbackArgs.ConnectRequest();
-            Raise(c => c.OnConnectRequest(this, request, null));
-            lock (Sessions)
-            {
-                if (session != requested || requested.Runners.Count >= requested.MaxPlayers)
-                {
-                    result.SetResult(new StartGameResult(session != requested ? ShutdownReason.GameNotFound : ShutdownReason.GameIsFull));
-                    return;
-                }
-                if (!request.Accepted)
-                {
-                    client.Post(() => client.Raise(c => c.OnConnectFailed(client, default, NetConnectFailedReason.ServerRefused)));
-                    result.SetResult(new StartGameResult(ShutdownReason.ConnectionRefused));
-                    return;
-                }
-                var taken = requested.Runners.Select(r => r.LocalPlayer.PlayerId).ToList();
-                client.LocalPlayer = new PlayerRef(Enumerable.Range(0, requested.MaxPlayers).First(id => !taken.Contains(id)));
-                client.IsServer = false;
-                client.session = requested;
-                client.LeaveLobby();
-                requested.Runners.Add(client);
-                foreach (var other in requested.Runners.Where(r => r != client))
-                {
-                    other.Post(() => other.Raise(c => c.OnPlayerJoined(other, client.LocalPlayer)));
-                }
-                var players = requested.Runners.Select(r => r.LocalPlayer).ToArray();
-                var existing = requested.Objects.ToArray();
-                client.Post(() =>
-                {
-                    client.Raise(c => c.OnConnectedToServer(client));
-                    foreach (var hostCopy in existing)
-                    {
-                        client.CreateCopy(hostCopy.Prefab, hostCopy.Id, hostCopy.Behaviour);
-                    }
-                    foreach (var player in players)
-                    {
-                        client.Raise(c => c.OnPlayerJoined(client, player));
-                    }
-                });
-                UpdateLobby(requested.Lobby, requested.Region);
-                result.SetResult(new StartGameResult(ShutdownReason.Ok));
-            }
-        }
-
-        // Makes this runner's copy of a spawned object; a copy made for a client takes the host copy's networked
-        // values and is announced with Spawned at once, while the host's own copy is announced by Spawn.
-        private NetworkObject CreateCopy(NetworkBehaviour prefab, int id, NetworkBehaviour hostCopy)
-        {
-            var gameObject = new GameObject(prefab.name);
+            var gameObject = new GameObject(name);
             var networkObject = gameObject.AddComponent<NetworkObject>();
             var behaviour = (NetworkBehaviour)typeof(GameObject).GetMethod(nameof(GameObject.AddComponent), Type.EmptyTypes)
-                .MakeGenericMethod(prefab.GetType()).Invoke(gameObject, null);
+                .MakeGenericMethod(type).Invoke(gameObject, null);
             networkObject.Id = id;
-            networkObject.Prefab = prefab;
             networkObject.Behaviour = behaviour;
             behaviour.Runner = this;
             behaviour.Object = networkObject;
-            RpcDelivery.CopySerializedFields(prefab, behaviour);
-            RpcDelivery.CopyNetworkedProperties(hostCopy, behaviour);
             objects[id] = networkObject;
-            if (hostCopy != null)
-            {
-                behaviour.Spawned();
-            }
             return networkObject;
         }
 
@@ -288,44 +284,20 @@ namespace Fusion
             }
         }
 
-        private void LeaveLobby()
-        {
-            lobbyRunners.Remove(this);
-            lobby = null;
-        }
-
+        // Closing the connection leaves the lobby and the session: the cloud tells the others. A runner shuts down once.
         private void Leave(ShutdownReason reason, bool destroyGameObject, bool lostHost)
         {
-            lock (Sessions)
+            if (shutDown)
             {
-                LeaveLobby();
-                var left = session;
-                session = null;
-                if (left != null)
-                {
-                    left.Runners.Remove(this);
-                    if (IsServer)
-                    {
-                        // The host's leaving closes the session: every client loses its connection.
-                        Sessions.Remove(left);
-                        var clients = left.Runners.ToArray();
-                        left.Runners.Clear();
-                        foreach (var client in clients)
-                        {
-                            client.Leave(ShutdownReason.DisconnectedByPluginLogic, true, true);
-                        }
-                    }
-                    else
-                    {
-                        var player = LocalPlayer;
-                        foreach (var other in left.Runners)
-                        {
-                            other.Post(() => other.Raise(c => c.OnPlayerLeft(other, player)));
-                        }
-                    }
-                    UpdateLobby(left.Lobby, left.Region);
-                }
+                return;
             }
+            shutDown = true;
+            link?.Close();
+            link = null;
+            session = null;
+            players.Clear();
+            starting?.TrySetResult(new StartGameResult(reason));
+            starting = null;
             Post(() =>
             {
                 if (lostHost)
@@ -343,21 +315,6 @@ namespace Fusion
                     Destroy(gameObject);
                 }
             });
-        }
-
-        // Sends the open sessions of a lobby and region to the runners in that lobby; called under the registry lock.
-        internal static void UpdateLobby(string lobby, string region)
-        {
-            foreach (var runner in lobbyRunners.Where(r => r.lobby == lobby && r.region == region))
-            {
-                PostSessionList(runner);
-            }
-        }
-
-        private static void PostSessionList(NetworkRunner runner)
-        {
-            var list = Sessions.Where(s => s.Lobby == runner.lobby && s.Region == runner.region && s.IsListed).ToList();
-            runner.Post(() => runner.Raise(c => c.OnSessionListUpdated(runner, list)));
         }
     }
 }

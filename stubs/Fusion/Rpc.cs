@@ -1,9 +1,10 @@
 // Stands in for Photon Fusion 1.x's RPCs and its IL weaver. Fusion's weaver rewrites each [Rpc] method so that a
 // call sends it; here Harmony patches the [Rpc] methods (and [Networked] setters) of the loaded NetworkBehaviour
 // classes when the first NetworkRunner is made. A patched call runs no body of its own: it invokes the method on
-// the caller's copy at once when the caller is a target (InvokeLocal), and on the other targets' copies of the
-// same spawned object at their runners' next Update.
+// the caller's copy at once when the caller is a target (InvokeLocal), and sends it with its arguments to the other
+// targets, whose runners invoke it on their copies of the same spawned object at their next Update.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -69,7 +70,7 @@ namespace Fusion
     {
         private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         private static readonly Harmony harmony = new Harmony("Fusion.Rpc");
-        private static readonly System.Collections.Generic.HashSet<Type> patched = new System.Collections.Generic.HashSet<Type>();
+        private static readonly HashSet<Type> patched = new HashSet<Type>();
 
         // Set just before the stand-in invokes a patched method, so that this one call runs the game's body.
         [ThreadStatic]
@@ -138,17 +139,16 @@ namespace Fusion
                 args[infoIndex] = new RpcInfo { Source = source };
             }
             int targetIndex = Array.FindIndex(parameters, p => p.IsDefined(typeof(RpcTargetAttribute)));
-            int id = __instance.Object.Id;
-            foreach (var target in runner.SessionRunners())
+            foreach (var target in runner.ActivePlayers)
             {
                 bool isTarget = targetIndex >= 0
-                    ? target.LocalPlayer == (PlayerRef)args[targetIndex]
-                    : (rpc.Targets & (target.IsServer ? RpcTargets.StateAuthority : RpcTargets.Proxies)) != 0;
+                    ? target == (PlayerRef)args[targetIndex]
+                    : (rpc.Targets & (runner.IsHostPlayer(target) ? RpcTargets.StateAuthority : RpcTargets.Proxies)) != 0;
                 if (!isTarget)
                 {
                     continue;
                 }
-                if (target == runner)
+                if (target == runner.LocalPlayer)
                 {
                     if (rpc.InvokeLocal)
                     {
@@ -157,17 +157,19 @@ namespace Fusion
                 }
                 else
                 {
-                    target.Post(() =>
-                    {
-                        var copy = target.FindCopy(id);
-                        if (copy != null)
-                        {
-                            Invoke(copy, method, args);
-                        }
-                    });
+                    runner.Send(Op.Rpc, target, __instance.Object.Id, method.Name, args);
                 }
             }
             return false;
+        }
+
+        // An RPC that reached this runner, on its copy of the object.
+        internal static void Deliver(NetworkBehaviour copy, string name, object[] args)
+        {
+            if (copy != null)
+            {
+                Invoke(copy, Find(copy.GetType(), t => t.GetMethod(name, Members)), args);
+            }
         }
 
         // The state authority's change reaches every copy, its own included, at each runner's next update.
@@ -190,23 +192,37 @@ namespace Fusion
                 return true;
             }
             int id = __instance.Object.Id;
-            foreach (var target in runner.SessionRunners())
+            foreach (var target in runner.ActivePlayers.Where(p => p != runner.LocalPlayer))
             {
-                target.Post(() =>
-                {
-                    var copy = target.FindCopy(id);
-                    if (copy == null)
-                    {
-                        return;
-                    }
-                    if (copy != __instance)
-                    {
-                        Invoke(copy, property.SetMethod, new[] { value });
-                    }
-                    RaiseChanged(copy, property);
-                });
+                runner.Send(Op.Networked, target, id, property.Name, value);
             }
+            runner.Post(() =>
+            {
+                if (runner.FindCopy(id) != null)
+                {
+                    RaiseChanged(__instance, property);
+                }
+            });
             return true;
+        }
+
+        // A networked value that reached this runner, on its copy of the object.
+        internal static void SetNetworked(NetworkBehaviour copy, string name, object value)
+        {
+            if (copy != null)
+            {
+                var property = Find(copy.GetType(), t => t.GetProperty(name, Members));
+                Invoke(copy, property.SetMethod, new[] { value });
+                RaiseChanged(copy, property);
+            }
+        }
+
+        private static T Find<T>(Type type, Func<Type, T> member) where T : MemberInfo
+        {
+            for (; member(type) == null; type = type.BaseType)
+            {
+            }
+            return member(type);
         }
 
         private static void RaiseChanged(NetworkBehaviour behaviour, PropertyInfo property)
@@ -239,38 +255,82 @@ namespace Fusion
             }
         }
 
-        // A spawned copy starts from the prefab's serialized fields, as Unity's instantiation copies them.
+        // The host's copy of a spawned object starts from the prefab's serialized fields, as Unity's instantiation
+        // copies them, and from the [DefaultForProperty] fields of its networked properties.
         internal static void CopySerializedFields(NetworkBehaviour prefab, NetworkBehaviour copy)
         {
-            for (var type = prefab.GetType(); type != typeof(NetworkBehaviour); type = type.BaseType)
+            foreach (var field in SerializedFields(prefab.GetType()))
             {
-                foreach (var field in type.GetFields(Members).Where(f => (f.IsPublic || f.IsDefined(typeof(UnityEngine.SerializeField)))
-                    && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly))
-                {
-                    field.SetValue(copy, field.GetValue(prefab));
-                }
+                field.SetValue(copy, field.GetValue(prefab));
             }
         }
 
-        // Networked properties start from their [DefaultForProperty] field on the host, and from the host copy's
-        // current values on a client.
-        internal static void CopyNetworkedProperties(NetworkBehaviour hostCopy, NetworkBehaviour copy)
+        internal static void SetNetworkedDefaults(NetworkBehaviour copy)
         {
             for (var type = copy.GetType(); type != typeof(NetworkBehaviour); type = type.BaseType)
             {
-                foreach (var property in type.GetProperties(Members).Where(p => p.IsDefined(typeof(NetworkedAttribute)) && p.SetMethod != null))
+                foreach (var property in NetworkedProperties(type))
                 {
                     var defaultField = type.GetFields(Members).FirstOrDefault(f => f.GetCustomAttribute<DefaultForPropertyAttribute>()?.PropertyName == property.Name);
-                    if (hostCopy != null)
-                    {
-                        Invoke(copy, property.SetMethod, new[] { property.GetValue(hostCopy) });
-                    }
-                    else if (defaultField != null)
+                    if (defaultField != null)
                     {
                         Invoke(copy, property.SetMethod, new[] { defaultField.GetValue(copy) });
                     }
                 }
             }
         }
+
+        // What a spawn carries to another runner: the copy's serialized fields (its prefab's, alike on every peer)
+        // and networked properties, as name and value pairs.
+        internal static object[] State(NetworkBehaviour copy)
+        {
+            var values = new List<object>();
+            foreach (var field in SerializedFields(copy.GetType()))
+            {
+                values.Add(field.Name);
+                values.Add(field.GetValue(copy));
+            }
+            for (var type = copy.GetType(); type != typeof(NetworkBehaviour); type = type.BaseType)
+            {
+                foreach (var property in NetworkedProperties(type))
+                {
+                    values.Add(property.Name);
+                    values.Add(property.GetValue(copy));
+                }
+            }
+            return values.ToArray();
+        }
+
+        internal static void SetState(NetworkBehaviour copy, object[] state)
+        {
+            for (int i = 0; i < state.Length; i += 2)
+            {
+                string name = (string)state[i];
+                var member = Find(copy.GetType(), t => (MemberInfo)t.GetField(name, Members) ?? t.GetProperty(name, Members));
+                if (member is PropertyInfo property)
+                {
+                    Invoke(copy, property.SetMethod, new[] { state[i + 1] });
+                }
+                else
+                {
+                    ((FieldInfo)member).SetValue(copy, state[i + 1]);
+                }
+            }
+        }
+
+        private static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (; type != typeof(NetworkBehaviour); type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(Members).Where(f => (f.IsPublic || f.IsDefined(typeof(UnityEngine.SerializeField)))
+                    && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly))
+                {
+                    yield return field;
+                }
+            }
+        }
+
+        private static IEnumerable<PropertyInfo> NetworkedProperties(Type type) =>
+            type.GetProperties(Members).Where(p => p.IsDefined(typeof(NetworkedAttribute)) && p.SetMethod != null);
     }
 }

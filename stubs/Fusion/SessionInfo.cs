@@ -1,6 +1,7 @@
-// Stands in for Photon Fusion 1.x's SessionInfo: one session (a Photon room) kept in this process, seen alike by
-// its host, its clients and the lobby lists.
+// Stands in for Photon Fusion 1.x's SessionInfo: one session (a Photon room) as its host, its clients and the lobby
+// lists see it. The cloud stand-in keeps the session; what the host changes in its own copy is sent there.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Fusion
 {
@@ -19,11 +20,8 @@ namespace Fusion
             get => isOpen;
             set
             {
-                lock (NetworkRunner.Sessions)
-                {
-                    isOpen = value;
-                    NetworkRunner.UpdateLobby(Lobby, Region);
-                }
+                isOpen = value;
+                Host?.Send(Op.Session, ToValues());
             }
         }
 
@@ -31,15 +29,11 @@ namespace Fusion
 
         internal int MaxPlayers { get; }
 
-        // The runners in the session, the host first.
-        internal List<NetworkRunner> Runners { get; } = new List<NetworkRunner>();
+        // Fusion 1 gives the host the last player id of the session.
+        internal PlayerRef HostPlayer => new PlayerRef(MaxPlayers - 1);
 
-        // The host's copies of the spawned objects, handed to a client that joins later.
-        internal List<NetworkObject> Objects { get; } = new List<NetworkObject>();
-
-        internal int LastObjectId;
-
-        internal bool IsListed => isOpen && Runners.Count < MaxPlayers;
+        // The host's runner, in the host's own copy.
+        internal NetworkRunner Host;
 
         internal SessionInfo(string name, string region, string lobby, int maxPlayers, Dictionary<string, SessionProperty> properties)
         {
@@ -52,17 +46,28 @@ namespace Fusion
 
         public void UpdateCustomProperties(Dictionary<string, SessionProperty> customProperties)
         {
-            lock (NetworkRunner.Sessions)
+            // Given keys are added or replaced, the others are kept, as Photon merges room properties.
+            var merged = new Dictionary<string, SessionProperty>(Properties);
+            foreach (var property in customProperties)
             {
-                // Given keys are added or replaced, the others are kept, as Photon merges room properties.
-                var merged = new Dictionary<string, SessionProperty>(Properties);
-                foreach (var property in customProperties)
-                {
-                    merged[property.Key] = property.Value;
-                }
-                Properties = merged;
-                NetworkRunner.UpdateLobby(Lobby, Region);
+                merged[property.Key] = property.Value;
             }
+            Properties = merged;
+            Host?.Send(Op.Session, ToValues());
+        }
+
+        internal object[] ToValues() => new object[] { Name, Region, Lobby, MaxPlayers, isOpen,
+            Properties.SelectMany(p => new[] { p.Key, p.Value.Value }).ToArray() };
+
+        internal static SessionInfo FromValues(object[] values)
+        {
+            var pairs = (object[])values[5];
+            var properties = new Dictionary<string, SessionProperty>();
+            for (int i = 0; i < pairs.Length; i += 2)
+            {
+                properties[(string)pairs[i]] = new SessionProperty(pairs[i + 1]);
+            }
+            return new SessionInfo((string)values[0], (string)values[1], (string)values[2], (int)values[3], properties) { isOpen = (bool)values[4] };
         }
     }
 }

@@ -60,10 +60,12 @@ namespace Fusion
     {
         private readonly object value;
 
-        private SessionProperty(object value)
+        internal SessionProperty(object value)
         {
             this.value = value;
         }
+
+        internal object Value => value;
 
         public bool IsInt => value is int;
 

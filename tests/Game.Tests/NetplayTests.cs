@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -27,6 +29,15 @@ namespace Sor2NewEra.Tests
     {
         private readonly Peer host;
         private readonly Peer client;
+
+        // The tests' process keeps its sessions on a free port of its own, apart from the starts running here.
+        static NetplayTests()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            Environment.SetEnvironmentVariable("FUSION_PORT", ((IPEndPoint)free.LocalEndpoint).Port.ToString());
+            free.Stop();
+        }
 
         public NetplayTests()
         {
