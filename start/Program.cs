@@ -17,7 +17,7 @@ namespace Sor2NewEra.Start
     /// <summary>
     /// The game's start: builds the scenes, loads the boot scene and runs a frame every 1/60 s, pressing the keys
     /// typed on the terminal. A terminal gives no key releases, so a typed key is held for a few frames. Ctrl+B
-    /// clicks the button on screen; Ctrl+F clicks into the next input field shown, which then takes the typed
+    /// clicks the button on screen (Ctrl+N chooses the next one); Ctrl+F clicks into the next input field shown, which then takes the typed
     /// characters until Enter or Esc; Ctrl+Q or F10 quits.
     /// </summary>
     public static class Program
@@ -26,6 +26,8 @@ namespace Sor2NewEra.Start
 
         private static readonly BlockingCollection<ConsoleKeyInfo> typed = new BlockingCollection<ConsoleKeyInfo>();
         private static readonly Dictionary<Key, int> held = new Dictionary<Key, int>();
+        // The button Ctrl+B clicks, chosen with Ctrl+N; while it is not shown, the first shown one.
+        private static Button chosenButton;
         // The input field being typed into, as a click into it would select it.
         private static TMP_InputField typingField;
 
@@ -38,7 +40,7 @@ namespace Sor2NewEra.Start
             TextReader input = Console.In;
             new Thread(() => ReadTerminal(input)) { IsBackground = true }.Start();
             Console.SetIn(new TypedLineReader());
-            Console.WriteLine("[start] arrows move, A S D C X fight, Enter = Start, Esc = Back, Ctrl+B clicks the button shown, Ctrl+F types into the next field shown, Ctrl+Q or F10 quits");
+            Console.WriteLine("[start] arrows move, A S D C X fight, Enter = Start, Esc = Back, Ctrl+B clicks the button shown, Ctrl+N chooses the next, Ctrl+F types into the next field shown, Ctrl+Q or F10 quits");
 
             Stopwatch clock = Stopwatch.StartNew();
             string shownButtons = "";
@@ -54,16 +56,22 @@ namespace Sor2NewEra.Start
                     if (IsControl(info, ConsoleKey.B))
                     {
                         // What follows a click may be a file dialog's answer: it stays for the dialog.
-                        Scenes.Buttons.FirstOrDefault(IsShown)?.onClick.Invoke();
+                        ChosenButton()?.onClick.Invoke();
                         break;
+                    }
+                    if (IsControl(info, ConsoleKey.N))
+                    {
+                        chosenButton = Next(Scenes.Buttons.Where(IsShown), ChosenButton());
+                        Console.WriteLine(chosenButton == null ? "[button] none shown" : "[button] " + chosenButton.name + " (Ctrl+B clicks it)");
+                        continue;
                     }
                     if (IsControl(info, ConsoleKey.F))
                     {
-                        TMP_InputField[] fields = Scenes.InputFields.Where(IsShown).ToArray();
-                        typingField = fields.Length == 0 ? null : fields[(Array.IndexOf(fields, typingField) + 1) % fields.Length];
+                        typingField = Next(Scenes.InputFields.Where(IsShown), typingField);
                         Console.WriteLine(typingField == null ? "[typing] no field shown" : "[typing] " + typingField.name + ": \"" + typingField.text + "\" (Enter or Esc ends)");
+                        continue;
                     }
-                    else if (typingField != null && (info.Modifiers & ConsoleModifiers.Control) == 0 && Type(info))
+                    if (typingField != null && (info.Modifiers & ConsoleModifiers.Control) == 0 && Type(info))
                     {
                         continue;
                     }
@@ -82,7 +90,7 @@ namespace Sor2NewEra.Start
                 }
                 Scenes.Buttons.RemoveAll(button => button == null);
                 Scenes.InputFields.RemoveAll(field => field == null);
-                Announce("buttons", Scenes.Buttons.Where(IsShown).Select(button => button.name), ref shownButtons, " (Ctrl+B clicks the first)");
+                Announce("buttons", Scenes.Buttons.Where(IsShown).Select(button => button.name), ref shownButtons, " (Ctrl+B clicks the first, Ctrl+N chooses another)");
                 Announce("fields", Scenes.InputFields.Where(IsShown).Select(field => field.name), ref shownFields, " (Ctrl+F types into the next)");
                 if (typingField != null && !IsShown(typingField))
                 {
@@ -97,7 +105,16 @@ namespace Sor2NewEra.Start
             }
         }
 
+        private static Button ChosenButton() => chosenButton != null && IsShown(chosenButton) ? chosenButton : Scenes.Buttons.FirstOrDefault(IsShown);
+
         private static bool IsShown(Selectable selectable) => selectable.interactable && selectable.gameObject.activeInHierarchy;
+
+        // The one after this one among those shown, from the first again after the last; null when none is shown.
+        private static T Next<T>(IEnumerable<T> shown, T current) where T : class
+        {
+            T[] all = shown.ToArray();
+            return all.Length == 0 ? null : all[(Array.IndexOf(all, current) + 1) % all.Length];
+        }
 
         private static void Announce(string list, IEnumerable<string> names, ref string shown, string hint)
         {
