@@ -85,8 +85,8 @@ namespace Sor2NewEra.Menu
             while (messages.Count > maxShownMessages)
                 messages.Dequeue();
 
-            messagesText.text = string.Join("\n", messages);
             messagesText.gameObject.SetActive(true);
+            messagesText.text = string.Join("\n", messages);
 
             if (!IsEnterChatOpen)
             {
