@@ -17,8 +17,8 @@ namespace Sor2NewEra.Start
     /// <summary>
     /// The game's start: builds the scenes, loads the boot scene and runs a frame every 1/60 s, pressing the keys
     /// typed on the terminal. A terminal gives no key releases, so a typed key is held for a few frames. Ctrl+B
-    /// clicks the button on screen (Ctrl+N chooses the next one); Ctrl+F clicks into the next input field shown, which then takes the typed
-    /// characters until Enter or Esc; Ctrl+Q or F10 quits.
+    /// clicks the button on screen (Ctrl+N chooses the next one); Ctrl+F clicks into the next input field shown,
+    /// which then takes the typed characters until Enter or Esc; Ctrl+Q or F10 quits.
     /// </summary>
     public static class Program
     {
