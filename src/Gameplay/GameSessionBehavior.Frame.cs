@@ -6,6 +6,8 @@ namespace Sor2NewEra.Gameplay
     /// <summary>
     /// The per-frame driver of the session: the simulation steps once per fixed frame (60 per
     /// second) while the game runs, and the view follows the latest state every rendered frame.
+    /// A session that has been left (ReturnToMainMenu clears the instance before the scene
+    /// change) is no longer driven.
     /// </summary>
     public partial class GameSessionBehavior
     {
@@ -21,7 +23,7 @@ namespace Sor2NewEra.Gameplay
 
         private void FixedUpdate()
         {
-            if (!IsInitialized || !IsGameRunning)
+            if (!IsInitialized || !IsGameRunning || instance != this)
                 return;
 
             int framesToRun = GetFramesToRun();
@@ -35,7 +37,7 @@ namespace Sor2NewEra.Gameplay
 
         private void Update()
         {
-            if (IsInitialized)
+            if (IsInitialized && instance == this)
             {
                 ref readonly GameModel game = ref GameStateReadonly;
                 // A new scene reloads the palette lines, so the players' palettes are set again.
