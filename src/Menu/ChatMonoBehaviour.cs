@@ -105,8 +105,9 @@ namespace Sor2NewEra.Menu
         }
 
         /// <summary>
-        /// Runs after every Update, so GlobalInput has already skipped this frame's Enter or Escape
-        /// press while the line was still open.
+        /// Runs after every Update, so GlobalInput has already skipped this frame's keys while the
+        /// line was still open. Enter and Escape end the line when they are let go: a key still held
+        /// after the line closed would reach the game as a press through the in-game resync.
         /// </summary>
         private void LateUpdate()
         {
@@ -118,12 +119,12 @@ namespace Sor2NewEra.Menu
                 typedMessage = typedMessage.Substring(0, typedMessage.Length - 1);
                 DrawTypedMessage();
             }
-            else if (typingKeyboard.enterKey.wasPressedThisFrame)
+            else if (typingKeyboard.enterKey.wasReleasedThisFrame)
             {
                 SendTypedMessage();
                 CloseChat(false);
             }
-            else if (typingKeyboard.escapeKey.wasPressedThisFrame)
+            else if (typingKeyboard.escapeKey.wasReleasedThisFrame)
             {
                 CloseChat(false);
             }
