@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Sor2NewEra.Menu;
 using Sor2NewEra.Realm;
 using UnityEngine;
 
@@ -42,9 +43,26 @@ namespace Sor2NewEra.Music
             Path.Combine(LocalContentPackSetup.ContentPacksFolder, packName, folder);
 
         /// <summary>
-        /// Reads a RIFF WAVE file of 8-bit (unsigned) or 16-bit (signed) PCM samples.
+        /// A sound or music of the pack. A broken file is logged and gives no clip, so it stays silent
+        /// instead of stopping the load.
         /// </summary>
         internal static AudioClip LoadWav(string filePath)
+        {
+            try
+            {
+                return ReadWav(filePath);
+            }
+            catch (Exception error)
+            {
+                ErrorDisplayBehaviour.LogError($"Failed to load sound from '{filePath}'", error);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Reads a RIFF WAVE file of 8-bit (unsigned) or 16-bit (signed) PCM samples.
+        /// </summary>
+        private static AudioClip ReadWav(string filePath)
         {
             using var reader = new BinaryReader(File.OpenRead(filePath));
             if (ReadId(reader) != "RIFF")

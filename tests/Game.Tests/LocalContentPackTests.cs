@@ -15,7 +15,8 @@ namespace Sor2NewEra.Tests
 {
     /// <summary>
     /// Issue 4, job 3 and issue 5, job 3: a local content pack made in ./Data/ContentPacks/MyPack with two entities,
-    /// a sound and a music, found and registered as the loading screen does it.
+    /// a sound and a music, found and registered as the loading screen does it (beside a broken sound and a second pack
+    /// in the first test).
     /// </summary>
     public class LocalContentPackTests : TempGameFolder
     {
@@ -34,8 +35,13 @@ namespace Sor2NewEra.Tests
         }
 
         [Fact]
-        public void LocalPackIsFoundAndRegisteredWithItsEntitiesAndSound()
+        public void LocalPacksAreFoundAndRegisteredWithTheirEntitiesAndSoundsABrokenSoundLoggedAndSilent()
         {
+            TMP_Text errorText = new GameObject("Error text").AddComponent<ErrorDisplayBehaviour>().GetComponent<TMP_Text>();
+            string broken = Path.Combine(PackFolder, "Sounds", "broken.wav");
+            File.WriteAllText(broken, "not a WAV file");
+            Directory.CreateDirectory(Path.Combine("Data", "ContentPacks", "OtherPack"));
+
             LoadLocalPacks();
 
             ContentPack pack = ContentPacks.Get(ContentPacks.GetHash("MyPack"));
@@ -48,7 +54,11 @@ namespace Sor2NewEra.Tests
             Assert.Equal(new Vector2(1, 0), frame.pivot);
             Assert.Equal(50f, frame.pixelsPerUnit);
             Assert.Equal(4f, hero.GetIconSprite().GetSprite().rect.width);
-            Assert.Equal(new[] { "hit" }, pack.sounds.Keys);
+            Assert.Equal(new[] { "broken", "hit" }, pack.sounds.Keys.OrderBy(n => n));
+            Assert.Equal(0.1f, pack.sounds["hit"].AudioClip.length, 4);
+            Assert.Null(pack.sounds["broken"].AudioClip);
+            Assert.Equal("Failed to load sound from '" + broken + "'", errorText.text);
+            Assert.True(ContentPacks.packs.ContainsKey(ContentPacks.GetHash("OtherPack")));
         }
 
         [Fact]
