@@ -92,20 +92,22 @@ namespace Sor2NewEra.Tests
         }
 
         [Fact]
-        public void ChatLineTypedByOnePlayerShowsForTheOther()
+        public void ChatLinesTypedInAGameShowForTheOtherAndTheKeysEndingThemDoNotReachTheGame()
         {
-            Connect();
-            host.Chat.OpenChatInput();
-            foreach (Key key in new[] { Key.H, Key.I, Key.Enter })
-            {
-                Keyboard.current.SetKey(key, true);
-                Frame(host);
-                Keyboard.current.SetKey(key, false);
-                Frame(host);
-            }
-            Frames(4);
+            GameSessionBehavior game = EnterGame();
+            Assert.True(RunUntil(host, () => game.GameStateReadonly.sceneState == SceneState.InGame, 300));
 
-            Assert.Equal("1P: hi", client.MessagesText.text);
+            // Two lines sent with Enter, one dropped with Escape: the game runs on.
+            TypeChatLine("hi", Key.Enter);
+            TypeChatLine("yo", Key.Enter);
+            TypeChatLine("no", Key.Escape);
+            Frames(4);
+            Assert.Equal("1P: hi\n1P: yo", client.MessagesText.text);
+            Assert.False(game.IsGamePaused);
+
+            // With the line closed, Enter is Start again: it pauses.
+            Tap(Key.Enter);
+            Assert.True(game.IsGamePaused);
         }
 
         [Fact]
@@ -167,24 +169,10 @@ namespace Sor2NewEra.Tests
         [Fact]
         public void InGameInputsAreRelayedWithTheirFrameAndAChecksumMismatchResyncs()
         {
-            RomSelectScreenUIBehaviour screen = EnterSelectScreen();
-            client.TakeStatics();
-            ((SelectScreenNetworkBehaviour)client.Netplay.CurrentState).RPC_PlayerCharacterSelection(2);
-            ((SelectScreenNetworkBehaviour)client.Netplay.CurrentState).RPC_PlayerSetReady(true);
-            Frames(2);
-            host.TakeStatics();
-            screen.OnP1Action(true, null);
-            Assert.True(RunUntil(host, () => GameSessionBehavior.Instance != null, 300));
-            Frames(1);
+            GameSessionBehavior game = EnterGame();
             var hostState = (GameNetworkBehaviour)host.Netplay.CurrentState;
             var clientState = (GameNetworkBehaviour)client.Netplay.CurrentState;
-            GameSessionBehavior game = GameSessionBehavior.Instance;
             var cycle = (GameCycle)Get(game, "gameCycle");
-
-            // The client's game is ready too (what its session sends): the host's game runs.
-            client.TakeStatics();
-            clientState.RPC_OnPlayerReady(true, 0);
-            Assert.True(RunUntil(host, () => game.IsGameRunning, 600));
 
             // The client's input reaches the host's game for the frame it was made at.
             var added = new List<(int player, int frame, InputEventState right)>();
@@ -255,12 +243,25 @@ namespace Sor2NewEra.Tests
             Assert.IsType<GameNetworkBehaviour>(client.Netplay.CurrentState);
             Assert.Equal(new[] { 0, 2, -1, -1 }, GameSessionConfiguration.playersId);
 
-            // The host leaves (restoring its own settings in this one process): the client's game returns to the
-            // main menu with the client's own picks.
+            // The host's game is ready (what its session sends), then the client's: the client's game runs its scene.
+            host.TakeStatics();
+            ((GameNetworkBehaviour)host.Netplay.CurrentState).RPC_OnPlayerReady(true, 0);
+            GameSessionBehavior game = GameSessionBehavior.Instance;
+            Assert.True(RunUntil(client, () => (bool)Get(game, "isGameReadyToRun"), 600));
+            Frame(host);
+            Assert.True(RunUntil(client, () => game.GameStateReadonly.sceneState == SceneState.InGame && game.IsGameRunning, 300));
+
+            // The host leaves mid-game (restoring its own settings in this one process): the client's game, left at
+            // once, returns to the main menu with the client's own picks and throws nothing.
             host.TakeStatics();
             host.Netplay.Disconnect();
             GameSessionConfiguration.playersId = new[] { 0, 2, -1, -1 };
-            Assert.True(RunUntil(client, () => GameObject.Find("Main menu") != null, 300));
+            var log = new StringWriter();
+            Engine.Output = log;
+            bool inMainMenu = RunUntil(client, () => GameObject.Find("Main menu") != null, 300);
+            Engine.Output = Console.Out;
+            Assert.True(inMainMenu);
+            Assert.DoesNotContain("Exception", log.ToString());
             Assert.Equal(new[] { 0, -1, -1, -1 }, GameSessionConfiguration.playersId);
             Assert.False(client.Netplay.IsConnected);
         }
@@ -285,6 +286,50 @@ namespace Sor2NewEra.Tests
             SceneManager.LoadScene("SelectScreen");
             Frame(side);
             return GameObject.Find("Select screen").GetComponent<RomSelectScreenUIBehaviour>();
+        }
+
+        // The host starts a game with the client as player 2 (Blaze); the client's game is ready too (what its session
+        // sends): the host's game runs.
+        private GameSessionBehavior EnterGame()
+        {
+            RomSelectScreenUIBehaviour screen = EnterSelectScreen();
+            client.TakeStatics();
+            ((SelectScreenNetworkBehaviour)client.Netplay.CurrentState).RPC_PlayerCharacterSelection(2);
+            ((SelectScreenNetworkBehaviour)client.Netplay.CurrentState).RPC_PlayerSetReady(true);
+            Frames(2);
+            host.TakeStatics();
+            screen.OnP1Action(true, null);
+            Assert.True(RunUntil(host, () => GameSessionBehavior.Instance != null, 300));
+            Frames(1);
+            GameSessionBehavior game = GameSessionBehavior.Instance;
+            client.TakeStatics();
+            ((GameNetworkBehaviour)client.Netplay.CurrentState).RPC_OnPlayerReady(true, 0);
+            Assert.True(RunUntil(host, () => game.IsGameRunning, 600));
+            return game;
+        }
+
+        // The host opens its chat line, types the text and ends the line with the given key.
+        private void TypeChatLine(string text, Key end)
+        {
+            host.Chat.OpenChatInput();
+            foreach (char character in text)
+            {
+                Tap((Key)Enum.Parse(typeof(Key), character.ToString(), true));
+            }
+            Tap(end);
+        }
+
+        // Holds a key for five of the host's frames, then lets it go for five.
+        private void Tap(Key key)
+        {
+            foreach (bool down in new[] { true, false })
+            {
+                Keyboard.current.SetKey(key, down);
+                for (int i = 0; i < 5; i++)
+                {
+                    Frame(host);
+                }
+            }
         }
 
         // Host and client in the same session, on the select screen's network state.
