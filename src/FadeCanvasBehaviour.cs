@@ -108,15 +108,15 @@ namespace Sor2NewEra
 		private void Fade(float targetAlpha, Action onFadeEndAction = null, float fadeSpeedMultiplier = 1.0f)
 		{
 			// Start fading and save the action
-			this.targetAlpha = targetAlpha;
 			// A previous fade's action is run now, as if that fade had finished, before the new
 			// target takes over.
-			if (this.onFadeEndAction != null)
+			while (this.onFadeEndAction != null)
 			{
 				Action oldAction = this.onFadeEndAction;
 				this.onFadeEndAction = null;
 				oldAction();
 			}
+			this.targetAlpha = targetAlpha;
 
 			// Exact float comparison; Update snaps alpha to the target when a fade ends, so this
 			// holds once a fade has completed.
