@@ -301,8 +301,8 @@ public class GamePanels : MonoBehaviour
 	public void F_callGameOver()
 	{
 		pnl_fon_gameOver.enabled = true;
-		// Freezes the game; only the restart reload or Quit leaves this state, since nothing here
-		// sets timeScale back.
+		// Freezes the game; only the restart reload or Quit leaves this state, and restart sets
+		// timeScale back.
 		Time.timeScale = 0f;
 		Pause_mode = 0;
 		GameOver_mode = 1;
@@ -332,6 +332,7 @@ public class GamePanels : MonoBehaviour
 	}
 	public void F_callRestart()
 	{
+		Time.timeScale = 1f;
 		SceneManager.LoadScene(SceneManager.loadedScene);
 	}
 }
