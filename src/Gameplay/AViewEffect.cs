@@ -188,6 +188,7 @@ namespace Sor2NewEra.Gameplay
             {
                 rootTestViewer.StopCoroutine(cancelationCoroutine);
             }
+            cancelationCoroutine = null;
         }
     }
 }
