@@ -43,12 +43,17 @@ namespace Sor2NewEra.Gameplay
 			else
 			{
 				AchievementsService.OnAchievementEvent += OnAchievement;
+				if (achievementCoroutine == null)
+					ProcessNextAchievement();
 			}
 		}
 
 		private void OnDisable()
 		{
 			AchievementsService.OnAchievementEvent -= OnAchievement;
+			// Disabling stops the running coroutine, so clear its handle and hide the label again.
+			achievementCoroutine = null;
+			cachedRectTransform.anchoredPosition = new Vector2(cachedRectTransform.anchoredPosition.x, initialPositionY);
 		}
 
 		private void OnAchievement(string description)
