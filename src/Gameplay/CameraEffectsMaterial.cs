@@ -30,12 +30,15 @@ namespace Sor2NewEra.Gameplay
         }
 
         /// <summary>
-        /// Without a shader set, the effect is skipped.
+        /// Without a shader set, the effect is skipped and the source is copied unchanged.
         /// </summary>
         private void OnRenderImage(RenderTexture source, RenderTexture destination)
         {
             if (Material == null)
+            {
+                Graphics.Blit(source, destination);
                 return;
+            }
             
             UpdateRenderSettings();
             

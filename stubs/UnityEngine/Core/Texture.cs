@@ -185,7 +185,7 @@ namespace UnityEngine
         }
 
         // Copies source to dest, nearest pixel when sizes differ (the material's shader is not run).
-        public static void Blit(Texture source, RenderTexture dest, Material mat)
+        public static void Blit(Texture source, RenderTexture dest, Material mat = null)
         {
             if (dest is null)
             {
