@@ -21,6 +21,7 @@ namespace Sor2NewEra.Gameplay
             }
             else
             {
+                bool knifeSet = false;
                 if (itemModel.heldItemId != -1)
                 {
                     int itemCodeId = -1;
@@ -35,6 +36,7 @@ namespace Sor2NewEra.Gameplay
                         || (subItemModel.CodeId == 4 && itemCodeId == 30))
                     {
                         GalsiaInitializationController.SetKnifeGalsia(frameInfo, ref enemy, controller);
+                        knifeSet = true;
                     }
                     else
                     {
@@ -45,10 +47,13 @@ namespace Sor2NewEra.Gameplay
                         subItemModel.IsFacingRight = !subItemModel.IsFacingRight;
                     }
                 }
-                // The enemy returns to standing after either branch. When SetKnifeGalsia ran, this
-                // overwrites the object mode 34 it set.
-                subItemModel.SetAnimation(AnimationId.i0_Standing);
-                subItemModel.objectMode = 2;
+                // The enemy returns to standing unless SetKnifeGalsia ran, so the object mode 34
+                // it set is kept.
+                if (!knifeSet)
+                {
+                    subItemModel.SetAnimation(AnimationId.i0_Standing);
+                    subItemModel.objectMode = 2;
+                }
             }
         }
     }
