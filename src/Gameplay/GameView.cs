@@ -283,8 +283,11 @@ namespace Sor2NewEra.Gameplay
                 background = ContentPacks.GetBackground(GameSessionBehavior.Instance.GameStateReadonly);
             }
 
-            // A null background still ends the wait, and LoadBackgrounds is called with it.
-            LoadBackgrounds(GameSessionBehavior.Instance.GameStateReadonly, background);
+            // A null background still ends the wait, but LoadBackgrounds is only called with a background.
+            if (background != null)
+            {
+                LoadBackgrounds(GameSessionBehavior.Instance.GameStateReadonly, background);
+            }
 
             delayedSceneLoadingCoroutine = null;
         }
