@@ -57,7 +57,7 @@ namespace Sor2NewEra.Gameplay
 
         public override void Unload()
         {
-            if (texture != null)
+            if (texture != null && texture != Texture2D.redTexture)
             {
                 // Runtime textures are not freed automatically and must be destroyed here.
                 Object.Destroy(texture);
