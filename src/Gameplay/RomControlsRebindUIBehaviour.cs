@@ -905,7 +905,7 @@ namespace Sor2NewEra.Gameplay
                     selectedMenuItem = (int)(pos2d.y / 8 + 0.5f) / 2;
                     selectedMenuItem -= OptionsTextOffset.y / 2;
 
-                    selectedMenuItem = MenuOptions.Length - selectedMenuItem;
+                    selectedMenuItem = MenuOptions.Length - FirstControllIndex - selectedMenuItem;
 
                     selectedMenuItem = Mathf.Clamp(selectedMenuItem, 0, MenuOptions.Length - 1);
 
