@@ -58,7 +58,7 @@ namespace Sor2NewEra.Gameplay
 
             // While above the target it descends and slides left, and the start sound plays once
             // when movement begins.
-            if (Offset.y > endY)
+            if (game.sceneState != SceneState.EnterSceneTransition && Offset.y > endY)
             {
                 Offset.y -= velocity * ViewConstants.FrameFraction;
 
