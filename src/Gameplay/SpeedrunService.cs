@@ -392,7 +392,7 @@ namespace Sor2NewEra.Gameplay
 			{
 				CreatePath(basePath);
 
-				if (IsNewPersonalBest())
+				if (!IsReplay && IsNewPersonalBest())
 				{
 					WriteSplits(currentSplits, PBSplitsFilePath, true);
 				}
