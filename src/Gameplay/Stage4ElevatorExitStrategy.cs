@@ -14,9 +14,9 @@ namespace Sor2NewEra.Gameplay
         public override bool UpdateFrame(IUpdateFrameControllableInfo frameInfo, AllEntitiesAnimationsController animationsUpdator, PlayerController[] controllers)
         {
             ref GameModel gameState = ref frameInfo.EditableGameState;
-            // In the last 60 frames the update is skipped entirely, so players and animations
+            // Below 60 frames left the update is skipped entirely, so players and animations
             // freeze while the fade runs.
-            if (gameState.sceneTransitionFramesLeft <= 60)
+            if (gameState.sceneTransitionFramesLeft < 60)
             {
                 return false;
             }
