@@ -14,7 +14,7 @@ namespace Sor2NewEra.Gameplay
         public override bool UpdateFrame(IUpdateFrameControllableInfo frameInfo, AllEntitiesAnimationsController animationsUpdator, PlayerController[] controllers)
         {
             ref GameModel gameState = ref frameInfo.EditableGameState;
-            if (gameState.sceneTransitionFramesLeft <= 60)
+            if (gameState.sceneTransitionFramesLeft < 60)
             {
                 return false;
             }
