@@ -85,7 +85,7 @@ public partial class StandingMoveController : IPlayerMoveController
             }
             else if (weaponThrowInput && !player.inputState.HasFlag(InputButtons.B))
             {
-                if (controller.CheckPickUpItem(frameInfo, ref player.characterModel))
+                if (controller != null && controller.CheckPickUpItem(frameInfo, ref player.characterModel))
                 {
                     InitializePickUpItem(ref item, ref subItem);
                 }
@@ -245,7 +245,7 @@ public partial class StandingMoveController : IPlayerMoveController
         }
 
         // With no direct input match, special moves are checked last.
-        return (controller.CheckSpecialMoves(frameInfo, ref player, ref item, ref subItem), didRun);
+        return (controller != null && controller.CheckSpecialMoves(frameInfo, ref player, ref item, ref subItem), didRun);
     }
 
     /// <summary>
