@@ -31,6 +31,7 @@ namespace Sor2NewEra.Gameplay
 		private void OnDisable()
 		{
 			SceneEndEffect.OnPlayEvent -= OnSceneEndTrigger;
+			timeSetCoroutine = null;
 		}
 
 		/// <summary>
