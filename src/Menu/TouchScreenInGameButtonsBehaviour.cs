@@ -231,8 +231,8 @@ namespace Sor2NewEra.Menu
                 return;
             }
             // Keeps the control 20 units inside the canvas edges.
-            screenPosition.x = Mathf.Clamp(screenPosition.x, canvasRect.offsetMin.x + 20, canvasRect.offsetMax.x - 20);
-            screenPosition.y = Mathf.Clamp(screenPosition.y, canvasRect.offsetMin.y + 20, canvasRect.offsetMax.y - 20);
+            screenPosition.x = Mathf.Clamp(screenPosition.x, canvasRect.rect.xMin + 20, canvasRect.rect.xMax - 20);
+            screenPosition.y = Mathf.Clamp(screenPosition.y, canvasRect.rect.yMin + 20, canvasRect.rect.yMax - 20);
             // The nearest button is picked once when the drag starts, so a fast drag cannot switch
             // to another button.
             if (draggedControl == null)
