@@ -14,6 +14,7 @@ namespace Sor2NewEra.Music
         internal static AudioSource AudioSource=> Instance.audioSource;
 
         private AMusicPlayer musicPlayer;
+        private bool musicLoaded;
 
         /// <summary>
         /// Ends any pending load or fade before stopping, so a finished coroutine cannot restart or
@@ -66,9 +67,10 @@ namespace Sor2NewEra.Music
 
             Stop();
 
-            if (this.musicPlayer != musicPlayer)
+            if (this.musicPlayer != musicPlayer || !musicLoaded)
             {
                 this.musicPlayer = musicPlayer;
+                musicLoaded = false;
                 MusicCoroutine = StartCoroutine(LoadAndPlayEnumerator(loop));
             }
             else
@@ -97,14 +99,22 @@ namespace Sor2NewEra.Music
             }
             else
             {
-                MusicCoroutine = StartCoroutine(musicPlayer.FadeOut(timeInSeconds));
+                MusicCoroutine = StartCoroutine(FadeOutEnumerator(timeInSeconds));
             }
         }
 
         private IEnumerator LoadAndPlayEnumerator(bool loop)
         {
             yield return musicPlayer.LoadEnumerator();
+            musicLoaded = true;
+            MusicCoroutine = null;
             Play(loop);
+        }
+
+        private IEnumerator FadeOutEnumerator(float timeInSeconds)
+        {
+            yield return musicPlayer.FadeOut(timeInSeconds);
+            MusicCoroutine = null;
         }
 
         private void Play(bool loop)

@@ -67,6 +67,10 @@ namespace Sor2NewEra.Tests
             TestPack.Frames(40);
             Assert.False(pack.musics["M2"].IsPlaying);
             Assert.Equal(0f, musicSource.volume);
+            // The scene's track asked for again after its fade-out starts again.
+            music.PlayAsync(pack.GetMusic("M2"));
+            TestPack.Frames(1);
+            Assert.True(pack.musics["M2"].IsPlaying);
             Assert.DoesNotContain("VGM command", Log.ToString());
         }
 
