@@ -10,7 +10,7 @@ using Xunit;
 namespace Sor2NewEra.Tests
 {
     /// <summary>
-    /// Issue 5, jobs 1 and 2: music from VGM streams the test makes, and sound effects of a pack.
+    /// Music from VGM streams the test makes, and sound effects of a pack.
     /// </summary>
     public class AudioTests : TempGameFolder
     {

@@ -10,7 +10,7 @@ namespace Sor2NewEra.Tests
 {
     /// <summary>
     /// A one-player game of Max against Galsia. The session's own jobs (pause, save and load state, replay) run in
-    /// the start's game scene under keys; the rest steps the simulation as game-jobs 3.4 does, with input events.
+    /// the start's game scene under keys; the rest steps the simulation a frame at a time, with input events.
     /// </summary>
     public class GameplayTests : System.IDisposable
     {
@@ -367,7 +367,7 @@ namespace Sor2NewEra.Tests
         }
 
         /// <summary>
-        /// The simulation as game-jobs 3.4 runs it: the initial state, a game cycle, input events of player 1.
+        /// The simulation run a frame at a time: the initial state, a game cycle, input events of player 1.
         /// </summary>
         private sealed class Sim
         {

@@ -14,7 +14,7 @@ using Xunit;
 namespace Sor2NewEra.Tests
 {
     /// <summary>
-    /// Issue 4, job 3 and issue 5, job 3: a local content pack made in ./Data/ContentPacks/MyPack with two entities,
+    /// A local content pack made in ./Data/ContentPacks/MyPack with two entities,
     /// a sound and a music, found and registered as the loading screen does it (beside a broken sound and a second pack
     /// in the first test).
     /// </summary>

@@ -12,7 +12,7 @@ using Xunit;
 namespace Sor2NewEra.Tests
 {
     /// <summary>
-    /// Issue 4, job 1: loading a ROM through the boot scene as the start builds it. The two encrypted data assets
+    /// Loading a ROM through the boot scene as the start builds it. The two encrypted data assets
     /// are absent here, so an extraction must end in the error shown, not in a crash or a stuck loading screen.
     /// </summary>
     public class RomLoadingTests : TempGameFolder

@@ -7,7 +7,7 @@ using Xunit;
 namespace Sor2NewEra.Tests
 {
     /// <summary>
-    /// Issue 4, job 2: the ROM readers, each checked against bytes the test wrote.
+    /// The ROM readers, each checked against bytes the test wrote.
     /// </summary>
     public class RomReaderTests
     {
