@@ -382,12 +382,12 @@ namespace Sor2NewEra.RomExtract
 		        }
 
 		        reader.BaseStream.Seek(releaseTable, SeekOrigin.Begin);
-		        var movementX = reader.ReadInt32();
-		        var movementY = reader.ReadInt16();
+		        var movementY = reader.ReadInt32();
+		        var movementX = reader.ReadInt16();
 		        var releaseDamage = reader.ReadUInt16();
-		        // The 32-bit value is passed as the second component and the 16-bit value as the
-		        // first.
-		        throwData.releaseVelocity = new IntVector2Model(movementY, movementX);
+		        // The table holds the vertical velocity (32-bit, 16.16 fixed point) before the
+		        // horizontal speed (16-bit, whole pixels), as ReleaseThrow reads them.
+		        throwData.releaseVelocity = new IntVector2Model(movementX, movementY);
 		        throwData.releaseDamage = releaseDamage;
 	        }
         }
