@@ -421,81 +421,81 @@ namespace Sor2NewEra.RomExtract
         };
 
         /// <summary>
-        /// Indexed by entity in the same order as the first entries of entityGuides. Null means
+        /// Indexed by entity id minus 4 (SetupEntityAIData), so entry 0 is Galsia's. Null means
         /// there is no AI data for that slot, and callers must skip it.
         /// </summary>
         public static readonly AISettingsData[] AISettings = new AISettingsData[]
         {
-            //Max
-            new AISettingsData {address = 80970},
-
-            //Axel
-            new AISettingsData {address = 80970},
-
-            //Blaze
-            new AISettingsData {address = 83146, lines = 8},
-
-            //Skate
-            new AISettingsData {address = 85634, lines = 6},
-
             //Galsia
-            new AISettingsData {address = 88524, lines = 7},
+            new AISettingsData {address = 80970},
 
             //Donovan
-            new AISettingsData {address = 91126},
+            new AISettingsData {address = 80970},
 
             //Jack
-            new AISettingsData {address = 115104, lines = 10},
+            new AISettingsData {address = 83146, lines = 8},
 
             //Barbon
-            new AISettingsData {address = 109188},
+            new AISettingsData {address = 85634, lines = 6},
 
             //Electra
-            new AISettingsData {address = 93216, lines = 10},
+            new AISettingsData {address = 88524, lines = 7},
 
             //SIGNAL
-            new AISettingsData {address = 99708},
+            new AISettingsData {address = 91126},
 
             //BIKER
-            null,
+            new AISettingsData {address = 115104, lines = 10},
 
             //NINJA
-            new AISettingsData {address = 102708},
+            new AISettingsData {address = 109188},
 
             //BONGO
-            new AISettingsData {address = 105120, lines = 10},
+            new AISettingsData {address = 93216, lines = 10},
 
             //HAKUYO
-            new AISettingsData {address = 95760, lines = 7},
+            new AISettingsData {address = 99708},
+
+            //MINGO
+            null,
 
             //KICKBOXER
-            new AISettingsData {address = 73326, lines = 8},
+            new AISettingsData {address = 102708},
 
             //JET
-            new AISettingsData {address = 76352, lines = 8},
+            new AISettingsData {address = 105120, lines = 10},
 
             //ZAMZA
-            null,
+            new AISettingsData {address = 95760, lines = 7},
 
             //RISKY BEAR
-            null,
+            new AISettingsData {address = 73326, lines = 8},
 
             //ABADEDE
-            new AISettingsData {address = 120380},
+            new AISettingsData {address = 76352, lines = 8},
 
             //DIVA
             null,
 
             //SYNDICATE
-            new AISettingsData {address = 124802, lines = 6},
+            null,
 
             //PARTICLE
-            new AISettingsData {address = 128784, lines = 6, columns = 40},
+            new AISettingsData {address = 120380},
 
             //ORANGEPARTICLE
-            new AISettingsData {address = 109188},
+            null,
 
             //MR. X
+            new AISettingsData {address = 124802, lines = 6},
+
+            //SHIVA
+            new AISettingsData {address = 128784, lines = 6, columns = 40},
+
+            //NINJA (KUNAI)
+            new AISettingsData {address = 109188},
+
+            //NINJA (SWORD)
             new AISettingsData {address = 109188},
 
             null,
