@@ -39,7 +39,6 @@ namespace Sor2NewEra.Gameplay
             if (GameSessionConfiguration.data.hasWideScreen)
                 cameraPositionWithParallax.x += GameModel.HalfScreenExtraWidth;
 
-            // The table starts at scene 3; any other scene index outside its range throws.
             var level = game.sceneId - 3;
 
             // The table starts at scene 3; any other scene index outside its range throws.
