@@ -12,7 +12,7 @@ namespace Sor2NewEra.Gameplay
         /// </summary>
         public GoEffect(int instanceId)
             : base(ContentPacks.OriginalPackHash, 78, -1,
-                  new Vector2(Sor2NewEra.Gameplay.GameModel.ScreenWidth - 64, 141f), -6.2f,
+                  new Vector2(Sor2NewEra.Gameplay.GameModel.ScreenWidth - 64, 141f), DefaultInFrontZOrder,
                   SpriteEffect.PositioningStrategy.AccompanyScreen, 0, true, 0)
 
         {
@@ -46,7 +46,7 @@ namespace Sor2NewEra.Gameplay
         /// Follows the referenced entity on X only.
         /// </summary>
         public GroundDustEffect(int referenceEntityId)
-            : base(ContentPacks.OriginalPackHash, 84, referenceEntityId, Vector2.zero, -6.2f,
+            : base(ContentPacks.OriginalPackHash, 84, referenceEntityId, Vector2.zero, DefaultInFrontZOrder,
                   SpriteEffect.PositioningStrategy.AccompanyOnX, 0, false, 0)
         {
 
