@@ -113,13 +113,13 @@ namespace Sor2NewEra.Gameplay
             }
             GameSessionConfiguration.recordedInputFilePath = null;
             GameSessionConfiguration.recordedSplitsFilePath = null;
+            // The session data is rebuilt from the selected game mode; an unset pack hash in it
+            // falls back to the original pack.
+            GameSessionConfiguration.data = GameModes.GetGameSessionDataForGameMode(GameSessionConfiguration.gameMode);
             if (GameSessionConfiguration.data.gamePackHash == -1)
             {
                 GameSessionConfiguration.data.gamePackHash = ContentPacks.OriginalPackHash;
             }
-            // The session data is rebuilt from the selected game mode, which replaces the pack
-            // hash just set above.
-            GameSessionConfiguration.data = GameModes.GetGameSessionDataForGameMode(GameSessionConfiguration.gameMode);
             Task<bool>? task = null;
             // Only local play (0) and join (3) keep Ninpo Kage Bunshin; hosting or a public lobby
             // falls back to Anniversary.

@@ -190,6 +190,15 @@ namespace Sor2NewEra.Tests
             GameSessionData.LocalCustomGameData = default;
             GameSessionData.LoadLocalCustomGameData();
             Assert.Equal(saved, GameSessionData.LocalCustomGameData);
+
+            // Played with no pack set in its data, the custom mode plays the original pack.
+            GameSessionData.LocalCustomGameData.gamePackHash = -1;
+            Tap(Key.Escape);
+            WaitShown("Main menu");
+            GameSessionConfiguration.gameMode = GameMode.Custom;
+            Tap(Key.Enter);
+            WaitShown("Select screen");
+            Assert.Equal(ContentPacks.OriginalPackHash, GameSessionConfiguration.data.gamePackHash);
         }
 
         [Fact]
