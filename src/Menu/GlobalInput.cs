@@ -103,7 +103,8 @@ namespace Sor2NewEra.Menu
 			for (int i = 0; i < playerInputs.Length; ++i)
 			{
 				// Existing binds are carried over onto the new entity, so gameplay and menu
-				// listeners survive a device being added or removed.
+				// listeners survive a device being added or removed; a new slot keeps the entity's
+				// own empty binds.
 				Action<bool, InputControl>[] current = (playerInputs[i] == null ? null : playerInputs[i].Binds);
 				InputControl[] controls = playersControls[i];
 				
@@ -116,7 +117,7 @@ namespace Sor2NewEra.Menu
 					playerInputs[i] = new InputEntity(null, controls, i);
 				}
 				
-				if (playerInputs[i] != null)
+				if (current != null)
 				{
 					playerInputs[i].Binds = current;
 				}

@@ -251,6 +251,8 @@ namespace Sor2NewEra.Tests
             Assert.Equal("Up Arrow", GlobalInput.Instance.GetPlayerControlName(0, 0));
             Assert.Equal("T", GlobalInput.Instance.GetUIControlName(6));
             Assert.False(PlayerPrefs.HasKey("UI") || PlayerPrefs.HasKey("Keyboard"));
+            // An online game unbinds the seats it does not play, which the reset left without binds.
+            GlobalInput.Instance.Bind(1, null);
         }
 
         [Fact]
