@@ -65,10 +65,10 @@ namespace Sor2NewEra.Gameplay
 					behindItems += ((weaponAnim.showBehind ? 1 : -1) * 0.00001f);
 					UpdateSprite((int)weaponAnim.direction, 0, !holder.InterpolatedFacingRight, item.subItemModel.paletteLine);
 				
-					// The offset is divided by 65551 and then scaled by 0.01, so 655510 gives 0.1
+					// The offset is divided by 65536 and then scaled by 0.01, so 655360 gives 0.1
 					// world units.
-					holderPos.x += weaponOffset.x / 65551 * 0.01f;
-					holderPos.y -= weaponOffset.y / 65551 * 0.01f;
+					holderPos.x += weaponOffset.x / 65536 * 0.01f;
+					holderPos.y -= weaponOffset.y / 65536 * 0.01f;
 
 					ViewObject.transform.localPosition = new Vector3(holderPos.x, holderPos.y, behindItems);
 					return;

@@ -138,25 +138,7 @@ namespace Sor2NewEra.Gameplay
             UpdateSprite(animationId, subItem.currentAnimationFrameProgress, !subItem.IsFacingRight, subItem.paletteLine);
             UpdatePosition(subItem, zPosition, smoothing);
 
-            // After a lag frame, each sprite has about a 1.5% chance per update of being drawn
-            // upside down; the extra offset lifts it so it still sits roughly in place.
-            if (Renderer?.sprite != null
-                && GameSessionBehavior.Instance != null
-                && GameSessionBehavior.Instance.GameStateReadonly.hadLagFrame
-                && UnityEngine.Random.value < 0.015f)
-            {
-                ViewObject.transform.localScale = new Vector3(1f, -1f, 1f);
-                ViewObject.transform.localPosition += new Vector3(
-                    0f,
-                    Renderer.sprite.bounds.size.y - Renderer.sprite.pivot.y * 0.01f,
-                    0f
-                );
-            }
-            else
-            {
-                // Resets the scale every frame, so a flip lasts only one frame.
-                ViewObject.transform.localScale = new Vector3(1f, 1f, 1f);
-            }
+            ViewObject.transform.localScale = new Vector3(1f, 1f, 1f);
         }
 
         protected void UpdatePosition(in SubItemModel subItem, int zPosition, float smoothing)
@@ -184,9 +166,8 @@ namespace Sor2NewEra.Gameplay
             float overzInitial = maxPosModelY - zPosition; 
 
             Vector3 position = new Vector3(dataPosition.x, dataPosition.y, overzInitial);
-            // Converts fixed-point model units to pixels. For example, 0x10000 becomes about
-            // 0.9998.
-            position /= 65551;
+            // Converts fixed-point model units to pixels. For example, 0x10000 becomes 1.
+            position /= 65536;
 
             if (!GameSessionConfiguration.data.hasImprovements)
             {

@@ -134,6 +134,36 @@ namespace Sor2NewEra.Tests
         }
 
         [Fact]
+        public void Classic_sprites_stand_on_their_whole_pixel_and_stay_upright_after_a_lag_frame()
+        {
+            TestPack.Register();
+            GameSessionConfiguration.gameMode = GameMode.Classic;
+            GameSessionConfiguration.emulateClassicLag = true;
+            GameSessionConfiguration.SaveToPlayerPrefs();
+            TestPack.StartGame(400);
+
+            GameSessionBehavior session = GameSessionBehavior.Instance;
+            Assert.False(GameSessionConfiguration.data.hasImprovements);
+            SubItemModel player = session.GameStateReadonly.players.player1.characterModel.itemModel.subItemModel;
+            Transform drawn = session.GetView(player.objectIndex).Renderer.transform;
+            // Without widescreen, sprites sit 3 pixels to the side they face away from.
+            int offset = player.IsFacingRight ? -3 : 3;
+            Assert.Equal(player.screenPosition.x >> 16, (int)System.Math.Round(drawn.localPosition.x * 100) - offset);
+            Assert.Equal((0xDD0000 - player.screenPosition.y) >> 16, (int)System.Math.Round(drawn.localPosition.y * 100));
+
+            // A random number that matches the timer makes the next frame a lag frame.
+            for (int i = 0; i < 300; i++)
+            {
+                EditGame((ref GameModel g) => g.randomNumber = (ushort)g.globalTimer);
+                TestPack.Frames(1);
+                Assert.True(session.GameStateReadonly.hadLagFrame);
+                Assert.Equal(1f, drawn.localScale.y);
+            }
+            GameSessionConfiguration.gameMode = GameMode.Anniversary;
+            GameSessionConfiguration.emulateClassicLag = false;
+        }
+
+        [Fact]
         public void Display_options_are_applied_from_the_saved_settings()
         {
             TestPack.Register();
