@@ -849,8 +849,11 @@ namespace Sor2NewEra.Gameplay
         internal void OnPlayerLeft(int playerId) {
             PlaySound("SE46");
 
-            // Every slot record is reset to -1 so the slot reads as empty everywhere.
+            // Every slot record is reset to -1 (and not ready) so the slot reads as empty
+            // everywhere, and the next player to take it joins afresh.
             selectedPlayers[playerId] = -1;
+            selectedPalettes[playerId] = -1;
+            playersReady[playerId] = false;
             GameSessionConfiguration.playersPackHash[playerId] = -1;
             GameSessionConfiguration.playersId[playerId] = -1;
             GameSessionConfiguration.playersPaletteId[playerId] = -1;
@@ -866,8 +869,9 @@ namespace Sor2NewEra.Gameplay
             DrawBigText(screenViewPosition.x - 3, screenViewPosition.y - 4, "     ");
             subItemView.UpdateView(in subItemModel, int.MaxValue);
 
-            // The prompt restarts only if its coroutine is not already running.
-            if (inactivePlayersTextDisplayCoroutines[playerId] == null) {
+            // The prompt restarts only if its coroutine is not already running, and only where
+            // prompts are shown at all.
+            if (inactivePlayersTextDisplayCoroutines != null && inactivePlayersTextDisplayCoroutines[playerId] == null) {
                 inactivePlayersTextDisplayCoroutines[playerId] = StartCoroutine(DisplayPressStart(playerId));
             }
         }

@@ -167,6 +167,29 @@ namespace Sor2NewEra.Tests
         }
 
         [Fact]
+        public void APlayerWhoLeavesTheLobbyReadyLeavesItsSlotEmptyAndNotReady()
+        {
+            // Ninpo Kage Bunshin shows no press-start prompts on the select screen.
+            RomSelectScreenUIBehaviour screen = EnterSelectScreen(settings: () => GameSessionConfiguration.data.hasNinpoKageBunshin = true);
+            var clientState = (SelectScreenNetworkBehaviour)client.Netplay.CurrentState;
+            client.TakeStatics();
+            clientState.RPC_PlayerCharacterSelection(2);
+            clientState.RPC_PlayerSetReady(true);
+            Frames(2);
+            Assert.True(screen.IsPlayersReady(1));
+
+            client.TakeStatics();
+            client.Netplay.Disconnect();
+            var log = new StringWriter();
+            Engine.Output = log;
+            Frames(10);
+            Engine.Output = Console.Out;
+            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.Equal(-1, GameSessionConfiguration.playersId[1]);
+            Assert.False(screen.IsPlayersReady(1));
+        }
+
+        [Fact]
         public void InGameInputsAreRelayedWithTheirFrameAndAChecksumMismatchResyncs()
         {
             GameSessionBehavior game = EnterGame();
