@@ -137,8 +137,6 @@ namespace Sor2NewEra.Gameplay
             int animationId = subItem.ignoreRendering ? -1 : subItem.currentAnimationId / 2;
             UpdateSprite(animationId, subItem.currentAnimationFrameProgress, !subItem.IsFacingRight, subItem.paletteLine);
             UpdatePosition(subItem, zPosition, smoothing);
-
-            ViewObject.transform.localScale = new Vector3(1f, 1f, 1f);
         }
 
         protected void UpdatePosition(in SubItemModel subItem, int zPosition, float smoothing)
